@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+namespace GalroLio.Wpf.Controls
+{
+    /// <summary>
+    /// Логика взаимодействия для ServerInputControl.xaml
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true, StripAfterObfuscation = true)]
+    public partial class ServerInputControl : UserControl
+    {
+        /// <summary>
+        /// The constructor only loads the markup; the class adds no logic of its own.
+        /// </summary>
+        public ServerInputControl()
+        {
+            InitializeComponent();
+
+        }
+
+
+    }
+}

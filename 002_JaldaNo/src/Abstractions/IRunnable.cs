@@ -1,0 +1,10 @@
+namespace Abstractions
+{
+    /// <summary>
+    /// A single unit of work run by calling Execute.
+    /// </summary>
+    public interface IRunnable
+    {
+        void Execute();
+    }
+}

@@ -1,0 +1,13 @@
+namespace JaldaNo
+{
+    using System;
+    using System.Reflection;
+
+    [Serializable]
+    [Obfuscation]
+    public class GetAsyncResultParameters
+    {
+        public string RequestId;
+        public int TimeoutMilliseconds;
+    }
+}

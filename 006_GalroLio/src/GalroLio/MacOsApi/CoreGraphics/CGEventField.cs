@@ -1,0 +1,72 @@
+namespace GalroLio.MacOsApi.CoreGraphics
+{
+    /// <summary>
+    /// Members are not in numeric order: for example, MouseEventWindowUnderMousePointer is 91 while
+    /// keyboard fields begin at 8. Values are field selectors passed to Core Graphics, so add new
+    /// ones by explicit number, never by position. Each field is read or written only on events of
+    /// the matching kind, so a tablet field on a keyboard event has no meaning.
+    /// </summary>
+    public enum CGEventField : uint
+	{
+		MouseEventNumber = 0,
+		MouseEventClickState = 1,
+		MouseEventPressure = 2,
+		MouseEventButtonNumber = 3,
+		MouseEventDeltaX = 4,
+		MouseEventDeltaY = 5,
+		MouseEventInstantMouser = 6,
+		MouseEventSubtype = 7,
+		MouseEventWindowUnderMousePointer = 91,
+		MouseEventWindowUnderMousePointerThatCanHandleThisEvent = 92,
+		KeyboardEventAutorepeat = 8,
+		KeyboardEventKeycode = 9,
+		KeyboardEventKeyboardType = 10,
+		ScrollWheelEventDeltaAxis1 = 11,
+		ScrollWheelEventDeltaAxis2 = 12,
+		ScrollWheelEventDeltaAxis3 = 13,
+		ScrollWheelEventFixedPtDeltaAxis1 = 93,
+		ScrollWheelEventFixedPtDeltaAxis2 = 94,
+		ScrollWheelEventFixedPtDeltaAxis3 = 95,
+		ScrollWheelEventPointDeltaAxis1 = 96,
+		ScrollWheelEventPointDeltaAxis2 = 97,
+		ScrollWheelEventPointDeltaAxis3 = 98,
+		ScrollWheelEventScrollPhase = 99,
+		ScrollWheelEventScrollCount = 100,
+		ScrollWheelEventMomentumPhase = 123,
+		ScrollWheelEventInstantMouser = 14,
+		TabletEventPointX = 15,
+		TabletEventPointY = 16,
+		TabletEventPointZ = 17,
+		TabletEventPointButtons = 18,
+		TabletEventPointPressure = 19,
+		TabletEventTiltX = 20,
+		TabletEventTiltY = 21,
+		TabletEventRotation = 22,
+		TabletEventTangentialPressure = 23,
+		TabletEventDeviceID = 24,
+		TabletEventVendor1 = 25,
+		TabletEventVendor2 = 26,
+		TabletEventVendor3 = 27,
+		TabletProximityEventVendorID = 28,
+		TabletProximityEventTabletID = 29,
+		TabletProximityEventPointerID = 30,
+		TabletProximityEventDeviceID = 31,
+		TabletProximityEventSystemTabletID = 32,
+		TabletProximityEventVendorPointerType = 33,
+		TabletProximityEventVendorPointerSerialNumber = 34,
+		TabletProximityEventVendorUniqueID = 35,
+		TabletProximityEventCapabilityMask = 36,
+		TabletProximityEventPointerType = 37,
+		TabletProximityEventEnterProximity = 38,
+		EventTargetProcessSerialNumber = 39,
+		EventTargetUnixProcessID = 40,
+		EventSourceUnixProcessID = 41,
+		EventSourceUserData = 42,
+		EventSourceUserID = 43,
+		EventSourceGroupID = 44,
+		EventSourceStateID = 45,
+		ScrollWheelEventIsContinuous = 88,
+		EventUnacceleratedPointerMovementX = 170,
+		EventUnacceleratedPointerMovementY = 171
+	}
+}
