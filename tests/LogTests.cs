@@ -114,4 +114,19 @@ public class LogTests : IDisposable
         Assert.True(createdFirst);
         Assert.False(createdSecond);
     }
+
+    [Fact]
+    public void DebugLogFileWritesPrintsAtDebugLevelUntilTerminated()
+    {
+        AppLog.Instance.LoggingLevel = LoggingLevel.Debug;
+        string id = DebugLogFiles.Instance.Add(_dir, "Trace.log", "header line");
+        DebugLogFiles.Instance.Get(id).Print("value {0} and {1}", 1, "two");
+        DebugLogFiles.Instance.Terminate();
+        AppLog.Instance.LoggingLevel = LoggingLevel.Info;
+
+        string[] lines = File.ReadAllLines(Path.Combine(_dir, "Trace.log"));
+        Assert.Equal("header line", lines[1]);
+        Assert.Matches(@"^\d+:value 1 and two$", lines[2]);
+        Assert.Throws<KeyNotFoundException>(() => DebugLogFiles.Instance.Get(id));
+    }
 }

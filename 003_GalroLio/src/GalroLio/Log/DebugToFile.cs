@@ -53,6 +53,7 @@ namespace GalroLio.Log
 		[Conditional("MACDEBUG")]
 		public void Print(string format, params object[] arg)
 		{
+			Print(string.Format(format, arg));
 		}
 
 		[Conditional("DEBUG")]
@@ -90,9 +91,9 @@ namespace GalroLio.Log
 			}
 
 			string entry = $"{DateTime.Now.Ticks - _startTicks}:{outStr}";
+			EnsureStart();
 			lock (this)
 			{
-				// Without a writer the entry is dropped.
 				var writer = _writer;
 				if (writer == null)
 				{
