@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using GalroLio.MacOsApi.Carbon;
 using GalroLio.MacOsApi.CoreFoundation;
-using GalroLio.MacOsApi.CoreFoundation.Collections;
 
 #endregion
 

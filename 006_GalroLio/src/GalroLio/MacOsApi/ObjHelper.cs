@@ -17,6 +17,11 @@ namespace GalroLio.MacOsApi
             }
         }
 
+        public static void Release(params IntPtr[] ptrList)
+        {
+            Release((IEnumerable<IntPtr>)ptrList);
+        }
+
         /// <summary>
         /// Zero is ignored because CFRelease must not receive a null reference.
         /// </summary>

@@ -16,7 +16,7 @@ public class NSData : ObjCBase
         if (nsData2 == nint.Zero)
             return false;
 
-        return ObjectiveCRt.objc_msgSend_retBool_IntPtr(nsData1, GetSelector("isEqualToData:"), nsData2);
+        return CoreFoundation.ObjectiveCRt.objc_msgSend_retBool_IntPtr(nsData1, GetSelector("isEqualToData:"), nsData2);
     }
 
     /// <summary>
@@ -25,14 +25,14 @@ public class NSData : ObjCBase
     /// </summary>
     public static byte[] ToByteArray(nint dataRef)
     {
-        var len = ObjectiveCRt.objc_msgSend_retLong(dataRef, GetSelector("length"));
+        var len = CoreFoundation.ObjectiveCRt.objc_msgSend_retLong(dataRef, GetSelector("length"));
         if (len == 0)
             return null;
 
         // Marshal.Copy takes an int count, so larger lengths cannot be copied in one call.
         ObjHelper.CheckCondition(len <= int.MaxValue, "too big data length");
 
-        var bytes = ObjectiveCRt.objc_msgSend_retIntPtr(dataRef, GetSelector("bytes"));
+        var bytes = CoreFoundation.ObjectiveCRt.objc_msgSend_retIntPtr(dataRef, GetSelector("bytes"));
         if (bytes == nint.Zero)
         {
             Logger.Notice("ToMemoryStream: zero bytes ref");

@@ -2,9 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 
-using App.SystemEvents;
-
-namespace App.Interop
+namespace GalroLio.MacOsApi
 {
     /// <summary>
     /// Runs one fixed executable with a caller-supplied argument string. Output can optionally be
@@ -78,14 +76,14 @@ namespace App.Interop
                 }
                 else
                 {
-                    ErrorLogger.Error(nf, $"process start failed");
+                    ExHelper.HandleError(nf, $"process start failed");
                 }
 
                 if (copyConsoleOutput)
                 {
                     if (!File.Exists(fn))
                     {
-                        ErrorLogger.Error(nf, $"temp file not found");
+                        ExHelper.HandleError(nf, $"temp file not found");
                     }
                     else
                     {
@@ -98,7 +96,7 @@ namespace App.Interop
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error(nf, ex);
+                ExHelper.HandleError(nf, ex);
             }
 
             return output;
