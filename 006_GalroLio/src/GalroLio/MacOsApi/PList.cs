@@ -6,7 +6,8 @@ namespace GalroLio.MacOsApi
 {
     /// <summary>
     /// Reads a property-list file into parallel key and value lists. The item at an index in one
-    /// list belongs to the item at the same index in the other.
+    /// list belongs to the item at the same index in the other. SetValue and RemoveValue change the
+    /// loaded dictionary and the lists; Save writes the dictionary back to the file.
     /// </summary>
     public class PList : ObjCBase
     {
@@ -16,6 +17,8 @@ namespace GalroLio.MacOsApi
         private readonly List<string> _keys = new();
 
         private readonly List<IntPtr> _values = new();
+
+        private IntPtr _dictionary;
 
         public PList(string fn)
         {
@@ -52,6 +55,7 @@ namespace GalroLio.MacOsApi
                 // allKeys and allValues returning the same order for an unchanged dictionary.
                 EnumAllKeys(dictionary);
                 EnumAllValues(dictionary);
+                _dictionary = dictionary;
             }
             catch (Exception ex)
             {
@@ -129,6 +133,108 @@ namespace GalroLio.MacOsApi
                 ExHelper.HandleError(nf, ex);
                 return defValue;
             }
+        }
+
+        /// <summary>
+        /// Reads a number stored as a string, for example "638000000000000000".
+        /// </summary>
+        public long GetValue(string key, long defValue)
+        {
+            return long.TryParse(GetString(key), out long value) ? value : defValue;
+        }
+
+        /// <summary>
+        /// The dictionary retains the value, so the stored pointer stays valid while it owns it.
+        /// Throws when the dictionary cannot be had.
+        /// </summary>
+        public void SetValue(string key, string value)
+        {
+            IntPtr keyPtr = IntPtr.Zero;
+            IntPtr valuePtr = IntPtr.Zero;
+            try
+            {
+                EnsureDictionary();
+                keyPtr = CFStringHelper.CreateCfStringUnicode(key);
+                valuePtr = CFStringHelper.CreateCfStringUnicode(value);
+                CoreFoundation.ObjectiveCRt.objc_msgSend_retVoid_IntPtr_IntPtr(_dictionary, GetSelector("setObject:forKey:"), valuePtr, keyPtr);
+
+                int index = _keys.IndexOf(key);
+                if (index < 0)
+                {
+                    _keys.Add(key);
+                    _values.Add(valuePtr);
+                }
+                else
+                {
+                    _values[index] = valuePtr;
+                }
+            }
+            finally
+            {
+                ObjHelper.Release(keyPtr, valuePtr);
+            }
+        }
+
+        public void RemoveValue(string key)
+        {
+            IntPtr keyPtr = IntPtr.Zero;
+            try
+            {
+                EnsureDictionary();
+                keyPtr = CFStringHelper.CreateCfStringUnicode(key);
+                CoreFoundation.ObjectiveCRt.objc_msgSend_retVoid_IntPtr(_dictionary, GetSelector("removeObjectForKey:"), keyPtr);
+
+                int index = _keys.IndexOf(key);
+                if (index >= 0)
+                {
+                    _keys.RemoveAt(index);
+                    _values.RemoveAt(index);
+                }
+            }
+            finally
+            {
+                ObjHelper.Release(keyPtr);
+            }
+        }
+
+        /// <summary>
+        /// Writes the dictionary to the file, creating it when the file was missing. Throws on failure.
+        /// </summary>
+        public void Save()
+        {
+            IntPtr ptr1 = IntPtr.Zero;
+            try
+            {
+                EnsureDictionary();
+
+                var url_class = AppKit.ObjectiveCRt.objc_getClass("NSURL");
+                ObjHelper.CheckReference(url_class, "NSURL returned zero");
+
+                ptr1 = CFStringHelper.CreateCfStringUnicode(_fileName);
+                var nsUrlPtr = CoreFoundation.ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(url_class, GetSelector("fileURLWithPath:"), ptr1);
+                ObjHelper.CheckReference(nsUrlPtr, "fileURLWithPath returned zero");
+
+                bool written = CoreFoundation.ObjectiveCRt.objc_msgSend_retBool_IntPtr_outIntPtr(_dictionary, GetSelector("writeToURL:error:"), nsUrlPtr, out nint errorRef);
+                ObjHelper.CheckCondition(written && errorRef == IntPtr.Zero, "writeToURL returned error");
+            }
+            finally
+            {
+                ObjHelper.Release(ptr1);
+            }
+        }
+
+        /// <summary>
+        /// A file that could not be loaded starts as an empty dictionary.
+        /// </summary>
+        private void EnsureDictionary()
+        {
+            if (_dictionary != IntPtr.Zero) return;
+
+            IntPtr dictionary_class = AppKit.ObjectiveCRt.objc_getClass("NSMutableDictionary");
+            ObjHelper.CheckReference(dictionary_class, "NSMutableDictionary returned zero");
+
+            _dictionary = CoreFoundation.ObjectiveCRt.objc_msgSend_retIntPtr(dictionary_class, GetSelector("dictionary"));
+            ObjHelper.CheckReference(_dictionary, "dictionary returned zero");
         }
     }
 }
