@@ -1,34 +1,35 @@
-using App.Interop;
-using CoreFoundation;
+using System;
+using GalroLio.MacOsApi.CoreFoundation;
+using GalroLio.MacOsApi.IOKit;
 
 #pragma warning disable 1591
 
 
-namespace App.SystemEvents;
+namespace GalroLio.MacOsApi;
 
 /// <summary>
 /// Subscribes to sleep/wake events
 /// </summary>
-public class SleepWakeMonitor
+public class SleepWakeNotifications
 {
     /// <summary>
     /// Whether the system may go to sleep; set on each sleep query and may be cleared by the handler
     /// </summary>
-    public bool SleepAllowed;
+    public bool SleepModeEnabled;
 
-    public delegate void SleepMessageHandler(Bp.IOKitCommonMessage p0);
+    public delegate void OnNotificationDelegate(IO.IOKitCommonMessage p0);
 
     private const string ClassName = "SleepWakeNotifications";
 
     /// <summary>
     /// Caller-provided notification delegate
     /// </summary>
-    private SleepMessageHandler callback;
+    private OnNotificationDelegate callback;
 
     /// <summary>
     /// Called when low-level notifications occur
     /// </summary>
-    private Bp.af powerCallback;
+    private IO.IOServiceInterestCallback powerCallback;
 
     /// <summary>
     /// Root power port connection
@@ -48,7 +49,7 @@ public class SleepWakeMonitor
     /// <summary>
     /// Native buffer receiving the notifier
     /// </summary>
-    private NativeBuffer notifierBuffer;
+    private PinnedPointer notifierBuffer;
 
     /// <summary>
     /// Guards subscription changes
@@ -62,7 +63,7 @@ public class SleepWakeMonitor
     /// <summary>
     /// Subscribes to sleep/wake notifications
     /// </summary>
-    public void Subscribe(SleepMessageHandler handler)
+    public void Subscribe(OnNotificationDelegate handler)
     {
         lock (syncRoot)
         {
@@ -74,30 +75,30 @@ public class SleepWakeMonitor
             string text = "SleepWakeNotifications.Subscribe";
             callback = handler;
             powerCallback = OnPowerNotification;
-            notifierBuffer = new NativeBuffer(4);
+            notifierBuffer = new PinnedPointer(4);
             nint intPtr = IntPtr.Zero;
             try
             {
-                rootPort = Bp.A(IntPtr.Zero, out notifyPort, powerCallback, notifierBuffer.pk);
+                rootPort = IO.IORegisterForSystemPower(IntPtr.Zero, out notifyPort, powerCallback, notifierBuffer.Ptr);
                 // A zero root port means registration failed; the rest is skipped and only logged.
-                NativeGuard.Require(rootPort != 0, "IORegisterForSystemPower failed");
-                runLoopSource = Bp.a(notifyPort);
-                NativeGuard.AssertValid(runLoopSource, "IONotificationPortGetRunLoopSource failed");
-                intPtr = NativeStrings.A("kCFRunLoopDefaultMode");
+                ObjHelper.CheckCondition(rootPort != 0, "IORegisterForSystemPower failed");
+                runLoopSource = IO.IONotificationPortGetRunLoopSource(notifyPort);
+                ObjHelper.CheckReference(runLoopSource, "IONotificationPortGetRunLoopSource failed");
+                intPtr = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
                 // Notifications are delivered through the main run loop, so they arrive only while
                 // that loop runs.
-                CfRunLoopNative.AddSource(CfRunLoopNative.GetMain(), runLoopSource, intPtr);
+                CFRunLoop.CFRunLoopAddSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, intPtr);
                 sourceAdded = true;
             }
             catch (Exception ex)
             {
-                ErrorLogger.A(text, ex);
+                ExHelper.HandleError(text, ex);
             }
             finally
             {
                 // Releases the mode string created above in every case; nothing is released when
                 // creation did not happen.
-                NativeGuard.ReleaseIfValid(intPtr);
+                ObjHelper.Release(intPtr);
             }
         }
     }
@@ -111,17 +112,17 @@ public class SleepWakeMonitor
     /// <param name="messageArgument">Argument provided by the operating system</param>
     private void OnPowerNotification(nint refCon, uint service, uint messageType, nint messageArgument)
     {
-        Bp.IOKitCommonMessage iOKitCommonMessage = Bp.ToIOKitCommonMessage(messageType);
-        // SleepAllowed is reset to true before each sleep query so a handler must clear it again
+        IO.IOKitCommonMessage iOKitCommonMessage = IO.ToIOKitCommonMessage(messageType);
+        // SleepModeEnabled is reset to true before each sleep query so a handler must clear it again
         // each time to block sleep.
-        if (iOKitCommonMessage == Bp.IOKitCommonMessage.CanSystemSleep)
+        if (iOKitCommonMessage == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
         {
-            SleepAllowed = true;
+            SleepModeEnabled = true;
         }
-        // The handler runs before the answer is sent, which lets it change SleepAllowed for this
+        // The handler runs before the answer is sent, which lets it change SleepModeEnabled for this
         // query.
         callback?.Invoke(iOKitCommonMessage);
-        if (iOKitCommonMessage == Bp.IOKitCommonMessage.CanSystemSleep)
+        if (iOKitCommonMessage == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
         {
             // Every CanSystemSleep query must be answered with allow or cancel, or the system
             // waits before sleeping.
@@ -132,22 +133,22 @@ public class SleepWakeMonitor
     private void OnSleepModeRequest(long notificationId)
     {
         string text = "SleepWakeNotifications.OnSleepModeRequest";
-        ErrorLogger.B(text, $"sleep mode enabled={SleepAllowed}");
-        Bp.IOReturn iOReturn;
+        Logger.Info(text + ": " + $"sleep mode enabled={SleepModeEnabled}");
+        IO.IOReturn iOReturn;
         string text2;
-        if (SleepAllowed)
+        if (SleepModeEnabled)
         {
             text2 = "IOAllowPowerChange";
-            iOReturn = Bp.A(Bp.A(rootPort, notificationId));
+            iOReturn = IO.ToIOReturn(IO.IOAllowPowerChange(rootPort, notificationId));
         }
         else
         {
             text2 = "IOCancelPowerChange";
-            iOReturn = Bp.A(Bp.a(rootPort, notificationId));
+            iOReturn = IO.ToIOReturn(IO.IOCancelPowerChange(rootPort, notificationId));
         }
-        if (iOReturn != Bp.IOReturn.Success)
+        if (iOReturn != IO.IOReturn.Success)
         {
-            ErrorLogger.a(text, $"{text2} error {iOReturn}");
+            ExHelper.HandleWarning(text, $"{text2} error {iOReturn}");
         }
     }
 
@@ -173,46 +174,46 @@ public class SleepWakeMonitor
                 {
                     try
                     {
-                        intPtr = NativeStrings.A("kCFRunLoopDefaultMode");
-                        CfRunLoopNative.RemoveSource(CfRunLoopNative.GetMain(), runLoopSource, intPtr);
+                        intPtr = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
+                        CFRunLoop.CFRunLoopRemoveSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, intPtr);
                     }
                     catch (Exception ex)
                     {
-                        ErrorLogger.a(text + ".1", ex);
+                        ExHelper.HandleWarning(text + ".1", ex);
                     }
                     sourceAdded = false;
                 }
                 // Releases the mode string; a zero handle is skipped.
-                NativeGuard.ReleaseAll(new SingleItemList<nint>(intPtr));
+                ObjHelper.Release([intPtr]);
                 runLoopSource = IntPtr.Zero;
             }
             // Each teardown step has its own try so one failure does not stop the rest from being
             // released.
             try
             {
-                Bp.IOReturn iOReturn = Bp.A(Bp.A(notifierBuffer.pk));
-                NativeGuard.Require(iOReturn == Bp.IOReturn.Success, $"IODeregisterForSystemPower error {iOReturn}");
+                IO.IOReturn iOReturn = IO.ToIOReturn(IO.IODeregisterForSystemPower(notifierBuffer.Ptr));
+                ObjHelper.CheckCondition(iOReturn == IO.IOReturn.Success, $"IODeregisterForSystemPower error {iOReturn}");
             }
             catch (Exception ex2)
             {
-                ErrorLogger.a(text + ".2", ex2);
+                ExHelper.HandleWarning(text + ".2", ex2);
             }
             try
             {
-                int num = Bp.A(rootPort);
-                NativeGuard.Require(num == 0, $"IOServiceClose error {num}");
+                int num = IO.IOServiceClose(rootPort);
+                ObjHelper.CheckCondition(num == 0, $"IOServiceClose error {num}");
             }
             catch (Exception ex3)
             {
-                ErrorLogger.a(text + ".3", ex3);
+                ExHelper.HandleWarning(text + ".3", ex3);
             }
             try
             {
-                Bp.B(notifyPort);
+                IO.IONotificationPortDestroy(notifyPort);
             }
             catch (Exception ex4)
             {
-                ErrorLogger.a(text + ".4", ex4);
+                ExHelper.HandleWarning(text + ".4", ex4);
             }
             // The buffer is disposed last because deregistration above reads the notifier from it.
             if (notifierBuffer != null)

@@ -1,19 +1,22 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Threading;
 
-namespace App.SystemEvents;
+namespace GalroLio.MacOsApi;
 
 /// <summary>
 /// Notifies when user logs out or simply the user's logout procedure is cancelled. A 'status' flag is provided in the notification. 
 /// </summary>
-public class LoginWindowMonitor
+public class LoginWindowNotifications
 {
     [Obfuscation]
     public enum Type
     {
         Unknown,
-        Shutdown,
-        Restart,
-        Logout,
+        SHUTDOWN_INITIATED,
+        RESTART_INITIATED,
+        LOGOUT_INITIATED,
         Lock,
         Unlock
     }
@@ -24,7 +27,7 @@ public class LoginWindowMonitor
         Unknown,
         Initiated,
         Cancelled,
-        NoReturn
+        COMPLETED
     }
 
     /// <summary>
@@ -43,7 +46,7 @@ public class LoginWindowMonitor
         ScreenUnlocked
     }
 
-    public delegate void LoginEventHandler(Type p0, Status p1);
+    public delegate void OnNotificationDelegate(Type p0, Status p1);
 
     private const string ClassName = "LoginWindowNotifications";
 
@@ -59,21 +62,21 @@ public class LoginWindowMonitor
     /// </summary>
     private RawLoginEvent lastEvent = RawLoginEvent.NoEvent;
 
-    private ay.r itemCallback;
+    private DarwinNotificationObserver.Callback itemCallback;
 
     private readonly object syncRoot = new object();
 
     private bool subscribed;
 
-    private List<ay> items;
+    private List<DarwinNotificationObserver> items;
 
-    private LoginEventHandler callback;
+    private OnNotificationDelegate callback;
 
     /// <summary>
     /// Starts notifications
     /// </summary>
     /// <param name="handler">Custom handler</param>
-    public void Subscribe(LoginEventHandler handler)
+    public void Subscribe(OnNotificationDelegate handler)
     {
         lock (syncRoot)
         {
@@ -87,18 +90,18 @@ public class LoginWindowMonitor
             itemCallback = OnItemNotification;
             try
             {
-                items = new List<ay>(EventNames.Count);
+                items = new List<DarwinNotificationObserver>(EventNames.Count);
                 for (int d = 0; d < EventNames.Count; d++)
                 {
-                    items.Add(new ay());
-                    items[d].A(EventNames[d], itemCallback);
+                    items.Add(new DarwinNotificationObserver());
+                    items[d].Register(EventNames[d], itemCallback);
                 }
             }
             catch (Exception ex)
             {
                 // A failure part-way leaves the items created so far registered and subscribed
                 // still true, so Unsubscribe can release them.
-                ErrorLogger.A("LoginWindowNotifications.Subscribe", ex);
+                ExHelper.HandleError("LoginWindowNotifications.Subscribe", ex);
             }
         }
     }
@@ -112,7 +115,7 @@ public class LoginWindowMonitor
             int num = EventNames.IndexOf(name);
             if (num < 0)
             {
-                throw new at("Unknown event: " + name);
+                throw new MacOsApiException("Unknown event: " + name);
             }
             eventType = (RawLoginEvent)num;
             Status status = ToStatus(eventType);
@@ -126,7 +129,7 @@ public class LoginWindowMonitor
             // Cancel and no-return carry no type of their own, so the type comes from the stored
             // event; without one it is Unknown.
             case Status.Cancelled:
-            case Status.NoReturn:
+            case Status.COMPLETED:
                 // Any event other than an initiation clears the stored event, so a second cancel
                 // reports Unknown.
                 type = ToType(lastEvent);
@@ -146,7 +149,7 @@ public class LoginWindowMonitor
         }
         catch (Exception ex)
         {
-            ErrorLogger.A("LoginWindowNotifications.ItemCallback", ex);
+            ExHelper.HandleError("LoginWindowNotifications.ItemCallback", ex);
         }
     }
 
@@ -154,9 +157,9 @@ public class LoginWindowMonitor
     {
         return c switch
         {
-            RawLoginEvent.ShutdownInitiated => Type.Shutdown, 
-            RawLoginEvent.RestartInitiated => Type.Restart, 
-            RawLoginEvent.LogoutInitiated => Type.Logout, 
+            RawLoginEvent.ShutdownInitiated => Type.SHUTDOWN_INITIATED, 
+            RawLoginEvent.RestartInitiated => Type.RESTART_INITIATED, 
+            RawLoginEvent.LogoutInitiated => Type.LOGOUT_INITIATED, 
             RawLoginEvent.ScreenLocked => Type.Lock, 
             RawLoginEvent.ScreenUnlocked => Type.Unlock, 
             _ => Type.Unknown, 
@@ -176,7 +179,7 @@ public class LoginWindowMonitor
         case RawLoginEvent.LogoutCancelled:
             return Status.Cancelled;
         case RawLoginEvent.LogoutNoReturn:
-            return Status.NoReturn;
+            return Status.COMPLETED;
         default:
             return Status.Unknown;
         }
@@ -201,14 +204,14 @@ public class LoginWindowMonitor
                 {
                     for (int num = 0; num < items.Count; num++)
                     {
-                        items[num]?.A();
+                        items[num]?.Unregister();
                     }
                     items.Clear();
                 }
             }
             catch (Exception ex)
             {
-                ErrorLogger.A("LoginWindowNotifications.Unsubscribe", ex);
+                ExHelper.HandleError("LoginWindowNotifications.Unsubscribe", ex);
             }
             lastEvent = RawLoginEvent.NoEvent;
             callback = null;
