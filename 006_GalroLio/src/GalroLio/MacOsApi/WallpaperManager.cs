@@ -2,17 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using GalroLio.MacOsApi.CoreFoundation;
 
-using App.Interop;
-using App.SystemEvents;
-
-namespace CoreFoundation
+namespace GalroLio.MacOsApi
 {
     /// <summary>
     /// A lazily created singleton that reads and sets the desktop image for every screen. Every
     /// public method returns an empty list or false when initialization failed.
     /// </summary>
-    public class WallpaperManager : CfConstantResolver
+    public class WallpaperManager : ObjCBase
     {
         private const string Tag = "Wallpaper";
 
@@ -42,20 +40,20 @@ namespace CoreFoundation
         {
             try
             {
-                _workspaceClass = ObjcRuntime.objc_getClass("NSWorkspace");
-                NativeGuard.AssertValid(_workspaceClass, "NSWorkspace returned zero");
+                _workspaceClass = AppKit.ObjectiveCRt.objc_getClass("NSWorkspace");
+                ObjHelper.CheckReference(_workspaceClass, "NSWorkspace returned zero");
 
-                _sharedWorkspace = MsgSend.objc_msgSend4(_workspaceClass, CfConstantResolver.ResolveCfConstant("sharedWorkspace"));
-                NativeGuard.AssertValid(_sharedWorkspace, "sharedWorkspace returned zero");
+                _sharedWorkspace = ObjectiveCRt.objc_msgSend_retIntPtr(_workspaceClass, GetSelector("sharedWorkspace"));
+                ObjHelper.CheckReference(_sharedWorkspace, "sharedWorkspace returned zero");
 
-                _screenClass = ObjcRuntime.objc_getClass("NSScreen");
-                NativeGuard.AssertValid(_screenClass, "NSScreen returned zero");
+                _screenClass = AppKit.ObjectiveCRt.objc_getClass("NSScreen");
+                ObjHelper.CheckReference(_screenClass, "NSScreen returned zero");
 
                 _initialized = true;
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error($"{Tag}.Ctor", ex);
+                ExHelper.HandleError($"{Tag}.Ctor", ex);
             }
         }
 
@@ -71,18 +69,18 @@ namespace CoreFoundation
             {
                 foreach (IntPtr ptr in GetActiveScreens())
                 {
-                    var nsImageUrlPtr = MsgSend.objc_msgSend3(_sharedWorkspace, CfConstantResolver.ResolveCfConstant("desktopImageURLForScreen:"), ptr);
-                    NativeGuard.AssertValid(nsImageUrlPtr, "desktopImageURLForScreen returned zero");
+                    var nsImageUrlPtr = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(_sharedWorkspace, GetSelector("desktopImageURLForScreen:"), ptr);
+                    ObjHelper.CheckReference(nsImageUrlPtr, "desktopImageURLForScreen returned zero");
 
-                    var imageUrl = MsgSend.objc_msgSend4(nsImageUrlPtr, CfConstantResolver.ResolveCfConstant("path"));
-                    NativeGuard.AssertValid(imageUrl, "path returned zero");
+                    var imageUrl = ObjectiveCRt.objc_msgSend_retIntPtr(nsImageUrlPtr, GetSelector("path"));
+                    ObjHelper.CheckReference(imageUrl, "path returned zero");
 
-                    images.Add(NativeStrings.FromNative(imageUrl));
+                    images.Add(CFStringHelper.GetStringFromCfString(imageUrl));
                 }
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error(nf, ex);
+                ExHelper.HandleError(nf, ex);
                 // The list is cleared on a partial failure, so callers get either every screen or
                 // none.
                 images.Clear();
@@ -97,17 +95,17 @@ namespace CoreFoundation
         /// </summary>
         private List<IntPtr> GetActiveScreens()
         {
-            var nsScreensPtr = MsgSend.objc_msgSend4(_screenClass, CfConstantResolver.ResolveCfConstant("screens"));
-            NativeGuard.AssertValid(nsScreensPtr, "screens returned zero");
+            var nsScreensPtr = ObjectiveCRt.objc_msgSend_retIntPtr(_screenClass, GetSelector("screens"));
+            ObjHelper.CheckReference(nsScreensPtr, "screens returned zero");
 
             List<IntPtr> mActiveScreens = new();
-            var count = CfArrayNative.GetCount(nsScreensPtr);
+            var count = CFArray.CFArrayGetCount(nsScreensPtr);
             for (int i = 0; i < count; i++)
             {
-                var screen = CfArrayNative.GetValueAtIndex(nsScreensPtr, i);
+                var screen = CFArray.CFArrayGetValueAtIndex(nsScreensPtr, i);
                 // This checks the array pointer, not the screen, so a zero screen entry is still
                 // added.
-                NativeGuard.AssertValid(nsScreensPtr, $"CFArrayGetValueAtIndex({i}) returned zero");
+                ObjHelper.CheckReference(nsScreensPtr, $"CFArrayGetValueAtIndex({i}) returned zero");
                 mActiveScreens.Add(screen);
             }
 
@@ -131,7 +129,7 @@ namespace CoreFoundation
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "UnusedMember.Global")]
-        public new bool ResolveCfConstant(string v)
+        public bool SolidColorExists(string v)
         {
             return !string.IsNullOrEmpty(GetSolidColorPath(v));
         }
@@ -143,13 +141,13 @@ namespace CoreFoundation
             {
                 // check that directory exists
                 string solidColorsDir = "/System/Library/Desktop Pictures/Solid Colors";
-                NativeGuard.Require(Directory.Exists(solidColorsDir), "Solid colors directory not found");
+                ObjHelper.CheckCondition(Directory.Exists(solidColorsDir), "Solid colors directory not found");
 
                 // The name becomes "<v>.png". Example: "Black" maps to Solid Colors/Black.png.
                 string fn = Path.Combine(solidColorsDir, v + ".png");
                 if (!File.Exists(fn))
                 {
-                    ErrorLogger.Warning(nf, $"color file for '{v}' not found");
+                    ExHelper.HandleWarning(nf, $"color file for '{v}' not found");
                     fn = null;
                 }
 
@@ -157,7 +155,7 @@ namespace CoreFoundation
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error(nf, ex);
+                ExHelper.HandleError(nf, ex);
                 return null;
             }
         }
@@ -189,7 +187,7 @@ namespace CoreFoundation
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error(nf, ex);
+                ExHelper.HandleError(nf, ex);
                 return false;
             }
         }
@@ -224,7 +222,7 @@ namespace CoreFoundation
             }
             catch (Exception ex)
             {
-                ErrorLogger.Error(nf, ex);
+                ExHelper.HandleError(nf, ex);
                 return false;
             }
         }
@@ -237,34 +235,34 @@ namespace CoreFoundation
 
             if (string.IsNullOrEmpty(fn))
             {
-                ErrorLogger.Error(nf, $"image value is empty");
+                ExHelper.HandleError(nf, $"image value is empty");
             }
             else if (!File.Exists(fn))
             {
-                ErrorLogger.Error(nf, $"image file {fn} not exists");
+                ExHelper.HandleError(nf, $"image file {fn} not exists");
             }
             else
             {
                 // The NSURL class is looked up once and cached on first use.
                 if (_urlClass == IntPtr.Zero)
                 {
-                    _urlClass = ObjcRuntime.objc_getClass("NSURL");
+                    _urlClass = AppKit.ObjectiveCRt.objc_getClass("NSURL");
                 }
 
-                NativeGuard.AssertValid(_urlClass, "NSURL returned zero");
+                ObjHelper.CheckReference(_urlClass, "NSURL returned zero");
 
                 IntPtr ptr = IntPtr.Zero;
                 try
                 {
-                    ptr = NativeStrings.CreateNSString(fn);
-                    url = MsgSend.objc_msgSend3(_urlClass, CfConstantResolver.ResolveCfConstant("fileURLWithPath:"), ptr);
-                    NativeGuard.AssertValid(url, "fileURLWithPath returned zero");
+                    ptr = CFStringHelper.CreateCfStringUnicode(fn);
+                    url = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(_urlClass, GetSelector("fileURLWithPath:"), ptr);
+                    ObjHelper.CheckReference(url, "fileURLWithPath returned zero");
                 }
                 finally
                 {
                     // The NSString is released after the URL is created. The URL is returned and
                     // is not released here.
-                    NativeGuard.ReleaseAll([ptr]);
+                    ObjHelper.Release([ptr]);
                 }
             }
 
@@ -276,9 +274,9 @@ namespace CoreFoundation
             // setDesktopImageURL:forScreen:options:error:
             IntPtr nsErr = IntPtr.Zero;
 
-            var result = MsgSend.objc_msgSend2(_sharedWorkspace, CfConstantResolver.ResolveCfConstant("setDesktopImageURL:forScreen:options:error:"), image, screen, /*options*/IntPtr.Zero, out nsErr);
+            var result = ObjectiveCRt.objc_msgSend_retBool_IntPtr_IntPtr_IntPtr_outIntPtr(_sharedWorkspace, GetSelector("setDesktopImageURL:forScreen:options:error:"), image, screen, /*options*/IntPtr.Zero, out nsErr);
             // Throws when the setter returns zero, and that exception ends the calling loop.
-            NativeGuard.AssertValid(result, "setDesktopImageURL failed");
+            ObjHelper.CheckCondition(result, "setDesktopImageURL failed");
         }
     }
 }

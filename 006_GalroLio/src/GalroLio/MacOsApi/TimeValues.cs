@@ -1,4 +1,4 @@
-namespace App.Interop;
+namespace GalroLio.MacOsApi;
 
 public class TimeValues
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Text.RegularExpressions;
 
-namespace App.Interop
+namespace GalroLio.MacOsApi
 {
     public class MemoryStats
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace App.Interop
+namespace GalroLio.MacOsApi
 {
     public class TimeUtil
     {

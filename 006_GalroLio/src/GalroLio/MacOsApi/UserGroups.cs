@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace App.Interop
+namespace GalroLio.MacOsApi
 {
     public class UserGroups
     {
