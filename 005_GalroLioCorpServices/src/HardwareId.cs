@@ -206,72 +206,72 @@ namespace GalroLio.CorpServices
 
         public static void Debug(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Debug(Source, message);
+            GalroLio.Log.AppLog.Instance.Debug(Source, message);
         }
 
         public static void DebugFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Debug(Source, format, args);
+            GalroLio.Log.AppLog.Instance.DebugFormat(Source, format, args);
         }
 
         public static void Info(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Info(Source, message);
+            GalroLio.Log.AppLog.Instance.Info(Source, message);
         }
 
         public static void InfoFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Info(Source, format, args);
+            GalroLio.Log.AppLog.Instance.InfoFormat(Source, format, args);
         }
 
         public static void Notice(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Notice(Source, message);
+            GalroLio.Log.AppLog.Instance.Notice(Source, message);
         }
 
         public static void NoticeFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Notice(Source, format, args);
+            GalroLio.Log.AppLog.Instance.NoticeFormat(Source, format, args);
         }
 
         public static void Warn(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Warn(Source, message);
+            GalroLio.Log.AppLog.Instance.Warn(Source, message);
         }
 
         public static void WarnFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Warn(Source, format, args);
+            GalroLio.Log.AppLog.Instance.WarnFormat(Source, format, args);
         }
 
         public static void Error(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Error(Source, message);
+            GalroLio.Log.AppLog.Instance.Error(Source, message);
         }
 
         public static void Error(string message, Exception exception)
         {
-            GalroLio.Log.LogManager.GetSource().Error(Source, message, exception);
+            GalroLio.Log.AppLog.Instance.Error(Source, message, exception);
         }
 
         public static void ErrorFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Error(Source, format, args);
+            GalroLio.Log.AppLog.Instance.ErrorFormat(Source, format, args);
         }
 
         public static void Fatal(string message)
         {
-            GalroLio.Log.LogManager.GetSource().Fatal(Source, message);
+            GalroLio.Log.AppLog.Instance.Fatal(Source, message);
         }
 
         public static void Fatal(string message, Exception exception)
         {
-            GalroLio.Log.LogManager.GetSource().Fatal(Source, message, exception);
+            GalroLio.Log.AppLog.Instance.Fatal(Source, message, exception);
         }
 
         public static void FatalFormat(string format, params object[] args)
         {
-            GalroLio.Log.LogManager.GetSource().Fatal(Source, format, args);
+            GalroLio.Log.AppLog.Instance.FatalFormat(Source, format, args);
         }
     }
 }

@@ -3,12 +3,9 @@ using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using GalroLio.CommonHelpers.ProcessHelper;
-using GalroLio.CommonHelpers.ProductInfo;
 using GalroLio.CorpServices.Activation.WebServices.A6;
 using GalroLio.CorpServices.Activation.WebServices.A7;
 using GalroLio.CorpServices.Activation.WebServices.Reg;
-using GalroLio.CorpServices.Config;
 using GalroLio.CorpServices.Properties;
 
 namespace GalroLio.CorpServices.Activation;

@@ -1,5 +1,4 @@
 using System;
-using GalroLio.CorpServices.Feedback.Classes;
 
 
 

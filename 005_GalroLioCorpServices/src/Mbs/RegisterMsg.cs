@@ -1,7 +1,7 @@
 using System;
 using System.Reflection;
 using GalroLio.CommonHelpers.SystemInfo;
-using C = GalroLio.CommonHelpers.SystemInfo.Antiviruses;
+using Antiviruses = GalroLio.CommonHelpers.SystemInfo.Antiviruses;
 
 
 
@@ -47,6 +47,6 @@ namespace GalroLio.CorpServices.Mbs
 		
 		public RaInfo RaInfo { get; set; }
 
-		public C.AntivirusInfo[] AntivirusesInfo { get; set; }
+		public Antiviruses.AntivirusInfo[] AntivirusesInfo { get; set; }
 	}
 }
