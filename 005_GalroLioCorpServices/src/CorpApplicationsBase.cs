@@ -35,5 +35,21 @@ namespace GalroLio.CorpServices
             }
             return RunApp(appInfo, args, out errorMessage);
         }
+
+        public List<string> GetInstalledManagedApps()
+        {
+            var ret = new List<string>();
+            if (GetManagedAppInfo("RMM").DataExists)
+            {
+                ret.Add("RMMAgent");
+            }
+
+            if (GetManagedAppInfo(null).DataExists)
+            {
+                ret.Add("Online-backup");
+            }
+
+            return ret;
+        }
     }
 }

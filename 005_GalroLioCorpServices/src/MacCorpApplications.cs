@@ -60,21 +60,5 @@ namespace GalroLio.CorpServices
 
             return string.IsNullOrEmpty(errorMessage);
         }
-
-        public List<string> GetInstalledManagedApps()
-        {
-            var ret = new List<string>();
-            if (GetManagedAppInfo("RMM").DataExists)
-            {
-                ret.Add("RMMAgent");
-            }
-
-            if (GetManagedAppInfo(null).DataExists)
-            {
-                ret.Add("Online-backup");
-            }
-
-            return ret;
-        }
     }
 }
