@@ -1,0 +1,11 @@
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// The product flavour this build is: standalone (neither managed nor quick support).
+    /// </summary>
+    public static class GalroLioConfig
+    {
+        public static bool IsManaged => false;
+        public static bool IsQuickSupport => false;
+    }
+}

@@ -1,0 +1,202 @@
+using System;
+using System.IO;
+using GalroLio.Log;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// The product's settings, kept as JSON in a file under RaFolders.DataPath(). Idle loads the file
+    /// and then follows it: when another process (the app) saves it, it is read again and Changed is
+    /// raised with what changed. Save writes the file and raises Changed for changes made here.
+    /// </summary>
+    public class RaConfig
+    {
+        public delegate void ConfigChangedDelegate(RaConfigChanges changes);
+
+        public static event ConfigChangedDelegate Changed;
+
+        private static readonly object InstanceLock = new object();
+        private static RaConfig _instance;
+
+        private readonly object _fileLock = new object();
+        private FileSystemWatcher _watcher;
+        private bool _loaded;
+        private RaConfigChangesControl _changesControl;
+
+        public ServerConfig ServerConfig { get; set; } = new ServerConfig();
+        public AppConfig AppConfig { get; set; } = new AppConfig();
+        public AppFeaturesConfig AppFeaturesConfig { get; set; } = new AppFeaturesConfig();
+        public ManagedSystemConfig ManagedSystemConfig { get; set; } = new ManagedSystemConfig();
+        public LoggerConfig LoggerConfig { get; set; } = new LoggerConfig();
+
+        /// <summary>
+        /// An empty name means the machine's own name.
+        /// </summary>
+        public string ComputerName { get; set; }
+
+        public static RaConfig Instance
+        {
+            get
+            {
+                lock (InstanceLock)
+                {
+                    return _instance ??= new RaConfig();
+                }
+            }
+        }
+
+        public static string FileFullName() => Path.Combine(RaFolders.DataPath(), "settings.json");
+
+        /// <summary>
+        /// The managed system is connected while the machine belongs to an active account and incoming
+        /// connections are allowed.
+        /// </summary>
+        [JsonIgnore]
+        public bool ManagedSystemConnectCondition => ManagedSystemConfig.IsActive && !ServerConfig.PreventIncomingConnection;
+
+        public string GetComputerName() => string.IsNullOrEmpty(ComputerName) ? Environment.MachineName : ComputerName;
+
+        /// <summary>
+        /// Loads the file once and starts following it.
+        /// </summary>
+        public void Idle()
+        {
+            lock (_fileLock)
+            {
+                if (_loaded)
+                    return;
+                _loaded = true;
+                Load();
+                _changesControl = new RaConfigChangesControl();
+                Watch();
+            }
+        }
+
+        /// <summary>
+        /// Writes the file on the first start, so that the defaults and a new id are kept.
+        /// </summary>
+        public void SaveOnFirstStart()
+        {
+            if (!File.Exists(FileFullName()))
+                Save();
+        }
+
+        public void Save()
+        {
+            RaConfigChanges changes;
+            lock (_fileLock)
+            {
+                Write();
+                changes = TakeChanges();
+            }
+            RaiseChanged(changes);
+        }
+
+        /// <summary>
+        /// Merges the settings that the JSON holds into these and saves them. Returns whether any
+        /// setting changed; Changed is not raised (the importer passes the changes on).
+        /// </summary>
+        public bool ImportFromJson(string json)
+        {
+            lock (_fileLock)
+            {
+                var before = JsonConvert.SerializeObject(this);
+                var merged = JObject.Parse(before);
+                merged.Merge(JObject.Parse(json), new JsonMergeSettings { MergeArrayHandling = MergeArrayHandling.Replace });
+                JsonConvert.PopulateObject(merged.ToString(), this, ReplaceSettings);
+                if (JsonConvert.SerializeObject(this) == before)
+                    return false;
+                Write();
+                _changesControl = new RaConfigChangesControl();
+                return true;
+            }
+        }
+
+        public static void Dispose()
+        {
+            lock (InstanceLock)
+            {
+                if (_instance == null)
+                    return;
+                _instance._watcher?.Dispose();
+                _instance._watcher = null;
+                _instance = null;
+            }
+        }
+
+        private static readonly JsonSerializerSettings ReplaceSettings = new JsonSerializerSettings
+        {
+            ObjectCreationHandling = ObjectCreationHandling.Replace
+        };
+
+        private void Load()
+        {
+            try
+            {
+                var file = FileFullName();
+                if (File.Exists(file))
+                    JsonConvert.PopulateObject(File.ReadAllText(file), this, ReplaceSettings);
+            }
+            catch (Exception e)
+            {
+                AppLog.Instance.Error("RA_CONFIG", "RaConfig.Load", e);
+            }
+            RaLoggerConfig.Apply();
+        }
+
+        private void Write()
+        {
+            var file = FileFullName();
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            var temp = file + ".tmp";
+            File.WriteAllText(temp, JsonConvert.SerializeObject(this, Formatting.Indented));
+            File.Move(temp, file, true);
+        }
+
+        private RaConfigChanges TakeChanges()
+        {
+            var changes = _changesControl?.GetChanges();
+            _changesControl = new RaConfigChangesControl();
+            return changes;
+        }
+
+        private static void RaiseChanged(RaConfigChanges changes)
+        {
+            if (changes != null && changes.Any)
+                Changed?.Invoke(changes);
+        }
+
+        private void Watch()
+        {
+            var file = FileFullName();
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            _watcher = new FileSystemWatcher(Path.GetDirectoryName(file), Path.GetFileName(file))
+            {
+                NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName | NotifyFilters.Size
+            };
+            _watcher.Changed += (s, e) => OnFileChanged();
+            _watcher.Created += (s, e) => OnFileChanged();
+            _watcher.Renamed += (s, e) => OnFileChanged();
+            _watcher.EnableRaisingEvents = true;
+        }
+
+        /// <summary>
+        /// Another process saved the file: it is read again; a save of this process reads back the
+        /// same values and raises nothing.
+        /// </summary>
+        private void OnFileChanged()
+        {
+            RaConfigChanges changes;
+            lock (_fileLock)
+            {
+                if (_watcher == null)
+                    return;
+                Load();
+                changes = TakeChanges();
+            }
+            RaiseChanged(changes);
+        }
+    }
+}
