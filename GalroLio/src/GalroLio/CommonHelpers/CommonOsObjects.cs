@@ -117,6 +117,8 @@ namespace GalroLio.CommonHelpers
         {
             private string _markFile;
 
+            public int CurrentSessionId => Process.GetCurrentProcess().SessionId;
+
             /// <summary>
             /// Leaves a mark file (process name.pid) in the run folder while this process runs.
             /// </summary>
