@@ -3,7 +3,7 @@ namespace JaldaNo
     using System;
     using System.Reflection;
     using Newtonsoft.Json;
-    using global::e;
+    using GalroLio.Common;
 
     /// <summary>
     /// Reply for ExecuteCommand; a ResultCode of 0 means success and 1 means failure with
@@ -45,7 +45,7 @@ namespace JaldaNo
             return MbsExecuteCommandResult.Failure("Command not supported for boot restore mode");
         }
 
-        public static MbsExecuteCommandResult FromAppInstallerResult(InstallerResult installerResult)
+        public static MbsExecuteCommandResult FromAppInstallerResult(AppInstallerResult installerResult)
         {
             if (installerResult.Success)
             {

@@ -7,12 +7,7 @@ using GalroLio.Common.WebRtc;
 using GalroLio.CommonHelpers;
 using GalroLio.CommonHelpers.Network;
 using GalroLio.Log;
-using JaldaNo.MsSioClient;
 using JaldaNo.Server;
-using JaldaNo.Server.BoardingDeviceService;
-using JaldaNo.Server.HttpServer;
-using JaldaNo.Server.LocalPortForwarding;
-using JaldaNo.Server.SioClient;
 using GalroLio.WinApi;
 
 namespace JaldaNo

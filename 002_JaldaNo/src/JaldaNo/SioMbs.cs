@@ -762,7 +762,7 @@ namespace JaldaNo
                             CorpOsObjects.Storage.SaveBackupCredentials(RaConfig.Instance.ManagedSystemConfig.ProviderId,
                                 Tuple.Create(editAccountCred.Login, editAccountCred.Pass));
                         }
-                    }, isPasswordEncrypted: true);
+                    }, retriesEnabled: true);
             }
             catch (Exception e)
             {

@@ -1,5 +1,5 @@
 using GalroLio.Common;
-using GalroLio.Common.Sd.SdFiles;
+using static GalroLio.Common.Sd.SdFiles;
 using GalroLio.CommonHelpers;
 using GalroLio.CorpServices;
 using GalroLio.Server;

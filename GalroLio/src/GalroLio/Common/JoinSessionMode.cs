@@ -1,0 +1,38 @@
+using System;
+using GalroLio.CommonHelpers;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// How a client joins a session where a user is logged on.
+    /// </summary>
+    public enum JoinSessionMode : byte
+    {
+        NoConfirmation,
+        UserConfirmation,
+        PinCodeOnly,
+        MonitorAndControl
+    }
+
+    /// <summary>
+    /// Whether an unattended connection joins the logged-on user's session, and in which mode.
+    /// </summary>
+    [Serializable]
+    public class UnattendedJoinSessionMode : ToAndFromString<UnattendedJoinSessionMode>
+    {
+        public bool IsSet;
+        public JoinSessionMode Mode;
+
+        public bool DialogModeIsSet => IsSet && Mode == JoinSessionMode.UserConfirmation;
+
+        public bool PinModeIsSet => IsSet && Mode == JoinSessionMode.PinCodeOnly;
+
+        public void Update(bool isSet, JoinSessionMode mode)
+        {
+            IsSet = isSet;
+            Mode = mode;
+        }
+
+        public new static UnattendedJoinSessionMode FromString(string text) => FromStringNoNull(text, true);
+    }
+}

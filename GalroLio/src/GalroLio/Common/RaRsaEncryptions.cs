@@ -1,0 +1,89 @@
+using System;
+using System.Security.Cryptography;
+using GalroLio.Log;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// The service's RSA key pair, kept in the settings (ServerConfig.RsaPrivateKey): clients encrypt
+    /// their session key with the public key, the service decrypts it here.
+    /// </summary>
+    public class RaRsaEncryptions
+    {
+        /// <summary>
+        /// A key younger than this is kept by resets that depend on the timeout, so that a client still
+        /// in its key exchange is not cut off.
+        /// </summary>
+        private static readonly TimeSpan RegenerationTimeout = TimeSpan.FromMinutes(10);
+
+        private static readonly Lazy<RaRsaEncryptions> LazyInstance = new Lazy<RaRsaEncryptions>(() => new RaRsaEncryptions());
+        public static RaRsaEncryptions Instance => LazyInstance.Value;
+
+        private readonly object _lock = new object();
+        private RSA _rsa;
+        private DateTime _loadedUtc;
+
+        private RaRsaEncryptions()
+        {
+            Init();
+        }
+
+        /// <summary>
+        /// Loads the key from the settings, making one when there is none.
+        /// </summary>
+        public void Init()
+        {
+            lock (_lock)
+            {
+                var config = RaConfig.Instance.ServerConfig;
+                var hadKey = !string.IsNullOrEmpty(config.RsaPrivateKey);
+                config.GetRsaPublicKeyBase64(false);
+                Load(config.RsaPrivateKey);
+                if (!hadKey) RaConfig.Instance.Save();
+            }
+        }
+
+        public byte[] Decrypt(byte[] data)
+        {
+            try
+            {
+                lock (_lock) return _rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+            }
+            catch (CryptographicException e)
+            {
+                Logger.Notice($"RaRsaEncryptions.Decrypt: {e.Message}");
+                return null;
+            }
+        }
+
+        public bool RegenerationTimeoutExpired(bool log)
+        {
+            bool expired;
+            lock (_lock) expired = DateTime.UtcNow - _loadedUtc > RegenerationTimeout;
+            if (log) Logger.Notice($"RaRsaEncryptions.RegenerationTimeoutExpired: {expired}");
+            return expired;
+        }
+
+        /// <summary>
+        /// Makes a new key pair; with save the settings keep it.
+        /// </summary>
+        public void Reset(bool save)
+        {
+            lock (_lock)
+            {
+                RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(true);
+                Load(RaConfig.Instance.ServerConfig.RsaPrivateKey);
+                if (save) RaConfig.Instance.Save();
+            }
+        }
+
+        private void Load(string privateKeyBase64)
+        {
+            var rsa = RSA.Create();
+            rsa.ImportRSAPrivateKey(Convert.FromBase64String(privateKeyBase64), out _);
+            _rsa?.Dispose();
+            _rsa = rsa;
+            _loadedUtc = DateTime.UtcNow;
+        }
+    }
+}
