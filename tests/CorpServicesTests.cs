@@ -17,7 +17,7 @@ namespace GalroLio.Tests;
 /// </summary>
 public class CorpServicesTests : IDisposable
 {
-    private static readonly string LicenseFile = Path.Combine(RaLicenseSettings.DataPath(), "license.xml");
+    private static readonly string LicenseFile = Path.Combine(RaFolders.DataPath(), "license.xml");
     private const string ReceivedDir = "/tmp/galrolio-stubs/received";
     private readonly RaLicense _license = RaLicense.Instance;
 

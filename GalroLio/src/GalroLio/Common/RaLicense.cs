@@ -54,11 +54,11 @@ namespace GalroLio.Common
 
         public override ILicenseSettings GetLicenseSettings() => RaLicenseSettings.Instance;
 
-        protected override string GetLicenseKeyFile() => Path.Combine(RaLicenseSettings.DataPath(), "license.xml");
+        protected override string GetLicenseKeyFile() => Path.Combine(RaFolders.DataPath(), "license.xml");
 
         public override void SaveLicenseXml(string licenseXml)
         {
-            Directory.CreateDirectory(RaLicenseSettings.DataPath());
+            Directory.CreateDirectory(RaFolders.DataPath());
             base.SaveLicenseXml(licenseXml);
         }
     }

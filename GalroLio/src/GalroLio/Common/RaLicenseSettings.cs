@@ -7,7 +7,7 @@ namespace GalroLio.Common
 {
     /// <summary>
     /// The licence settings of the product, kept as JSON in license-settings.json beside the
-    /// licence file, in the product's machine-wide data folder.
+    /// licence file, in the product's data folder (RaFolders).
     /// </summary>
     public class RaLicenseSettings : ILicenseSettings
     {
@@ -20,19 +20,7 @@ namespace GalroLio.Common
         public bool ContinueWithFree { get; set; }
         public string TrialActivationCode { get; set; }
 
-        /// <summary>
-        /// /Library/Application Support/galrolio on macOS, else galrolio in the common application
-        /// data folder.
-        /// </summary>
-        public static string DataPath()
-        {
-            var root = OperatingSystem.IsMacOS()
-                ? "/Library/Application Support"
-                : Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData, Environment.SpecialFolderOption.DoNotVerify);
-            return Path.Combine(root, RaConfigStatic.ProductFamily);
-        }
-
-        public static string FileName => Path.Combine(DataPath(), "license-settings.json");
+        public static string FileName => Path.Combine(RaFolders.DataPath(), "license-settings.json");
 
         /// <summary>
         /// Read from the file on first use; empty settings when there is none.
@@ -53,7 +41,7 @@ namespace GalroLio.Common
 
         public void Save()
         {
-            Directory.CreateDirectory(DataPath());
+            Directory.CreateDirectory(RaFolders.DataPath());
             File.WriteAllText(FileName, JsonConvert.SerializeObject(this, Formatting.Indented));
         }
     }
