@@ -155,6 +155,8 @@ namespace GalroLio.CorpServices
                         {
                             resultString = $"{funcName} skipped: timeout not exceeded, elapsedTime {elapsedTimeSinceSavedStampSpan.Value.TotalSeconds}s";
                             Logger.Warn(resultString);
+                            OsAbSp.Release(updateMutex);
+                            RegenerateInProgress.Release();
                             return false;
                         }
                     }
