@@ -11,7 +11,7 @@ internal static class Logger
     #region public functions
     public static void Debug(string message)
     {
-        Log.AppLog.Instance.Debug(Source, message);
+        GalroLio.Log.AppLog.Instance.Debug(Source, message);
     }
 
     /// <summary>
@@ -20,42 +20,42 @@ internal static class Logger
     /// </summary>
     public static void DebugFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.DebugFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.DebugFormat(Source, format, args);
     }
 
     public static void Info(string message)
     {
-        Log.AppLog.Instance.Info(Source, message);
+        GalroLio.Log.AppLog.Instance.Info(Source, message);
     }
 
     public static void InfoFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.InfoFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.InfoFormat(Source, format, args);
     }
 
     public static void Notice(string message)
     {
-        Log.AppLog.Instance.Notice(Source, message);
+        GalroLio.Log.AppLog.Instance.Notice(Source, message);
     }
 
     public static void NoticeFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.NoticeFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.NoticeFormat(Source, format, args);
     }
 
     public static void Warn(string message)
     {
-        Log.AppLog.Instance.Warn(Source, message);
+        GalroLio.Log.AppLog.Instance.Warn(Source, message);
     }
 
     public static void WarnFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.WarnFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.WarnFormat(Source, format, args);
     }
 
     public static void Error(string message)
     {
-        Log.AppLog.Instance.Error(Source, message);
+        GalroLio.Log.AppLog.Instance.Error(Source, message);
     }
 
     /// <summary>
@@ -63,27 +63,27 @@ internal static class Logger
     /// </summary>
     public static void Error(string message, Exception exception)
     {
-        Log.AppLog.Instance.Error(Source, message, exception);
+        GalroLio.Log.AppLog.Instance.Error(Source, message, exception);
     }
 
     public static void ErrorFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.ErrorFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.ErrorFormat(Source, format, args);
     }
 
     public static void Fatal(string message)
     {
-        Log.AppLog.Instance.Fatal(Source, message);
+        GalroLio.Log.AppLog.Instance.Fatal(Source, message);
     }
 
     public static void Fatal(string message, Exception exception)
     {
-        Log.AppLog.Instance.Fatal(Source, message, exception);
+        GalroLio.Log.AppLog.Instance.Fatal(Source, message, exception);
     }
 
     public static void FatalFormat(string format, params object[] args)
     {
-        Log.AppLog.Instance.FatalFormat(Source, format, args);
+        GalroLio.Log.AppLog.Instance.FatalFormat(Source, format, args);
     }
     #endregion
 }

@@ -1,6 +1,6 @@
 using System;
 using GalroLio.MacOsApi;
-using GalroLio.MacOsApi.IOKit.IO;
+using static GalroLio.MacOsApi.IOKit.IO;
 using GalroLio.Common;
 
 namespace JaldaNo

@@ -87,6 +87,35 @@ namespace JaldaNo
       }
     }
 
+    /// <summary>
+    /// Lets the service's executable through the Windows firewall: its rule is made anew, so a moved
+    /// executable gets a rule for its new path.
+    /// </summary>
+    public void ConfigFirewall()
+    {
+      try
+      {
+        var exePath = Environment.ProcessPath;
+        var ruleName = RaConfigStatic.ServiceUriName;
+        RunNetsh($"advfirewall firewall delete rule name=\"{ruleName}\"");
+        RunNetsh($"advfirewall firewall add rule name=\"{ruleName}\" dir=in action=allow program=\"{exePath}\" enable=yes");
+      }
+      catch (Exception e)
+      {
+        Logger.Error($"{ClsName}.ConfigFirewall", e);
+      }
+    }
+
+    private static void RunNetsh(string arguments)
+    {
+      using var process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("netsh", arguments)
+      {
+        CreateNoWindow = true,
+        UseShellExecute = false
+      });
+      process?.WaitForExit(30000);
+    }
+
     public void Terminate()
     {
       Application.Exit();

@@ -39,7 +39,7 @@ public class WinUnattendedAccess : IUnattendedAccess
 		List<GalroLio.WinApi.WinApiProcesses.LoggedOnUser> winUsers = CoreGetActiveUsers();
 		if (winUsers.Count == 0)
 		{
-			return null;
+			return default;
 		}
 		// The console session is preferred; if there is none, the first active user is used.
 		GalroLio.WinApi.WinApiProcesses.LoggedOnUser activeUser = winUsers.FirstOrDefault((GalroLio.WinApi.WinApiProcesses.LoggedOnUser item) => item.IsConsoleSession) ?? winUsers[0];
@@ -50,7 +50,7 @@ public class WinUnattendedAccess : IUnattendedAccess
 	{
 		if (winLoggedOnUser == null)
 		{
-			return null;
+			return default;
 		}
 		return new LoggedOnUser
 		{

@@ -106,7 +106,7 @@ namespace JaldaNo.Server
                 _sync.Cancel();
                 CoreDisposeInternal("service stopped");
                 NetStop();
-                FileTransfer.FileTransfer.Terminate();
+                GalroLio.FileTransfer.FileTransfer.Terminate();
 
                 if (OperatingSystem.IsWindows())
                 {
@@ -160,7 +160,7 @@ namespace JaldaNo.Server
                 _registrationController = new ServerRegistrationController(_coreServer.GetServerState());
             }
 
-            Common.WebRtc.RaWebRtcControl.Instance.RestartLogging();
+            GalroLio.Common.WebRtc.RaWebRtcControl.Instance.RestartLogging();
 
             _coreServer.Start(sessionId);
         }
@@ -558,6 +558,125 @@ namespace JaldaNo.Server
                 }
             });
             appDetachedThread.Start();
+        }
+
+        /// <summary>
+        /// Hands each command from the app to its handler; a reply to one of this side's requests
+        /// goes to the request that waits for it, and other commands are ignored.
+        /// </summary>
+        protected override void OnNetCommand(object sender, NetCommandEventArgs e)
+        {
+            var cmd = e.NetCommand.BinaryCommand.Command;
+
+            try
+            {
+                switch (cmd)
+                {
+                    case RaCommands.Srv.Start:
+                        InCmd_Start(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.Attach:
+                        InCmd_Attach(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetSelectedWindow:
+                        InCmd_GetSelectedWindow(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SetSelectedWindow:
+                        InCmd_SetSelectedWindow(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendChatText:
+                        InCmd_SendChatText(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendChatTypeNotification:
+                        InCmd_SendChatTypeNotification(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetScreenConfig:
+                        InCmd_GetScreenConfig(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SetScreenConfig:
+                        InCmd_SetScreenConfig(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GenerateInvitation:
+                        InCmd_GenerateInvitation(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.RevertInvitation:
+                        InCmd_RevertInvitation(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.ResolveInvitation:
+                        InCmd_ResolveInvitation(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.DeleteInvitation:
+                        InCmd_DeleteInvitation(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.ResetPassword:
+                        InCmd_ResetPassword(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendFileTransferSendRequest:
+                        InCmd_SendFileTransferSendRequest(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.ToggleSessionRecording:
+                        InCmd_ToggleSessionRecording(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.IsSessionRecordingInProgress:
+                        InCmd_IsSessionRecordingInProgress(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendInvitationRefusal:
+                        InCmd_SendInvitationRefusal(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.DisconnectAllClients:
+                        InCmd_DisconnectAllClients(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.DisconnectClient:
+                        InCmd_DisconnectClient(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.ToggleClientControlEnabled:
+                        InCmd_ToggleClientControlEnabled(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendClientAudioParameters:
+                        InCmd_SendClientAudioParameters(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendSwitchRolesGeneralRequest:
+                        InCmd_SendSwitchRolesGeneralRequest(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendSwitchRolesGeneralResponse:
+                        InCmd_SendSwitchRolesGeneralResponse(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetServerState:
+                        InCmd_GetServerState(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetServerIdentity:
+                        InCmd_GetServerIdentity(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetActiveIncomingConnectionsCount:
+                        InCmd_GetActiveIncomingConnectionsCount(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetActiveIncomingConnections:
+                        InCmd_GetActiveIncomingConnections(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SendConnectionRating:
+                        InCmd_SendConnectionRating(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.SetEncryptionRequired:
+                        InCmd_SetEncryptionRequired(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.GetSaRsaPubKey:
+                        InCmd_GetSaRsaPubKey(e.NetCommand);
+                        break;
+                    case RaCommands.Srv.FileTransferCancel:
+                        InCmd_FileTransferCancel(e.NetCommand);
+                        break;
+                    default:
+                        if (SyncBinaryRequest.ParseId(cmd))
+                        {
+                            _sync.OnResponse(cmd, e.NetCommand.BinaryCommand.Data);
+                        }
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ClsName + ".OnNetCommand(" + cmd + ")", ex);
+            }
         }
 
         private void InCmd_Start(NetCommand netCommand)

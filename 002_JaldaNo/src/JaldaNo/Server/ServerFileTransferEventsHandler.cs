@@ -10,7 +10,7 @@ namespace JaldaNo.Server
     /// Forwards file-item events to the server tagged with this client's ID. The other callbacks do
     /// nothing.
     /// </summary>
-    public class ServerFileTransferEventsHandler : Common.Server.FileTransferProxyBase, IFileTransferCoreOwnerEventsHandler,
+    public class ServerFileTransferEventsHandler : GalroLio.Common.Server.FileTransferProxyBase, IFileTransferCoreOwnerEventsHandler,
         IFileTransferEventsHandler, IFileTransferSioOwnerEventsHandlerBase
     {
         public IFileTransferControlBase FileTransferControl { get; private set; }

@@ -8,6 +8,17 @@ namespace GalroLio.Common
         public string ProviderId { get; set; }
         public string Login { get; set; }
         public bool IsActive { get; set; }
+
+        /// <summary>
+        /// Which managed settings were imported last (their source and modification time).
+        /// </summary>
+        public SettingsServiceDataConfig SettingsServiceData { get; set; }
+    }
+
+    public class SettingsServiceDataConfig
+    {
+        public string LastModified { get; set; }
+        public string SourceName { get; set; }
     }
 
     public static class RaManagedSystemConfig

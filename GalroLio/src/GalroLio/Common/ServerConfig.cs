@@ -28,6 +28,13 @@ namespace GalroLio.Common
         public TwoFaConfig TwoFa { get; set; } = new TwoFaConfig();
 
         /// <summary>
+        /// How an unattended client joins the session of a logged-on user.
+        /// </summary>
+        public JoinSessionMode JoinSessionMode { get; set; } = JoinSessionMode.UserConfirmation;
+
+        public UnattendedAccessDisconnectConfig UnattendedAccessDisconnectConfig { get; set; } = new UnattendedAccessDisconnectConfig();
+
+        /// <summary>
         /// The remote command line is open only while unattended access is.
         /// </summary>
         [JsonIgnore]
@@ -64,6 +71,15 @@ namespace GalroLio.Common
                 rsa.ImportRSAPrivateKey(Convert.FromBase64String(RsaPrivateKey), out _);
             return Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo());
         }
+    }
+
+    /// <summary>
+    /// What happens to the user's session when an unattended connection ends; Undefined leaves it to
+    /// the mode found at the app's start.
+    /// </summary>
+    public class UnattendedAccessDisconnectConfig
+    {
+        public UnattendedAccessDisconnect.Mode Mode { get; set; } = UnattendedAccessDisconnect.Mode.Undefined;
     }
 
     /// <summary>

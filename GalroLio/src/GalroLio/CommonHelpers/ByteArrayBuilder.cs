@@ -18,19 +18,24 @@ namespace GalroLio.CommonHelpers
             _writer = new BinaryWriter(_stream, Encoding.UTF8);
         }
 
-        public void AppendString(string value, Type lengthType)
+        public void AppendString(string value, Type lengthType) =>
+            AppendBytes(value == null ? null : Encoding.UTF8.GetBytes(value), lengthType);
+
+        /// <summary>
+        /// Raw bytes after a length of the type given; null as for strings.
+        /// </summary>
+        public void AppendBytes(byte[] bytes, Type lengthType)
         {
-            var bytes = value == null ? null : Encoding.UTF8.GetBytes(value);
             if (lengthType == typeof(byte))
             {
                 if (bytes != null && bytes.Length >= byte.MaxValue)
-                    throw new ArgumentOutOfRangeException(nameof(value), "string too long for a byte length");
+                    throw new ArgumentOutOfRangeException(nameof(bytes), "too long for a byte length");
                 _writer.Write(bytes == null ? byte.MaxValue : (byte)bytes.Length);
             }
             else if (lengthType == typeof(short))
             {
                 if (bytes != null && bytes.Length > short.MaxValue)
-                    throw new ArgumentOutOfRangeException(nameof(value), "string too long for a short length");
+                    throw new ArgumentOutOfRangeException(nameof(bytes), "too long for a short length");
                 _writer.Write(bytes == null ? (short)-1 : (short)bytes.Length);
             }
             else if (lengthType == typeof(int))
@@ -53,16 +58,6 @@ namespace GalroLio.CommonHelpers
         public void AppendBool(bool value) => _writer.Write(value);
 
         public void AppendByte(byte value) => _writer.Write(value);
-
-        /// <summary>
-        /// Raw bytes after an int length; -1 for null.
-        /// </summary>
-        public void AppendBytes(byte[] value)
-        {
-            _writer.Write(value == null ? -1 : value.Length);
-            if (value != null)
-                _writer.Write(value);
-        }
 
         public byte[] Data()
         {

@@ -19,6 +19,12 @@ namespace GalroLio.CommonHelpers
 
         public string GetString(Type lengthType)
         {
+            var bytes = GetBytes(lengthType);
+            return bytes == null ? null : Encoding.UTF8.GetString(bytes);
+        }
+
+        public byte[] GetBytes(Type lengthType)
+        {
             int length;
             if (lengthType == typeof(byte))
             {
@@ -38,8 +44,15 @@ namespace GalroLio.CommonHelpers
                 throw new ArgumentException("length type must be byte, short or int", nameof(lengthType));
             }
 
-            return length < 0 ? null : Encoding.UTF8.GetString(ReadExactly(length));
+            return length < 0 ? null : ReadExactly(length);
         }
+
+        /// <summary>
+        /// Whether size more bytes are left.
+        /// </summary>
+        public bool CanExtract(int size) => _reader.BaseStream.Length - _reader.BaseStream.Position >= size;
+
+        public short GetShort() => _reader.ReadInt16();
 
         public int GetInt() => _reader.ReadInt32();
 
@@ -48,12 +61,6 @@ namespace GalroLio.CommonHelpers
         public bool GetBool() => _reader.ReadBoolean();
 
         public byte GetByte() => _reader.ReadByte();
-
-        public byte[] GetBytes()
-        {
-            var length = _reader.ReadInt32();
-            return length < 0 ? null : ReadExactly(length);
-        }
 
         private byte[] ReadExactly(int length)
         {

@@ -146,7 +146,7 @@ namespace GalroLio.CommonHelpers
 
         public class SysStateObjects
         {
-            public DateTime GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
+            public DateTime? GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
 
             /// <summary>
             /// Waking the machine is the OS's power API (Windows, macOS IOKit); here it is only logged.

@@ -61,7 +61,7 @@ namespace GalroLio.DirectConnection
         {
             var payload = new ByteArrayBuilder();
             payload.AppendString(Command, typeof(int));
-            payload.AppendBytes(Data);
+            payload.AppendBytes(Data, typeof(int));
             var body = payload.Data();
             var frame = new byte[4 + body.Length];
             BitConverter.TryWriteBytes(frame.AsSpan(0, 4), body.Length);
@@ -90,7 +90,7 @@ namespace GalroLio.DirectConnection
             try
             {
                 var extractor = new ByteArrayExtractor(body);
-                return new BinaryCommand(extractor.GetString(typeof(int)), extractor.GetBytes());
+                return new BinaryCommand(extractor.GetString(typeof(int)), extractor.GetBytes(typeof(int)));
             }
             catch (EndOfStreamException)
             {

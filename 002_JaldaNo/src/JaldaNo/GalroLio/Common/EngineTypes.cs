@@ -1,0 +1,96 @@
+using System;
+using GalroLio.CommonHelpers;
+
+namespace GalroLio.Common
+{
+    public enum InvitationType : byte
+    {
+        Session,
+        Unattended
+    }
+
+    public enum RaSoundState : byte
+    {
+        Off,
+        On,
+        Muted
+    }
+
+    [Serializable]
+    public class Invitation : ToAndFromString<Invitation>
+    {
+        public string Id;
+        public InvitationType Type;
+        public DateTime? StartDate;
+        public DateTime? EndDate;
+    }
+
+    [Serializable]
+    public class RaChatMessage : ToAndFromString<RaChatMessage>
+    {
+        public string Sender;
+        public string Text;
+        public DateTime Time;
+    }
+
+    [Serializable]
+    public class RaChatTypeNotification : ToAndFromString<RaChatTypeNotification>
+    {
+        public string Sender;
+        public bool Typing;
+    }
+
+    [Serializable]
+    public class RaAudioParameters : ToAndFromString<RaAudioParameters>
+    {
+        public int SampleRate;
+        public int Channels;
+    }
+
+    /// <summary>
+    /// The monitors a session shows and how.
+    /// </summary>
+    [Serializable]
+    public class ScreenConfig : ToAndFromString<ScreenConfig>
+    {
+        public int MonitorIndex;
+        public bool AllMonitors;
+    }
+
+    /// <summary>
+    /// Clipboard content passed between the sides: a format name and its bytes.
+    /// </summary>
+    public class RaClipboardData
+    {
+        public string Format;
+        public byte[] Data;
+
+        public byte[] ToBinary()
+        {
+            var builder = new ByteArrayBuilder();
+            builder.AppendString(Format, typeof(short));
+            builder.AppendBytes(Data, typeof(int));
+            return builder.Data();
+        }
+
+        public static RaClipboardData FromBinary(byte[] binary)
+        {
+            var extractor = new ByteArrayExtractor(binary);
+            return new RaClipboardData { Format = extractor.GetString(typeof(short)), Data = extractor.GetBytes(typeof(int)) };
+        }
+    }
+
+    /// <summary>
+    /// Where the engine's sound goes: to the app through the service, and the app's sound back.
+    /// </summary>
+    public interface IAudioEventsHandler
+    {
+        void AddSoundItem(Server.ISoundItem soundItem);
+        void RemoveSoundItem(string soundKey);
+        void UpdateExternalAudioParameters(string soundKey, RaAudioParameters parameters);
+        void SetForwardedSoundOutEnabled(bool value);
+        void Connect();
+        void Disconnect();
+        void SendData(byte[] data);
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using GalroLio.Common;
+using GalroLio.CommonHelpers;
+
+namespace GalroLio.Server
+{
+    public enum RaClientDisconnectReasonCode
+    {
+        Unknown,
+        ByServer,
+        SystemSleepMode,
+        SystemShutdown
+    }
+
+    public enum InvitationDirection : byte
+    {
+        Incoming,
+        Outgoing
+    }
+
+    public enum ScreenState : byte
+    {
+        Unknown,
+        Normal,
+        Locked,
+        SecureDesktop
+    }
+
+    /// <summary>
+    /// How long an invitation stays valid.
+    /// </summary>
+    [Serializable]
+    public class RaInvitationLifetime : ToAndFromString<RaInvitationLifetime>
+    {
+        public int Value;
+        public string Units;
+    }
+
+    [Serializable]
+    public class ServerCredentials
+    {
+        public string Password;
+    }
+
+    /// <summary>
+    /// The id and password under which the engine is registered with the relay.
+    /// </summary>
+    [Serializable]
+    public class SioServerIdentity : ToAndFromString<SioServerIdentity>
+    {
+        public string ServerId;
+        public ServerCredentials Credentials = new ServerCredentials();
+    }
+
+    /// <summary>
+    /// A window that the screen capture is limited to.
+    /// </summary>
+    [Serializable]
+    public class WindowInfoBase : ToAndFromString<WindowInfoBase>
+    {
+        public long Handle;
+        public string Title;
+    }
+
+    [Serializable]
+    public class ExternalNotification : ToAndFromString<ExternalNotification>
+    {
+        public string Type;
+        public string Text;
+    }
+
+    /// <summary>
+    /// What the app asked to happen to the Windows session when the screen operations stop.
+    /// </summary>
+    [Serializable]
+    public class StopScreenOperationsParameters : ToAndFromString<StopScreenOperationsParameters>
+    {
+        public bool WindowsSessionModificationsOnAppShutdownEnabled;
+
+        public void Reset()
+        {
+            WindowsSessionModificationsOnAppShutdownEnabled = false;
+        }
+
+        public void CopyTo(StopScreenOperationsParameters target)
+        {
+            target.WindowsSessionModificationsOnAppShutdownEnabled = WindowsSessionModificationsOnAppShutdownEnabled;
+        }
+    }
+}

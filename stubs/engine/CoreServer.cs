@@ -1,0 +1,137 @@
+// Stand-in for the remote-desktop engine (screen capture, codecs, input, WebRTC transport, relay
+// registration of the session server), which the first commit doesn't hold and no package provides.
+// It keeps the state the service asks for and reports its changes to the events handler, so that the
+// service's srv-s channel (RaServer) runs; it serves no remote session.
+using System;
+using System.Collections.Generic;
+using System.Security.Cryptography;
+using GalroLio.Common;
+using GalroLio.Log;
+
+namespace GalroLio.Server
+{
+    public class CoreServer : ICoreServerControl
+    {
+        private const string LogSource = "RA_CORE";
+        private const string NoEngine = "the remote-desktop engine is not present";
+
+        private readonly object _lock = new object();
+        private ICoreServerEventsHandler _eventsHandler;
+        private SioState _state = SioState.Offline;
+        private SioServerIdentity _identity;
+
+        public int ActiveSessionId { get; private set; }
+        public bool OnSecureScreen => false;
+        public WindowInfoBase SelectedWindow { get; set; }
+
+        public void SetEventsHandler(ICoreServerEventsHandler eventsHandler) => _eventsHandler = eventsHandler;
+
+        /// <summary>
+        /// Starts for the session: the server identity is the configured id with a new password, and
+        /// the state goes to Connecting (the relay registration is the engine's).
+        /// </summary>
+        public void Start(int sessionId)
+        {
+            ActiveSessionId = sessionId;
+            var identity = new SioServerIdentity
+            {
+                ServerId = RaConfig.Instance.ServerConfig.Id,
+                Credentials = new ServerCredentials { Password = NewPassword() }
+            };
+            lock (_lock)
+            {
+                _identity = identity;
+            }
+            _eventsHandler?.SioServerIdentityChanged(identity);
+            SetState(SioState.Connecting);
+        }
+
+        public void Attach(int sessionId) => ActiveSessionId = sessionId;
+
+        public void StopSessionProcessing(int sessionId)
+        {
+            if (ActiveSessionId == sessionId)
+                ActiveSessionId = 0;
+        }
+
+        public void Terminate(bool restartContext)
+        {
+            ActiveSessionId = 0;
+            SetState(SioState.Offline);
+        }
+
+        public SioState GetServerState() => GetServerState(out _, out _);
+
+        public SioState GetServerState(out string stateError, out string disconnectReason)
+        {
+            stateError = null;
+            disconnectReason = null;
+            lock (_lock)
+            {
+                return _state;
+            }
+        }
+
+        public SioServerIdentity GetServerIdentity()
+        {
+            lock (_lock)
+            {
+                return _identity;
+            }
+        }
+
+        public int GetActiveIncomingConnectionsCount() => 0;
+
+        public List<IncomingConnection> GetActiveIncomingConnections() => new List<IncomingConnection>();
+
+        public void DisconnectAllClients(RaClientDisconnectReasonCode reasonCode) => Log($"DisconnectAllClients({reasonCode})");
+        public void DisconnectClient(string clientId, RaClientDisconnectReasonCode reasonCode) => Log($"DisconnectClient({clientId}, {reasonCode})");
+        public void ToggleClientControlEnabled(string clientId) => Log($"ToggleClientControlEnabled({clientId})");
+        public void SendConnectionRating(string clientId, int rating) => Log($"SendConnectionRating({clientId}, {rating})");
+        public void SendClientAudioParameters(string clientId, RaAudioParameters parameters) => Log($"SendClientAudioParameters({clientId})");
+        public void SendSwitchRolesGeneralRequest(string clientId) => Log($"SendSwitchRolesGeneralRequest({clientId})");
+        public void SendSwitchRolesGeneralResponse(string clientId, bool result) => Log($"SendSwitchRolesGeneralResponse({clientId}, {result})");
+        public void SendChatText(string text) => Log("SendChatText");
+        public void SendChatTypeNotification(bool typing) => Log($"SendChatTypeNotification({typing})");
+
+        public ScreenConfig GetScreenConfig() => new ScreenConfig();
+        public void SetScreenConfig(ScreenConfig screenConfig, bool apply, bool save) => Log($"SetScreenConfig({apply}, {save})");
+
+        public void GenerateInvitation(InvitationType type, InvitationDirection direction, RaInvitationLifetime lifetime) =>
+            _eventsHandler?.OnGenerateInvitationResponse(false, new Invitation { Type = type }, NoEngine);
+
+        public void RevertInvitation(Invitation invitation) => Log("RevertInvitation");
+        public void ResolveInvitation(string invitationId) =>
+            _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.Incoming, InvitationType.Session, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
+        public void DeleteInvitation(Invitation invitation) => Log("DeleteInvitation");
+        public void SendInvitationRefusal(string clientId, string refusalMessage) => Log($"SendInvitationRefusal({clientId})");
+
+        public void ResetPassword()
+        {
+            lock (_lock)
+            {
+                if (_identity != null)
+                    _identity.Credentials.Password = NewPassword();
+            }
+        }
+
+        public void SendFileTransferSendRequest(string clientId, string folderPath) => Log($"SendFileTransferSendRequest({clientId})");
+        public void ToggleSessionRecording() => Log("ToggleSessionRecording");
+        public bool SessionRecordingInProgress() => false;
+
+        private void SetState(SioState state)
+        {
+            lock (_lock)
+            {
+                if (_state == state)
+                    return;
+                _state = state;
+            }
+            _eventsHandler?.SioServerStateChanged(state, null, null);
+        }
+
+        private static string NewPassword() => RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
+
+        private static void Log(string text) => AppLog.Instance.Notice(LogSource, $"CoreServer.{text}: {NoEngine}");
+    }
+}
