@@ -13,6 +13,19 @@ namespace GalroLio.Common
         /// Which managed settings were imported last (their source and modification time).
         /// </summary>
         public SettingsServiceDataConfig SettingsServiceData { get; set; }
+
+        public ManagedSystem.MsConnectResponse.MsAccountType AccountType { get; set; }
+
+        /// <summary>
+        /// Joins the machine to an account (active while it has an owner) or, with no owner, leaves it.
+        /// </summary>
+        public void Init(string login, System.Guid? ownerId, ManagedSystem.MsConnectResponse.MsAccountType accountType, string accountName, string adminEMail)
+        {
+            Login = login;
+            ProviderId = ownerId?.ToString();
+            IsActive = ownerId.HasValue;
+            AccountType = accountType;
+        }
     }
 
     public class SettingsServiceDataConfig
