@@ -33,9 +33,8 @@ namespace GalroLio.Server
         /// </summary>
         public static void ConditionalDemandSessionSdAgents(bool wait, out List<SdFiles.MacData> sdAgents)
         {
-            sdAgents = SdFiles.Instance.GetSessionsData();
-            var missing = UserSessions.EnumSessions().Any(session => sdAgents.All(agent => agent.SessionId != (int)session.Pid));
-            if (!missing) return;
+            var running = sdAgents = SdFiles.Instance.GetSessionsData();
+            if (UserSessions.EnumSessions().All(session => running.Any(agent => agent.SessionId == (int)session.Pid))) return;
             MacRaApp.IssueAgentWatchPathDemand(RaFolders.SdPath());
             for (var i = 0; wait && i < 20 && sdAgents.Count < UserSessions.EnumSessions().Count; i++)
             {

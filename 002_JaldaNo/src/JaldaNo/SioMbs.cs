@@ -14,6 +14,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using CorpOsObjects = GalroLio.CorpServices.CorpOsObjects;
+using SystemInfo = GalroLio.CommonHelpers.SystemInfo;
 
 namespace JaldaNo
 {

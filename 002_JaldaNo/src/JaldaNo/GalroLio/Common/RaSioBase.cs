@@ -1,24 +1,20 @@
 using System;
 using System.Net.Sockets;
-using System.Threading;
 using JaldaNo;
-using Quobject.SocketIoClientDotNet.Client;
+using Socket = Quobject.SocketIoClientDotNet.Client.Socket;
 
 namespace GalroLio.Common
 {
     /// <summary>
     /// A connection to the socket.io relay that the configuration names (AppConfig.ServerConnectConfig),
-    /// or to the node that the relay assigned, with its registration state. With the ping-timeout
-    /// watch on, a connection that has heard nothing from the relay for longer than the relay's ping
-    /// timeout is reported through OnSocketExpectingPingTimeout.
+    /// or to the node that the relay assigned, with its registration state. In prevent-ping-timeout
+    /// mode a connection that the relay dropped for a missed ping (a sleeping timer, as macOS does
+    /// to daemons) is reported through OnSocketExpectingPingTimeout, so that the owner replaces it.
     /// </summary>
     public abstract class RaSioBase : SioCore, IDisposable
     {
-        private static readonly TimeSpan PingTimeout = TimeSpan.FromSeconds(60);
-
         private readonly bool _clientMode;
-        private Timer _pingWatch;
-        private DateTime _lastHeardUtc;
+        private volatile bool _preventPingTimeout;
 
         public SioState State { get; private set; } = SioState.Initial;
 
@@ -63,23 +59,17 @@ namespace GalroLio.Common
 
         protected void SetPreventPingTimeoutMode(bool on)
         {
-            _pingWatch?.Dispose();
-            _pingWatch = null;
-            if (!on) return;
-            _lastHeardUtc = DateTime.UtcNow;
-            _pingWatch = new Timer(_ =>
-            {
-                if (State == SioState.Initial || DateTime.UtcNow - _lastHeardUtc <= PingTimeout) return;
-                _lastHeardUtc = DateTime.UtcNow;
-                OnSocketExpectingPingTimeout();
-            }, null, PingTimeout, TimeSpan.FromSeconds(10));
+            _preventPingTimeout = on;
         }
 
         protected override void IoSocketEventHandlersInit()
         {
             base.IoSocketEventHandlersInit();
-            IoSocket.On(Socket.EVENT_PONG, () => _lastHeardUtc = DateTime.UtcNow);
-            IoSocket.On(Socket.EVENT_MESSAGE, () => _lastHeardUtc = DateTime.UtcNow);
+            var socket = IoSocket;
+            socket.On(Socket.EVENT_DISCONNECT, data =>
+            {
+                if (_preventPingTimeout && socket == IoSocket && (data as string) == "ping timeout") OnSocketExpectingPingTimeout();
+            });
         }
 
         protected virtual void OnSocketExpectingPingTimeout()
@@ -94,7 +84,6 @@ namespace GalroLio.Common
 
         protected virtual void Dispose(bool disposing)
         {
-            SetPreventPingTimeoutMode(false);
             CloseSocket();
         }
     }
