@@ -659,7 +659,7 @@ namespace JaldaNo
         /// <summary>
         /// Any non-empty access token counts; it is not validated here.
         /// </summary>
-        public bool IsAuthorized => !string.IsNullOrEmpty(_tokensManager!.AccessTokenValue);
+        public bool IsAuthorized => !string.IsNullOrEmpty(_tokensManager?.AccessTokenValue);
         #endregion
 
         #region ISioMbsEventsHandler implementation

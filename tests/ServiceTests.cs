@@ -1,0 +1,252 @@
+using System.Collections.Concurrent;
+using System.Net;
+using System.Net.Sockets;
+using GalroLio.Common;
+using GalroLio.CommonHelpers;
+using GalroLio.DirectConnection;
+using JaldaNo;
+using JaldaNo.Server;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace GalroLio.Tests;
+
+/// <summary>
+/// The app's side of srv-s: it sends requests with a reply id and keeps the events it gets.
+/// </summary>
+internal class SrvSClient : RaNetClientLocalBase
+{
+    public readonly BlockingCollection<BinaryCommand> Events = new();
+    private readonly SyncBinaryRequests _sync;
+
+    public SrvSClient() : base(new RaChannelConnectionIdentity(RaChannelConnectionType.ServiceInternal), "TestApp")
+    {
+        _sync = new SyncBinaryRequests(ClsName, (c, d, r) => SendNetCommand(c, d));
+    }
+
+    public bool Connect() => NetConnect(Path.Combine(RaFolders.ServicePath(), "srv-s"));
+
+    public ByteArrayExtractor Request(string command)
+    {
+        var id = SyncBinaryRequest.GetNewId();
+        var builder = new ByteArrayBuilder();
+        builder.AppendString(id, typeof(byte));
+        return new ByteArrayExtractor(_sync.ExecuteRequest(command, id, builder.Data(), 5000));
+    }
+
+    public BinaryCommand WaitEvent(string command)
+    {
+        while (Events.TryTake(out var e, 10000))
+            if (e.Command == command)
+                return e;
+        throw new TimeoutException(command);
+    }
+
+    protected override void OnNetCommand(object sender, NetCommandEventArgs e)
+    {
+        var c = e.NetCommand.BinaryCommand;
+        if (SyncBinaryRequest.ParseId(c.Command))
+            _sync.OnResponse(c.Command, c.Data);
+        else
+            Events.Add(c);
+    }
+}
+
+internal static class Service
+{
+    public static bool WaitUntil(Func<bool> condition, int timeoutMs = 15000)
+    {
+        var end = DateTime.UtcNow.AddMilliseconds(timeoutMs);
+        while (!condition())
+        {
+            if (DateTime.UtcNow > end)
+                return false;
+            Thread.Sleep(50);
+        }
+        return true;
+    }
+
+    private static string _savedSettings;
+
+    /// <summary>
+    /// Starts on the default settings; Stop puts back the ones found.
+    /// </summary>
+    public static ServiceAppControl Start()
+    {
+        var file = RaConfig.FileFullName();
+        if (File.Exists(file))
+        {
+            _savedSettings = File.ReadAllText(file);
+            File.Delete(file);
+        }
+        // As a process of the app does: sync objects under the product's folder.
+        CommonOsObjects.Sync.Config(RaFolders.SyncPath());
+        var service = new ServiceAppControl();
+        service.OnStart(Array.Empty<string>());
+        Assert.True(CommonOsObjects.Sync.SyncEventWait(RaConfigStatic.ServiceStartedEventName, 20000), "started event");
+        return service;
+    }
+
+    public static void Stop(ServiceAppControl service)
+    {
+        service.OnStop();
+        Assert.True(WaitUntil(() => !RaServiceClient.ServiceIsRunning() && !File.Exists(Path.Combine(RaFolders.ServicePath(), "srv-m"))), "stopped");
+        if (_savedSettings != null)
+            File.WriteAllText(RaConfig.FileFullName(), _savedSettings);
+        _savedSettings = null;
+    }
+}
+
+public class ServiceStartStopTests
+{
+    [Fact]
+    public void StartSetsTheStartedEventAndOpensBothChannelsStopReleasesThem()
+    {
+        var service = Service.Start();
+        Assert.True(RaServiceClient.ServiceIsRunning());
+        Assert.True(RaServiceClient.Instance.Idle());
+        var app = new SrvSClient();
+        Assert.True(app.Connect());
+        Assert.True(Service.WaitUntil(() => RaServer.Instance.NetInUse));
+
+        Service.Stop(service);
+
+        Assert.True(Service.WaitUntil(() => !app.NetConnected && !RaServiceClient.Instance.NetConnected));
+        Assert.False(new SrvSClient().Connect());
+        Assert.False(RaServiceClient.Instance.Idle());
+    }
+}
+
+public class RunningService : IDisposable
+{
+    public readonly ServiceAppControl Control = Service.Start();
+
+    public void Dispose() => Service.Stop(Control);
+}
+
+public class ServiceJobTests : IClassFixture<RunningService>
+{
+    private static string DefaultDisconnectMode() =>
+        new ByteArrayExtractor(RaServiceClient.Instance.ExecuteRequest("GetDefUDM")).GetString(typeof(byte));
+
+    [Fact]
+    public void SrvMAnswersTheAppsRequests()
+    {
+        var client = RaServiceClient.Instance;
+        Assert.Equal(RaServer.Instance.OpenedPort, new ByteArrayExtractor(client.ExecuteRequest("GetRaSrvPort")).GetInt());
+        Assert.Equal(UnattendedAccess.Instance.GetDefaultDisconnectMode().ToString(), DefaultDisconnectMode());
+        Assert.Equal(UnattendedAccess.Instance.GetConnectionInfo(),
+            new ByteArrayExtractor(client.ExecuteRequest("GetCmdLineConnInf")).GetString(typeof(int)));
+        Assert.False(client.MsIsAuthorized());
+
+        // TermInConn has no reply; the channel serves on.
+        Assert.True(client.SendNetCommand("TermInConn"));
+        Assert.Equal(RaServer.Instance.OpenedPort, new ByteArrayExtractor(client.ExecuteRequest("GetRaSrvPort")).GetInt());
+    }
+
+    [Fact]
+    public void SrvMLeavesAnUnknownCommandUnansweredAndServesOn()
+    {
+        Assert.Throws<SyncBinaryRequestException>(() => RaServiceClient.Instance.ExecuteRequest("NoSuchCommand", null, 1000));
+        Assert.Equal(UnattendedAccess.Instance.GetDefaultDisconnectMode().ToString(), DefaultDisconnectMode());
+    }
+
+    [Fact]
+    public void SrvSAnswersStateAndIdentityAndPassesTheEnginesEventsOn()
+    {
+        var app = new SrvSClient();
+        Assert.True(app.Connect());
+        try
+        {
+            var state = app.Request(RaCommands.Srv.GetServerState);
+            Assert.Equal((int)SioState.Offline, state.GetInt());
+            Assert.Null(app.Request(RaCommands.Srv.GetServerIdentity).GetString(typeof(int)));
+
+            var start = new ByteArrayBuilder();
+            start.AppendInt(CommonOsObjects.App.CurrentSessionId);
+            Assert.True(app.SendNetCommand(RaCommands.Srv.Start, start.Data()));
+
+            var identityEvent = new ByteArrayExtractor(app.WaitEvent("OUT-SRV-ID-CHG").Data).GetString(typeof(int));
+            Assert.Equal((int)SioState.Connecting, new ByteArrayExtractor(app.WaitEvent("OUT-SRV-STATE-CHG").Data).GetInt());
+            Assert.Equal((int)SioState.Connecting, app.Request(RaCommands.Srv.GetServerState).GetInt());
+            Assert.Equal(identityEvent, app.Request(RaCommands.Srv.GetServerIdentity).GetString(typeof(int)));
+        }
+        finally
+        {
+            RaServer.Instance.CoreDisposeInternal("test end");
+            app.NetDisconnect();
+        }
+    }
+
+    [Fact]
+    public void ASettingsChangeReachesUnattendedAccess()
+    {
+        var file = RaConfig.FileFullName();
+        var original = File.ReadAllText(file);
+        var relay = new TcpListener(IPAddress.IPv6Any, 0);
+        relay.Server.DualMode = true;
+        relay.Start();
+        try
+        {
+            // As the app saves the settings: unattended access on, the relay on this machine.
+            var settings = JObject.Parse(original);
+            settings["ServerConfig"]["UnattendedAccessEnabled"] = true;
+            settings["AppConfig"]["ServerConnectConfig"]["Host"] = "localhost";
+            settings["AppConfig"]["ServerConnectConfig"]["Port"] = ((IPEndPoint)relay.LocalEndpoint).Port;
+            File.WriteAllText(file + ".app", settings.ToString());
+            File.Move(file + ".app", file, true);
+
+            var accepted = relay.AcceptTcpClientAsync();
+            Assert.True(accepted.Wait(20000), "unattended access connected to the configured relay");
+            accepted.Result.Dispose();
+        }
+        finally
+        {
+            File.WriteAllText(file + ".app", original);
+            File.Move(file + ".app", file, true);
+            Assert.True(Service.WaitUntil(() => !RaConfig.Instance.ServerConfig.UnattendedAccessEnabled));
+            relay.Stop();
+        }
+    }
+
+    [Fact]
+    public void ATruncatedCommandIsDroppedAndTheChannelServesOn()
+    {
+        // A command whose data lacks the reply id: the handler fails, nothing is answered.
+        Assert.True(RaServiceClient.Instance.SendNetCommand("GetRaSrvPort", Array.Empty<byte>()));
+
+        // A frame cut off by a client that then goes away.
+        using (var raw = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified))
+        {
+            raw.Connect(new UnixDomainSocketEndPoint(Path.Combine(RaFolders.ServicePath(), "srv-m")));
+            var identity = new ByteArrayBuilder();
+            identity.AppendByte((byte)RaChannelConnectionType.Local);
+            identity.AppendString(null, typeof(byte));
+            raw.Send(new BinaryCommand(NetChannel.IdentityCommand, identity.Data()).ToFrame());
+            var frame = new BinaryCommand("GetRaSrvPort", new byte[40]).ToFrame();
+            raw.Send(frame.AsSpan(0, frame.Length / 2));
+        }
+
+        Assert.Equal(RaServer.Instance.OpenedPort, new ByteArrayExtractor(RaServiceClient.Instance.ExecuteRequest("GetRaSrvPort")).GetInt());
+    }
+
+    [Fact]
+    public void AClientThatDropsIsReleasedAndTheChannelTakesTheNext()
+    {
+        var dropped = new Socket(AddressFamily.Unix, SocketType.Stream, ProtocolType.Unspecified);
+        dropped.Connect(new UnixDomainSocketEndPoint(Path.Combine(RaFolders.ServicePath(), "srv-s")));
+        var identity = new ByteArrayBuilder();
+        identity.AppendByte((byte)RaChannelConnectionType.ServiceInternal);
+        identity.AppendString(null, typeof(byte));
+        dropped.Send(new BinaryCommand(NetChannel.IdentityCommand, identity.Data()).ToFrame());
+        Assert.True(Service.WaitUntil(() => RaServer.Instance.NetInUse));
+
+        dropped.Close();
+        Assert.True(Service.WaitUntil(() => !RaServer.Instance.NetInUse));
+
+        var app = new SrvSClient();
+        Assert.True(app.Connect());
+        Assert.Equal((int)SioState.Offline, app.Request(RaCommands.Srv.GetServerState).GetInt());
+        app.NetDisconnect();
+    }
+}
