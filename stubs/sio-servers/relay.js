@@ -1,8 +1,8 @@
 // Stand-in for the socket.io relay that unattended access goes through (the real relay is the
 // vendor's server). It listens on 127.0.0.1 only and does the relay's part of the protocol that
 // the service's SioService speaks: a service registers its id (SCREGSRV) and gets its answer; a
-// client addresses a registered service by its id and the relay hands the messages on both ways
-// (by serverId towards the service, by clientId towards the client). allowEIO3: the service's
+// client addresses a registered service by its id, with the client id it goes by, and the relay
+// hands the messages on both ways (by serverId towards the service, by clientId towards the client). allowEIO3: the service's
 // client library (SocketIoClientDotNet 1.0.5) speaks the engine.io v3 protocol.
 //   node relay.js [port]        (default 3000; RELAY_PORT also sets it)
 const http = require("http");
@@ -11,8 +11,10 @@ const { Server } = require("socket.io");
 const port = Number(process.argv[2] || process.env.RELAY_PORT || 3000);
 const io = new Server({ allowEIO3: true });
 const servers = new Map(); // serverId -> { socket, hardwareId }
+const clients = new Map(); // clientId -> socket
+const clientSocket = (clientId) => clients.get(String(clientId)) || io.sockets.sockets.get(String(clientId));
 
-// Events that a client sends to a service: { serverId, data } -> the service gets data.
+// Events that a client sends to a service: { serverId, clientId, data } -> the service gets data.
 const toService = ["SCKEYREQ", "SCUAREQ", "SCUALOGRESP", "SCUALOG2FARESP", "SCUACRED", "SCCLREQ", "SCCLCMD", "SCCLCANCELCMD"];
 // Events that a service sends to a client: { clientId, ... } -> the client gets the object.
 const toClient = ["SCKEYRESP", "SCUARESP", "SCUALOGREQ", "SCUALOG2FAREQ", "SCUAUSERS", "SCUASTART", "SCCLRESP", "SCCLCMDRESP"];
@@ -24,6 +26,7 @@ io.on("connection", (socket) => {
   log("connect", socket.id, role || "");
   let servedId = null;        // the id this socket registered as a service
   const targets = new Set();  // the services this socket talked to as a client
+  const owned = new Set();    // the client ids this socket went by
 
   socket.on("SCREGSRV", (msg) => {
     const serverId = msg && String(msg.serverId || "");
@@ -41,19 +44,25 @@ io.on("connection", (socket) => {
 
   for (const event of toService) {
     socket.on(event, (msg) => {
+      log(event, "to", msg && msg.serverId, "from", msg && msg.clientId, Buffer.isBuffer(msg && msg.data) ? "" : "(data is not binary)");
       const server = msg && servers.get(String(msg.serverId));
       if (!server || !server.socket.connected) {
-        socket.emit("SCCLDISCONN", { clientId: socket.id, error: { code: "NODE_NOT_FOUND", message: "server is not registered" } });
+        socket.emit("SCCLDISCONN", { clientId: msg && msg.clientId, error: { code: "NODE_NOT_FOUND", message: "server is not registered" } });
         return;
       }
       targets.add(String(msg.serverId));
+      if (msg.clientId) {
+        clients.set(String(msg.clientId), socket);
+        owned.add(String(msg.clientId));
+      }
       server.socket.emit(event, msg.data);
     });
   }
 
   for (const event of toClient) {
     socket.on(event, (msg) => {
-      const client = msg && io.sockets.sockets.get(String(msg.clientId));
+      log(event, "to", msg && msg.clientId);
+      const client = msg && clientSocket(msg.clientId);
       if (client) client.emit(event, msg);
     });
   }
@@ -63,9 +72,9 @@ io.on("connection", (socket) => {
   socket.on("SCCLDISCONN", (msg) => {
     if (msg && msg.serverId) {
       const server = servers.get(String(msg.serverId));
-      if (server) server.socket.emit("SCCLDISCONN", { clientId: socket.id });
+      if (server) server.socket.emit("SCCLDISCONN", { clientId: msg.clientId || socket.id });
     } else if (msg && msg.clientId) {
-      const client = io.sockets.sockets.get(String(msg.clientId));
+      const client = clientSocket(msg.clientId);
       if (client) client.emit("SCCLDISCONN", msg);
     }
   });
@@ -82,8 +91,9 @@ io.on("connection", (socket) => {
     if (servedId && servers.get(servedId)?.socket === socket) servers.delete(servedId);
     for (const serverId of targets) {
       const server = servers.get(serverId);
-      if (server) server.socket.emit("SCCLDISCONN", { clientId: socket.id });
+      for (const clientId of owned.size ? owned : [socket.id]) if (server) server.socket.emit("SCCLDISCONN", { clientId });
     }
+    for (const clientId of owned) clients.delete(clientId);
   });
 
   // A client joins the room of each service it talks to, so that service-wide notices reach it.
