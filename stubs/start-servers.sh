@@ -2,6 +2,8 @@
 # Starts the stand-in servers on this machine only, in the background:
 #   servers/ (ASP.NET Core): licence (always refuses), product info, feedback and promo services,
 #   HTTPS on 127.0.0.1/::1 port 443.
+#   sio-servers/ (node, socket.io): the unattended-access relay on 127.0.0.1:3000 (RELAY_PORT) and the
+#   managed-system backend (MBS) on 127.0.0.1:3001 (MBS_PORT).
 # The host names that the code names in its source are pointed at 127.0.0.1 in /etc/hosts, and the
 # certificate made here is added to the system's trusted certificates. Needs root.
 #   bash stubs/start-servers.sh        start (and install what is missing)
@@ -12,10 +14,12 @@ run=/tmp/galrolio-stubs
 hosts="www.vendor.example licensing.vendor.example"
 
 stop() {
-    if [ -f "$run/servers.pid" ]; then
-        kill "$(cat "$run/servers.pid")" 2>/dev/null || true
-        rm -f "$run/servers.pid"
-    fi
+    for pidfile in "$run/servers.pid" "$run/relay.pid" "$run/mbs.pid"; do
+        if [ -f "$pidfile" ]; then
+            kill "$(cat "$pidfile")" 2>/dev/null || true
+            rm -f "$pidfile"
+        fi
+    done
 }
 
 if [ "${1:-}" = "stop" ]; then stop; exit 0; fi
@@ -25,6 +29,7 @@ mkdir -p "$run"
 missing=""
 command -v openssl >/dev/null || missing="$missing openssl"
 command -v update-ca-certificates >/dev/null || missing="$missing ca-certificates"
+command -v npm >/dev/null || missing="$missing nodejs npm"
 if [ -n "$missing" ]; then
     apt-get update -qq && DEBIAN_FRONTEND=noninteractive apt-get install -y -qq $missing >/dev/null
 fi
@@ -50,12 +55,21 @@ STUB_CERT="$run/cert.pem" STUB_KEY="$run/key.pem" RECEIVED_DIR="$run/received" \
     nohup dotnet "$run/servers/StubServers.dll" >"$run/servers.log" 2>&1 &
 echo $! > "$run/servers.pid"
 
+# The relay and MBS stand-ins (socket.io 4, which still speaks the service's engine.io v3).
+[ -d "$here/sio-servers/node_modules" ] || npm ci --prefix "$here/sio-servers" --no-audit --no-fund >/dev/null
+nohup node "$here/sio-servers/relay.js" "${RELAY_PORT:-3000}" >"$run/relay.log" 2>&1 &
+echo $! > "$run/relay.pid"
+nohup node "$here/sio-servers/mbs.js" "${MBS_PORT:-3001}" >"$run/mbs.log" 2>&1 &
+echo $! > "$run/mbs.pid"
+
+up() { (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null; }
 for _ in $(seq 1 60); do
-    if (exec 3<>/dev/tcp/127.0.0.1/443) 2>/dev/null; then
-        echo "stand-in servers up (https://www.vendor.example, https://licensing.vendor.example; reports in $run/received)"
+    if up 443 && up "${RELAY_PORT:-3000}" && up "${MBS_PORT:-3001}"; then
+        echo "stand-in servers up (https://www.vendor.example, https://licensing.vendor.example; reports in $run/received;" \
+             "relay on 127.0.0.1:${RELAY_PORT:-3000}, MBS on 127.0.0.1:${MBS_PORT:-3001})"
         exit 0
     fi
     sleep 0.5
 done
-echo "stand-in servers did not start; see $run/servers.log" >&2
+echo "stand-in servers did not start; see $run/servers.log, relay.log, mbs.log" >&2
 exit 1
