@@ -23,6 +23,19 @@ namespace GalroLio.CommonHelpers
             App.Dispose();
         }
 
+        internal static bool ProcessIsRunning(int pid)
+        {
+            try
+            {
+                using var process = Process.GetProcessById(pid);
+                return !process.HasExited;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>
         /// Named events are files under the folder given to Config: an event is set while its file
         /// exists and the process that set it runs, so a crashed owner leaves no set event behind.
@@ -71,18 +84,6 @@ namespace GalroLio.CommonHelpers
                 return true;
             }
 
-            private static bool ProcessIsRunning(int pid)
-            {
-                try
-                {
-                    using var process = Process.GetProcessById(pid);
-                    return !process.HasExited;
-                }
-                catch (ArgumentException)
-                {
-                    return false;
-                }
-            }
         }
 
         private class FileSyncEvent : ISyncEvent
@@ -166,18 +167,7 @@ namespace GalroLio.CommonHelpers
             /// A session is alive while its leading process runs (on macOS a session id is the pid of
             /// its loginwindow).
             /// </summary>
-            public bool UserSessionIsAlive(int sessionId)
-            {
-                try
-                {
-                    using var process = Process.GetProcessById(sessionId);
-                    return !process.HasExited;
-                }
-                catch (ArgumentException)
-                {
-                    return false;
-                }
-            }
+            public bool UserSessionIsAlive(int sessionId) => ProcessIsRunning(sessionId);
         }
 
         public class SysConfigObjects

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using GalroLio.CommonHelpers;
 using Newtonsoft.Json;
 
 namespace GalroLio.Common.Sd
@@ -70,17 +71,6 @@ namespace GalroLio.Common.Sd
                 Clear(int.Parse(item));
         }
 
-        protected static bool ProcessIsRunning(int pid)
-        {
-            try
-            {
-                using var process = Process.GetProcessById(pid);
-                return !process.HasExited;
-            }
-            catch (ArgumentException)
-            {
-                return false;
-            }
-        }
+        protected static bool ProcessIsRunning(int pid) => CommonOsObjects.ProcessIsRunning(pid);
     }
 }
