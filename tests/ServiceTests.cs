@@ -250,3 +250,92 @@ public class ServiceJobTests : IClassFixture<RunningService>
         app.NetDisconnect();
     }
 }
+
+public class ServiceRulesTests
+{
+    [Fact]
+    public void ANamedEventIsSetOnlyWhileItsOwnerRuns()
+    {
+        CommonOsObjects.Sync.Config(RaFolders.SyncPath());
+        var name = "test-event-" + Guid.NewGuid().ToString("N");
+        var evt = CommonOsObjects.Sync.NewSyncEvent();
+        evt.Create(name);
+        Assert.False(CommonOsObjects.Sync.IsSyncEventSet(name));
+        evt.Set();
+        Assert.True(CommonOsObjects.Sync.SyncEventWait(name, 100));
+
+        // Left behind by a process that has ended.
+        using (var ended = System.Diagnostics.Process.Start("true"))
+        {
+            ended.WaitForExit();
+            File.WriteAllText(Path.Combine(RaFolders.SyncPath(), name + ".evt"), ended.Id.ToString());
+        }
+        Assert.False(CommonOsObjects.Sync.SyncEventWait(name, 100));
+        evt.Close();
+    }
+
+    [Fact]
+    public void StringsKeepNullApartFromEmptyAndAByteLengthRefusesLongText()
+    {
+        var builder = new ByteArrayBuilder();
+        builder.AppendString(null, typeof(byte));
+        builder.AppendString("", typeof(short));
+        builder.AppendString("é", typeof(int));
+        var extractor = new ByteArrayExtractor(builder.Data());
+        Assert.Null(extractor.GetString(typeof(byte)));
+        Assert.Equal("", extractor.GetString(typeof(short)));
+        Assert.Equal("é", extractor.GetString(typeof(int)));
+        Assert.False(extractor.CanExtract(1));
+        Assert.Throws<EndOfStreamException>(() => extractor.GetInt());
+        Assert.Throws<ArgumentOutOfRangeException>(() => builder.AppendString(new string('x', 255), typeof(byte)));
+    }
+
+    [Fact]
+    public void LoginsAreBannedAfterFiveFailuresInARowAndOnlyAKnownPasswordPasses()
+    {
+        var attempts = new LoginAttemptsConfig();
+        for (var i = 0; i < LoginAttemptsConfig.MaxFailures - 1; i++)
+            attempts.OnFail("test");
+        attempts.OnSuccess();
+        for (var i = 0; i < LoginAttemptsConfig.MaxFailures - 1; i++)
+            attempts.OnFail("test");
+        Assert.False(attempts.AreBanned());
+        attempts.OnFail("test");
+        Assert.True(attempts.AreBanned());
+
+        var passwords = new CustomPasswordsConfig();
+        Assert.False(passwords.Validate("secret"));
+        passwords.Items.Add(new CustomPassword { Salt = "s1", Hash = CustomPassword.HashOf("s1", "secret") });
+        Assert.True(passwords.Validate("secret"));
+        Assert.False(passwords.Validate("Secret"));
+        Assert.False(passwords.Validate(null));
+    }
+
+    [Fact]
+    public void AnUnreadableSettingsFileLeavesTheDefaultsAndASaveWritesItAnew()
+    {
+        var file = RaConfig.FileFullName();
+        var saved = File.Exists(file) ? File.ReadAllText(file) : null;
+        RaConfig.Dispose();
+        try
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "{ not json");
+            RaConfig.Instance.Idle();
+            Assert.False(RaConfig.Instance.ServerConfig.UnattendedAccessEnabled);
+            Assert.Equal(3000, RaConfig.Instance.AppConfig.ServerConnectConfig.Port);
+
+            RaConfig.Instance.ServerConfig.IsEncryptionRequired = true;
+            RaConfig.Instance.Save();
+            Assert.True((bool)JObject.Parse(File.ReadAllText(file))["ServerConfig"]["IsEncryptionRequired"]);
+        }
+        finally
+        {
+            RaConfig.Dispose();
+            if (saved != null)
+                File.WriteAllText(file, saved);
+            else
+                File.Delete(file);
+        }
+    }
+}
