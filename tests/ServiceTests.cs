@@ -91,6 +91,9 @@ internal static class Service
     {
         service.OnStop();
         Assert.True(WaitUntil(() => !RaServiceClient.ServiceIsRunning() && !File.Exists(Path.Combine(RaFolders.ServicePath(), "srv-m"))), "stopped");
+        // The stop sequence ends by disposing the settings; the next start must not race it.
+        var settings = typeof(RaConfig).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        Assert.True(WaitUntil(() => settings.GetValue(null) == null), "settings disposed");
         if (_savedSettings != null)
             File.WriteAllText(RaConfig.FileFullName(), _savedSettings);
         _savedSettings = null;
