@@ -1,5 +1,6 @@
 using System;
 using GalroLio.CommonHelpers;
+using Newtonsoft.Json;
 
 namespace GalroLio.Common
 {
@@ -23,8 +24,10 @@ namespace GalroLio.Common
         public bool IsSet;
         public JoinSessionMode Mode;
 
+        [JsonIgnore]
         public bool DialogModeIsSet => IsSet && Mode == JoinSessionMode.UserConfirmation;
 
+        [JsonIgnore]
         public bool PinModeIsSet => IsSet && Mode == JoinSessionMode.PinCodeOnly;
 
         public void Update(bool isSet, JoinSessionMode mode)

@@ -1,5 +1,6 @@
 using System;
 using GalroLio.CommonHelpers;
+using Newtonsoft.Json;
 
 namespace GalroLio.Common
 {
@@ -16,6 +17,7 @@ namespace GalroLio.Common
         public ProviderConfig Config = new ProviderConfig();
         public string InvokeToken;
 
+        [JsonIgnore]
         public bool IsSet => !string.IsNullOrEmpty(ProviderId);
 
         public string DisplayClientName() => string.IsNullOrEmpty(ClientName) ? AdminEMail : ClientName;
