@@ -18,10 +18,6 @@ namespace GalroLio.Common
 
         public SioState State { get; private set; } = SioState.Initial;
 
-        public string StateError { get; private set; } = string.Empty;
-
-        public event Action<SioState, string> StateChanged;
-
         protected RaSioBase(bool clientMode, string clsName) : base(clsName)
         {
             _clientMode = clientMode;
@@ -36,11 +32,13 @@ namespace GalroLio.Common
 
         public void Disconnect() => Disconnect(string.Empty);
 
+        /// <summary>
+        /// A state reached through an error (a refusal, a disconnect's reason) logs the error.
+        /// </summary>
         protected void SetState(SioState state, string error)
         {
             State = state;
-            StateError = error ?? string.Empty;
-            StateChanged?.Invoke(state, StateError);
+            if (!string.IsNullOrEmpty(error)) Logger.Notice($"{Cls(nameof(SetState))}({state}): {error}");
         }
 
         public void UpdateServerUri(RaNodeLocation location)
