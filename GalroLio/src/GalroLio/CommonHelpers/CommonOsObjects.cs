@@ -150,18 +150,22 @@ namespace GalroLio.CommonHelpers
             public DateTime? GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
 
             /// <summary>
-            /// Waking the machine is the OS's power API (Windows, macOS IOKit); here it is only logged.
+            /// On macOS a wake power event (MacOsApi.PowerManagement); elsewhere the OS's power API
+            /// isn't called and the request is only logged.
             /// </summary>
             public void WakeupComputer(string reason)
             {
                 Log.AppLog.Instance.Notice("RA_OS", $"WakeupComputer({reason})");
+                if (OperatingSystem.IsMacOS())
+                    MacOsApi.PowerManagement.WakeupComputer();
             }
 
             /// <summary>
-            /// Checking a user's OS password needs the OS's logon API (Windows LogonUser, macOS
-            /// OpenDirectory); without it no credentials are taken as valid.
+            /// On macOS the directory service checks the password (MacOsApi.CredentialVerifier); the
+            /// Windows logon API isn't called, so there no credentials are taken as valid.
             /// </summary>
-            public bool ValidateUserCredentials(string userName, string password, bool withDomain) => false;
+            public bool ValidateUserCredentials(string userName, string password, bool withDomain) =>
+                OperatingSystem.IsMacOS() && MacOsApi.CredentialVerifier.CheckCredentials(userName, password);
 
             /// <summary>
             /// A session is alive while its leading process runs (on macOS a session id is the pid of
@@ -173,9 +177,22 @@ namespace GalroLio.CommonHelpers
         public class SysConfigObjects
         {
             /// <summary>
-            /// Whether the OS logs a user on by itself at boot (a Windows registry setting); off here.
+            /// Whether the OS logs a user on by itself at boot: Winlogon's AutoAdminLogon on Windows,
+            /// loginwindow's autoLoginUser on macOS; never elsewhere.
             /// </summary>
-            public bool AutoLogonMode => false;
+            public bool AutoLogonMode
+            {
+                get
+                {
+                    if (OperatingSystem.IsWindows())
+                    {
+                        using var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon");
+                        return key?.GetValue("AutoAdminLogon")?.ToString() == "1";
+                    }
+                    return OperatingSystem.IsMacOS() &&
+                           !string.IsNullOrEmpty(new MacOsApi.PList("/Library/Preferences/com.apple.loginwindow.plist").GetString("autoLoginUser"));
+                }
+            }
         }
     }
 }
