@@ -38,55 +38,90 @@ public class UnattendedAccessTests
     }
 
     /// <summary>
-    /// A client of the relay that asks the service for key exchanges (SCKEYREQ) with the given
-    /// encrypted session keys, each until the service has registered its id and answers.
+    /// A client of the relay: it addresses the service by its id and keeps what comes back.
     /// </summary>
-    private static List<(bool Result, RaUaErrorCode Code)> KeyExchange(params byte[][] encryptedKeys)
+    private sealed class RelayClient : IDisposable
     {
-        var answers = new BlockingCollection<JObject>();
-        var client = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
-            new IO.Options { ForceNew = true, Reconnection = false, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
-        client.On("SCKEYRESP", data => answers.Add((JObject)data));
-        try
-        {
-            return encryptedKeys.Select(encryptedKey =>
-            {
-                var clientId = Guid.NewGuid().ToString("N");
-                var request = new ByteArrayBuilder();
-                request.AppendString(clientId, typeof(byte));
-                request.AppendBytes(encryptedKey, typeof(int));
-                JObject answer = null;
-                for (var i = 0; i < 40 && answer == null; i++)
-                {
-                    client.Emit("SCKEYREQ", new JObject { ["serverId"] = RaConfig.Instance.ServerConfig.Id, ["clientId"] = clientId, ["data"] = request.Data() });
-                    answers.TryTake(out answer, 500);
-                }
+        private readonly Socket _socket;
+        private readonly BlockingCollection<(string Event, JObject Data)> _answers = new();
+        public readonly string ClientId = Guid.NewGuid().ToString("N");
 
-                Assert.NotNull(answer);
-                Assert.Equal(clientId, (string)answer["clientId"]);
-                var reply = new ByteArrayExtractor((byte[])answer["data"]);
-                var result = reply.GetBool();
-                reply.GetString(typeof(int));
-                return (result, (RaUaErrorCode)reply.GetInt());
-            }).ToList();
-        }
-        finally
+        public RelayClient()
         {
-            client.Disconnect();
+            _socket = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
+                new IO.Options { ForceNew = true, Reconnection = false, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
+            foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUASTART" })
+                _socket.On(name, data => _answers.Add((name, (JObject)data)));
         }
+
+        public void Send(string name, byte[] data) =>
+            _socket.Emit(name, new JObject { ["serverId"] = RaConfig.Instance.ServerConfig.Id, ["clientId"] = ClientId, ["data"] = data });
+
+        public byte[] Next(string name, int timeoutMs)
+        {
+            Assert.True(_answers.TryTake(out var answer, timeoutMs), name);
+            Assert.Equal((name, ClientId), (answer.Event, (string)answer.Data["clientId"]));
+            return (byte[])answer.Data["data"];
+        }
+
+        /// <summary>
+        /// SCKEYREQ with the encrypted session key, asked until the service has registered its id
+        /// and answers.
+        /// </summary>
+        public (bool Result, RaUaErrorCode Code) KeyExchange(byte[] encryptedKey)
+        {
+            var request = new ByteArrayBuilder();
+            request.AppendString(ClientId, typeof(byte));
+            request.AppendBytes(encryptedKey, typeof(int));
+            for (var i = 0; i < 40 && _answers.Count == 0; i++)
+            {
+                Send("SCKEYREQ", request.Data());
+                Thread.Sleep(500);
+            }
+            var reply = new ByteArrayExtractor(Next("SCKEYRESP", 0));
+            var result = reply.GetBool();
+            reply.GetString(typeof(int));
+            return (result, (RaUaErrorCode)reply.GetInt());
+        }
+
+        public void Dispose() => _socket.Disconnect();
     }
 
-    private static Action StartWithRelay(string serverId)
+    /// <summary>
+    /// The session-key encryption as the client does it: nonce (12) | tag (16) | cipher text.
+    /// </summary>
+    private static byte[] Encrypt(byte[] key, byte[] data)
+    {
+        var result = new byte[28 + data.Length];
+        RandomNumberGenerator.Fill(result.AsSpan(0, 12));
+        using var aes = new AesGcm(key, 16);
+        aes.Encrypt(result.AsSpan(0, 12), data, result.AsSpan(28), result.AsSpan(12, 16));
+        return result;
+    }
+
+    private static byte[] Decrypt(byte[] key, byte[] data)
+    {
+        var result = new byte[data.Length - 28];
+        using var aes = new AesGcm(key, 16);
+        aes.Decrypt(data.AsSpan(0, 12), data.AsSpan(28), data.AsSpan(12, 16), result);
+        return result;
+    }
+
+    private static Action StartWithRelay()
     {
         var restore = SaveSettings();
         var config = RaConfig.Instance;
         config.ServerConfig.UnattendedAccessEnabled = true;
         config.ServerConfig.IsEncryptionRequired = true;
-        config.ServerConfig.Id = serverId;
+        config.ServerConfig.Id = null;
         config.AppConfig.ServerConnectConfig.Host = "127.0.0.1";
         config.AppConfig.ServerConnectConfig.Port = Port("RELAY_PORT", 3000);
+        // As the service does at its start.
+        CommonOsObjects.Sync.Config(RaFolders.SyncPath());
         RaRsaEncryptions.Instance.Init();
         UnattendedAccess.Instance.OnStart();
+        // The relay knows no empty id: the service takes a new one and registers again.
+        Assert.True(Service.WaitUntil(() => config.ServerConfig.Id?.Length == 9));
         return () =>
         {
             UnattendedAccess.Instance.OnStop(false);
@@ -95,17 +130,33 @@ public class UnattendedAccessTests
     }
 
     [Fact]
-    public void ServiceRegistersWithTheRelayUnderANewIdAndTakesAnEncryptedSessionKey()
+    public void ServiceRegistersWithTheRelayAndConfirmsAnEncryptedUnattendedAccessRequest()
     {
-        var stop = StartWithRelay(null);
+        var stop = StartWithRelay();
+        using var client = new RelayClient();
         try
         {
             using var rsa = RSA.Create();
             rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(false)), out _);
-            // The relay knows no empty id: the service takes a new one and registers again.
-            Assert.True(Service.WaitUntil(() => RaConfig.Instance.ServerConfig.Id?.Length == 9));
+            var sessionKey = RandomNumberGenerator.GetBytes(32);
+            Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(rsa.Encrypt(sessionKey, RSAEncryptionPadding.OaepSHA256)));
 
-            Assert.Equal((true, RaUaErrorCode.Success), KeyExchange(rsa.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256)).Single());
+            var request = new ByteArrayBuilder();
+            request.AppendString(client.ClientId, typeof(byte));
+            request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
+            request.AppendString(string.Empty, typeof(short));
+            request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
+            request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
+            client.Send("SCUAREQ", Encrypt(sessionKey, request.Data()));
+
+            // No password is set and nobody is logged on here: confirmed at once.
+            var response = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUARESP", 10000)));
+            Assert.True(response.GetBool());
+            Assert.Equal(RaUaErrorCode.Success, (RaUaErrorCode)response.GetInt());
+            // The app is started in the user's session or on the login screen; this machine has neither.
+            var start = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUASTART", 20000)));
+            Assert.False(start.GetBool());
+            Assert.Equal(RaUaErrorCode.SessionNotFound, (RaUaErrorCode)start.GetInt());
         }
         finally
         {
@@ -116,14 +167,13 @@ public class UnattendedAccessTests
     [Fact]
     public void KeyExchangeIsRefusedWithoutAKeyOrWithAKeyForAnotherService()
     {
-        var config = RaConfig.Instance;
-        var stop = StartWithRelay(null);
+        var stop = StartWithRelay();
         try
         {
-            Assert.True(Service.WaitUntil(() => config.ServerConfig.Id?.Length == 9));
             using var other = RSA.Create(2048);
-            var results = KeyExchange(Array.Empty<byte>(), other.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256));
-            Assert.All(results, result => Assert.Equal((false, RaUaErrorCode.NoValidEncryptionKey), result));
+            using var client = new RelayClient();
+            Assert.Equal((false, RaUaErrorCode.NoValidEncryptionKey), client.KeyExchange(Array.Empty<byte>()));
+            Assert.Equal((false, RaUaErrorCode.NoValidEncryptionKey), client.KeyExchange(other.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256)));
         }
         finally
         {
