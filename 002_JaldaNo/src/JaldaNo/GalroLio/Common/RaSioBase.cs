@@ -1,7 +1,6 @@
 using System;
 using System.Net.Sockets;
 using JaldaNo;
-using Socket = Quobject.SocketIoClientDotNet.Client.Socket;
 
 namespace GalroLio.Common
 {
@@ -60,14 +59,12 @@ namespace GalroLio.Common
             _preventPingTimeout = on;
         }
 
-        protected override void IoSocketEventHandlersInit()
+        protected override void OnSocketClosed(object reason)
         {
-            base.IoSocketEventHandlersInit();
-            var socket = IoSocket;
-            socket.On(Socket.EVENT_DISCONNECT, data =>
-            {
-                if (_preventPingTimeout && socket == IoSocket && (data as string) == "ping timeout") OnSocketExpectingPingTimeout();
-            });
+            if (_preventPingTimeout && (reason as string) == "ping timeout")
+                OnSocketExpectingPingTimeout();
+            else
+                base.OnSocketClosed(reason);
         }
 
         protected virtual void OnSocketExpectingPingTimeout()

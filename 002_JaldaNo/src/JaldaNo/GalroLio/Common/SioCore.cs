@@ -94,8 +94,13 @@ namespace GalroLio.Common
             socket.On(Socket.EVENT_CONNECT, () => { if (socket == IoSocket) OnSocketConnect(); });
             socket.On(Socket.EVENT_CONNECT_ERROR, data => { if (socket == IoSocket) OnSocketConnectError(data); });
             socket.On(Socket.EVENT_CONNECT_TIMEOUT, data => { if (socket == IoSocket) OnSocketConnectError(data); });
-            socket.On(Socket.EVENT_DISCONNECT, data => { if (socket == IoSocket) OnSocketDisconnect(data); });
+            socket.On(Socket.EVENT_DISCONNECT, data => { if (socket == IoSocket) OnSocketClosed(data); });
         }
+
+        /// <summary>
+        /// The socket's disconnect event, with its reason.
+        /// </summary>
+        protected virtual void OnSocketClosed(object reason) => OnSocketDisconnect(reason);
 
         protected abstract void OnSocketConnect();
 
