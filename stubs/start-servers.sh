@@ -59,7 +59,8 @@ echo $! > "$run/servers.pid"
 [ -d "$here/sio-servers/node_modules" ] || npm ci --prefix "$here/sio-servers" --no-audit --no-fund >/dev/null
 nohup node "$here/sio-servers/relay.js" "${RELAY_PORT:-3000}" >"$run/relay.log" 2>&1 &
 echo $! > "$run/relay.pid"
-nohup node "$here/sio-servers/mbs.js" "${MBS_PORT:-3001}" >"$run/mbs.log" 2>&1 &
+MBS_ACCOUNTS="$here/sio-servers/data/accounts.json" MBS_SETTINGS="$here/sio-servers/data/settings.json" \
+    nohup node "$here/sio-servers/mbs.js" "${MBS_PORT:-3001}" >"$run/mbs.log" 2>&1 &
 echo $! > "$run/mbs.pid"
 
 up() { (exec 3<>/dev/tcp/127.0.0.1/"$1") 2>/dev/null; }

@@ -181,36 +181,59 @@ public class UnattendedAccessTests
         }
     }
 
+    /// <summary>
+    /// What the MBS stand-in's operator side (POST /invoke) gets back from the machine for an
+    /// ExecuteCommand, asked until the machine has registered.
+    /// </summary>
+    private static JObject ExecuteCommand(string commandName, JObject arguments)
+    {
+        using var http = new HttpClient();
+        var request = new JObject { ["method"] = "ExecuteCommand", ["args"] = new JObject { ["commandName"] = commandName, ["arguments"] = arguments.ToString() } };
+        for (var i = 0; i < 40; i++)
+        {
+            var response = http.PostAsync($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ManagedConfig.ConnectConfig.Port}/invoke",
+                new StringContent(request.ToString(), Encoding.UTF8, "application/json")).Result;
+            var answer = JObject.Parse(response.Content.ReadAsStringAsync().Result);
+            if (answer["callId"] != null)
+                return JObject.Parse((string)(answer["result"] ?? answer["error"]));
+            Thread.Sleep(500);
+        }
+        throw new TimeoutException("the machine did not register with the MBS stand-in");
+    }
+
+    private static JObject Credentials(string password) =>
+        new JObject { ["Credentials"] = new JObject { ["Login"] = "admin@customer.example", ["Pass"] = password } };
+
     [Fact]
-    public void ServiceRegistersWithTheMbsAndAnswersItsInvocations()
+    public void ServiceRegistersWithTheMbsAndAnAccountEditSignsInAndImportsTheAccountsSettings()
     {
         var restore = SaveSettings();
         var config = RaConfig.Instance;
         config.ManagedSystemConfig.ProviderId = Guid.NewGuid().ToString();
         config.ManagedSystemConfig.IsActive = true;
         config.ServerConfig.PreventIncomingConnection = false;
+        config.ServerConfig.JoinSessionMode = JoinSessionMode.UserConfirmation;
         config.AppConfig.ManagedConfig.ConnectConfig.Host = "127.0.0.1";
         config.AppConfig.ManagedConfig.ConnectConfig.Port = Port("MBS_PORT", 3001);
 
         RaManagedSystem.Instance.OnStart();
         try
         {
-            using var http = new HttpClient();
-            JObject answer = null;
-            // The stand-in sends the invocation to the machine that registered, once there is one.
-            for (var i = 0; i < 40 && answer?["callId"] == null; i++)
-            {
-                var response = http.PostAsync($"http://127.0.0.1:{config.AppConfig.ManagedConfig.ConnectConfig.Port}/invoke",
-                    new StringContent("{\"method\":\"NoSuchMethod\"}", Encoding.UTF8, "application/json")).Result;
-                answer = JObject.Parse(response.Content.ReadAsStringAsync().Result);
-                if (answer["callId"] == null) Thread.Sleep(500);
-            }
+            Assert.Equal("Invalid request ID", (string)ExecuteCommand("GetAsyncResult", new JObject { ["RequestId"] = "unknown" })["ErrorMessage"]);
+            // A sign-in cancels the settings download that the registration started; that one starts first.
+            Thread.Sleep(500);
+            Assert.Equal("Method execution failed", (string)ExecuteCommand("EditAccount", Credentials("wrong"))["ErrorMessage"]);
+            Assert.False(RaManagedSystem.Instance.IsAuthorized);
 
-            Assert.Equal("Unknown method", (string)answer["error"]);
+            Assert.Equal(0, (int)ExecuteCommand("EditAccount", Credentials("stand-in-password"))["ResultCode"]);
+            Assert.True(RaManagedSystem.Instance.IsAuthorized);
+            // The account prescribes PIN-only joining (stubs/sio-servers/data/settings.json).
+            Assert.True(Service.WaitUntil(() => config.ServerConfig.JoinSessionMode == JoinSessionMode.PinCodeOnly));
         }
         finally
         {
             RaManagedSystem.Instance.OnStop();
+            File.Delete(GalroLio.Common.ManagedSystem.MsTokensManager.FileName());
             restore();
         }
     }

@@ -7,7 +7,7 @@
 //    "rm-invoke:response" (the operator's side, for trying commands by hand).
 //  - POST /oauth2/token: password grant against the accounts in the JSON file MBS_ACCOUNTS
 //    ({"login": "password"}; none: every sign-in is refused), refresh_token grant for tokens it issued.
-//  - POST /api/client/start (bearer token), POST /api/client/auth-lost: recorded.
+//  - POST /api/client/start (with a bearer token once signed in), POST /api/client/auth-lost: recorded.
 //  - GET /api/settings/metadata, /api/settings (bearer token): the JSON file MBS_SETTINGS; 404 without it.
 //   node mbs.js [port]        (default 3001; MBS_PORT also sets it)
 const http = require("http");
@@ -55,8 +55,14 @@ const httpServer = http.createServer(async (req, res) => {
       return issue(res, refreshTokens.get(form.get("refresh_token")));
     return send(res, 400, { error: "invalid_grant", error_description: "sign-in refused" });
   }
-  if (route === "POST /api/client/start") return bearer(req) ? send(res, 200, {}) : send(res, 401, { error: "unauthorized" });
-  if (route === "POST /api/client/auth-lost") return send(res, 200, {});
+  if (route === "POST /api/client/start") {
+    log("client start", bearer(req) ? `signed in as ${bearer(req)}` : "not signed in", body);
+    return send(res, 200, {});
+  }
+  if (route === "POST /api/client/auth-lost") {
+    log("auth lost", body);
+    return send(res, 200, {});
+  }
   if (route === "GET /api/settings/metadata" || route === "GET /api/settings") {
     if (!bearer(req)) return send(res, 401, { error: "unauthorized" });
     if (!process.env.MBS_SETTINGS || !fs.existsSync(process.env.MBS_SETTINGS)) return send(res, 404, { error: "no settings" });

@@ -26,9 +26,11 @@ namespace GalroLio.Common.ManagedSystem
         public static Guid? GetOwnerIdFromStorage() =>
             Guid.TryParse(CorpOsObjects.Storage.GetBackupProviderIdExt(), out var ownerId) ? ownerId : null;
 
+        /// <summary>
+        /// Reports that the client started; before the machine is signed in, without a token.
+        /// </summary>
         public void SendClientStart(string accessToken)
         {
-            if (string.IsNullOrEmpty(accessToken)) throw new MsRestException("client start: no valid access token");
             SendAsync("api/client/start", accessToken, ClientInfo()).GetAwaiter().GetResult();
         }
 
