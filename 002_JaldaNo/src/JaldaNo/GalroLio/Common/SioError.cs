@@ -6,9 +6,7 @@ namespace GalroLio.Common
     public enum SioErrorCode
     {
         UNKNOWN,
-        NODE_NOT_FOUND,
-        INVALID_REQUEST,
-        ALREADY_REGISTERED
+        NODE_NOT_FOUND
     }
 
     /// <summary>
