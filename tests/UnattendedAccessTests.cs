@@ -50,7 +50,7 @@ public class UnattendedAccessTests
         {
             _socket = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
                 new IO.Options { ForceNew = true, Reconnection = false, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
-            foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUASTART" })
+            foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUALOG2FAREQ", "SCUASTART" })
                 _socket.On(name, data => _answers.Add((name, (JObject)data)));
         }
 
@@ -61,7 +61,7 @@ public class UnattendedAccessTests
         {
             Assert.True(_answers.TryTake(out var answer, timeoutMs), name);
             Assert.Equal((name, ClientId), (answer.Event, (string)answer.Data["clientId"]));
-            return (byte[])answer.Data["data"];
+            return answer.Data["data"]?.ToObject<byte[]>();
         }
 
         /// <summary>
@@ -114,6 +114,8 @@ public class UnattendedAccessTests
         config.ServerConfig.UnattendedAccessEnabled = true;
         config.ServerConfig.IsEncryptionRequired = true;
         config.ServerConfig.Id = null;
+        config.ServerConfig.TwoFa.Enabled = true;
+        config.ServerConfig.TwoFa.SecretCode = "JBSWY3DPEHPK3PXP";
         config.AppConfig.ServerConnectConfig.Host = "127.0.0.1";
         config.AppConfig.ServerConnectConfig.Port = Port("RELAY_PORT", 3000);
         // As the service does at its start.
@@ -130,7 +132,7 @@ public class UnattendedAccessTests
     }
 
     [Fact]
-    public void ServiceRegistersWithTheRelayAndConfirmsAnEncryptedUnattendedAccessRequest()
+    public void ServiceRegistersWithTheRelayAndConfirmsAnEncryptedUnattendedAccessRequestAfterItsTwoFactorCode()
     {
         var stop = StartWithRelay();
         using var client = new RelayClient();
@@ -149,10 +151,21 @@ public class UnattendedAccessTests
             request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
             client.Send("SCUAREQ", Encrypt(sessionKey, request.Data()));
 
-            // No password is set and nobody is logged on here: confirmed at once.
-            var response = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUARESP", 10000)));
-            Assert.True(response.GetBool());
-            Assert.Equal(RaUaErrorCode.Success, (RaUaErrorCode)response.GetInt());
+            // 2FA is on: the service asks for the code; a wrong one is refused, the current one confirms
+            // at once (no password is set, nobody is logged on here).
+            Assert.Null(client.Next("SCUALOG2FAREQ", 10000));
+            (bool, RaUaErrorCode) SendCode(string code)
+            {
+                var login = new ByteArrayBuilder();
+                login.AppendString(client.ClientId, typeof(byte));
+                login.AppendString(code, typeof(byte));
+                client.Send("SCUALOG2FARESP", Encrypt(sessionKey, login.Data()));
+                var response = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUARESP", 10000)));
+                return (response.GetBool(), (RaUaErrorCode)response.GetInt());
+            }
+            var totp = new OtpNet.Totp(OtpNet.Base32Encoding.ToBytes(RaConfig.Instance.ServerConfig.TwoFa.SecretCode));
+            Assert.Equal((false, RaUaErrorCode.Invalid2FaCode), SendCode(((int.Parse(totp.ComputeTotp()) + 500000) % 1000000).ToString("D6")));
+            Assert.Equal((true, RaUaErrorCode.Success), SendCode(totp.ComputeTotp()));
             // The app is started in the user's session or on the login screen; this machine has neither.
             var start = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUASTART", 20000)));
             Assert.False(start.GetBool());
