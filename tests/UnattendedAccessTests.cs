@@ -42,16 +42,30 @@ public class UnattendedAccessTests
     /// </summary>
     private sealed class RelayClient : IDisposable
     {
-        private readonly Socket _socket;
+        private Socket _socket;
         private readonly BlockingCollection<(string Event, JObject Data)> _answers = new();
         public readonly string ClientId = Guid.NewGuid().ToString("N");
 
+        /// <summary>
+        /// SocketIoClientDotNet now and then leaves a new socket unconnected until its timeout; like the
+        /// service's reconnection, the client then tries again.
+        /// </summary>
         public RelayClient()
         {
-            _socket = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
-                new IO.Options { ForceNew = true, Reconnection = false, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
-            foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUALOG2FAREQ", "SCUASTART" })
-                _socket.On(name, data => _answers.Add((name, (JObject)data)));
+            for (var attempt = 0; attempt < 5; attempt++)
+            {
+                var connected = new ManualResetEventSlim();
+                _socket = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
+                    new IO.Options { ForceNew = true, Reconnection = false, AutoConnect = false, Timeout = 3000, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
+                _socket.On(Socket.EVENT_CONNECT, () => connected.Set());
+                foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUALOG2FAREQ", "SCUASTART" })
+                    _socket.On(name, data => _answers.Add((name, (JObject)data)));
+                _socket.Connect();
+                if (connected.Wait(4000)) return;
+                _socket.Off();
+                _socket.Close();
+            }
+            throw new TimeoutException("no connection to the relay stand-in");
         }
 
         public void Send(string name, byte[] data) =>
@@ -118,12 +132,14 @@ public class UnattendedAccessTests
         config.ServerConfig.TwoFa.SecretCode = "JBSWY3DPEHPK3PXP";
         config.AppConfig.ServerConnectConfig.Host = "127.0.0.1";
         config.AppConfig.ServerConnectConfig.Port = Port("RELAY_PORT", 3000);
+        // A connect that the socket library leaves hanging ends after this, and the service tries again.
+        config.AppConfig.ServerConnectConfig.TimeoutSeconds = 5;
         // As the service does at its start.
         CommonOsObjects.Sync.Config(RaFolders.SyncPath());
         RaRsaEncryptions.Instance.Init();
         UnattendedAccess.Instance.OnStart();
         // The relay knows no empty id: the service takes a new one and registers again.
-        Assert.True(Service.WaitUntil(() => config.ServerConfig.Id?.Length == 9));
+        Assert.True(Service.WaitUntil(() => config.ServerConfig.Id?.Length == 9, 30000));
         return () =>
         {
             UnattendedAccess.Instance.OnStop(false);
@@ -228,6 +244,7 @@ public class UnattendedAccessTests
         config.ServerConfig.JoinSessionMode = JoinSessionMode.UserConfirmation;
         config.AppConfig.ManagedConfig.ConnectConfig.Host = "127.0.0.1";
         config.AppConfig.ManagedConfig.ConnectConfig.Port = Port("MBS_PORT", 3001);
+        config.AppConfig.ManagedConfig.ConnectConfig.TimeoutSeconds = 5;
 
         RaManagedSystem.Instance.OnStart();
         try
