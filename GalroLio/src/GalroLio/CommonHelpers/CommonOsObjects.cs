@@ -23,6 +23,19 @@ namespace GalroLio.CommonHelpers
             App.Dispose();
         }
 
+        internal static bool ProcessIsRunning(int pid)
+        {
+            try
+            {
+                using var process = Process.GetProcessById(pid);
+                return !process.HasExited;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         /// <summary>
         /// Named events are files under the folder given to Config: an event is set while its file
         /// exists and the process that set it runs, so a crashed owner leaves no set event behind.
@@ -71,18 +84,6 @@ namespace GalroLio.CommonHelpers
                 return true;
             }
 
-            private static bool ProcessIsRunning(int pid)
-            {
-                try
-                {
-                    using var process = Process.GetProcessById(pid);
-                    return !process.HasExited;
-                }
-                catch (ArgumentException)
-                {
-                    return false;
-                }
-            }
         }
 
         private class FileSyncEvent : ISyncEvent
@@ -146,46 +147,52 @@ namespace GalroLio.CommonHelpers
 
         public class SysStateObjects
         {
-            public DateTime GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
+            public DateTime? GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
 
             /// <summary>
-            /// Waking the machine is the OS's power API (Windows, macOS IOKit); here it is only logged.
+            /// On macOS a wake power event (MacOsApi.PowerManagement); elsewhere the OS's power API
+            /// isn't called and the request is only logged.
             /// </summary>
             public void WakeupComputer(string reason)
             {
                 Log.AppLog.Instance.Notice("RA_OS", $"WakeupComputer({reason})");
+                if (OperatingSystem.IsMacOS())
+                    MacOsApi.PowerManagement.WakeupComputer();
             }
 
             /// <summary>
-            /// Checking a user's OS password needs the OS's logon API (Windows LogonUser, macOS
-            /// OpenDirectory); without it no credentials are taken as valid.
+            /// On macOS the directory service checks the password (MacOsApi.CredentialVerifier); the
+            /// Windows logon API isn't called, so there no credentials are taken as valid.
             /// </summary>
-            public bool ValidateUserCredentials(string userName, string password, bool withDomain) => false;
+            public bool ValidateUserCredentials(string userName, string password, bool withDomain) =>
+                OperatingSystem.IsMacOS() && MacOsApi.CredentialVerifier.CheckCredentials(userName, password);
 
             /// <summary>
             /// A session is alive while its leading process runs (on macOS a session id is the pid of
             /// its loginwindow).
             /// </summary>
-            public bool UserSessionIsAlive(int sessionId)
-            {
-                try
-                {
-                    using var process = Process.GetProcessById(sessionId);
-                    return !process.HasExited;
-                }
-                catch (ArgumentException)
-                {
-                    return false;
-                }
-            }
+            public bool UserSessionIsAlive(int sessionId) => ProcessIsRunning(sessionId);
         }
 
         public class SysConfigObjects
         {
             /// <summary>
-            /// Whether the OS logs a user on by itself at boot (a Windows registry setting); off here.
+            /// Whether the OS logs a user on by itself at boot: Winlogon's AutoAdminLogon on Windows,
+            /// loginwindow's autoLoginUser on macOS; never elsewhere.
             /// </summary>
-            public bool AutoLogonMode => false;
+            public bool AutoLogonMode
+            {
+                get
+                {
+                    if (OperatingSystem.IsWindows())
+                    {
+                        using var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Windows NT\CurrentVersion\Winlogon");
+                        return key?.GetValue("AutoAdminLogon")?.ToString() == "1";
+                    }
+                    return OperatingSystem.IsMacOS() &&
+                           !string.IsNullOrEmpty(new MacOsApi.PList("/Library/Preferences/com.apple.loginwindow.plist").GetString("autoLoginUser"));
+                }
+            }
         }
     }
 }

@@ -1,30 +1,21 @@
 using System;
 using System.Net.Sockets;
-using System.Threading;
 using JaldaNo;
-using Quobject.SocketIoClientDotNet.Client;
 
 namespace GalroLio.Common
 {
     /// <summary>
     /// A connection to the socket.io relay that the configuration names (AppConfig.ServerConnectConfig),
-    /// or to the node that the relay assigned, with its registration state. With the ping-timeout
-    /// watch on, a connection that has heard nothing from the relay for longer than the relay's ping
-    /// timeout is reported through OnSocketExpectingPingTimeout.
+    /// or to the node that the relay assigned, with its registration state. In prevent-ping-timeout
+    /// mode a connection that the relay dropped for a missed ping (a sleeping timer, as macOS does
+    /// to daemons) is reported through OnSocketExpectingPingTimeout, so that the owner replaces it.
     /// </summary>
     public abstract class RaSioBase : SioCore, IDisposable
     {
-        private static readonly TimeSpan PingTimeout = TimeSpan.FromSeconds(60);
-
         private readonly bool _clientMode;
-        private Timer _pingWatch;
-        private DateTime _lastHeardUtc;
+        private volatile bool _preventPingTimeout;
 
         public SioState State { get; private set; } = SioState.Initial;
-
-        public string StateError { get; private set; } = string.Empty;
-
-        public event Action<SioState, string> StateChanged;
 
         protected RaSioBase(bool clientMode, string clsName) : base(clsName)
         {
@@ -40,11 +31,13 @@ namespace GalroLio.Common
 
         public void Disconnect() => Disconnect(string.Empty);
 
+        /// <summary>
+        /// A state reached through an error (a refusal, a disconnect's reason) logs the error.
+        /// </summary>
         protected void SetState(SioState state, string error)
         {
             State = state;
-            StateError = error ?? string.Empty;
-            StateChanged?.Invoke(state, StateError);
+            if (!string.IsNullOrEmpty(error)) Logger.Notice($"{Cls(nameof(SetState))}({state}): {error}");
         }
 
         public void UpdateServerUri(RaNodeLocation location)
@@ -63,23 +56,15 @@ namespace GalroLio.Common
 
         protected void SetPreventPingTimeoutMode(bool on)
         {
-            _pingWatch?.Dispose();
-            _pingWatch = null;
-            if (!on) return;
-            _lastHeardUtc = DateTime.UtcNow;
-            _pingWatch = new Timer(_ =>
-            {
-                if (State == SioState.Initial || DateTime.UtcNow - _lastHeardUtc <= PingTimeout) return;
-                _lastHeardUtc = DateTime.UtcNow;
-                OnSocketExpectingPingTimeout();
-            }, null, PingTimeout, TimeSpan.FromSeconds(10));
+            _preventPingTimeout = on;
         }
 
-        protected override void IoSocketEventHandlersInit()
+        protected override void OnSocketClosed(object reason)
         {
-            base.IoSocketEventHandlersInit();
-            IoSocket.On(Socket.EVENT_PONG, () => _lastHeardUtc = DateTime.UtcNow);
-            IoSocket.On(Socket.EVENT_MESSAGE, () => _lastHeardUtc = DateTime.UtcNow);
+            if (_preventPingTimeout && (reason as string) == "ping timeout")
+                OnSocketExpectingPingTimeout();
+            else
+                base.OnSocketClosed(reason);
         }
 
         protected virtual void OnSocketExpectingPingTimeout()
@@ -94,7 +79,6 @@ namespace GalroLio.Common
 
         protected virtual void Dispose(bool disposing)
         {
-            SetPreventPingTimeoutMode(false);
             CloseSocket();
         }
     }

@@ -1,0 +1,270 @@
+using System.Collections.Concurrent;
+using System.Net.Http;
+using System.Security.Cryptography;
+using System.Text;
+using GalroLio.Common;
+using GalroLio.CommonHelpers;
+using JaldaNo;
+using Newtonsoft.Json.Linq;
+using Quobject.SocketIoClientDotNet.Client;
+using Xunit;
+
+namespace GalroLio.Tests;
+
+/// <summary>
+/// The service registers with the relay and the MBS stand-ins (stubs/start-servers.sh; ports 3000
+/// and 3001 unless RELAY_PORT / MBS_PORT say otherwise) through its own UnattendedAccess and
+/// RaManagedSystem.
+/// </summary>
+public class UnattendedAccessTests
+{
+    private static int Port(string variable, int port) => int.TryParse(Environment.GetEnvironmentVariable(variable), out var p) ? p : port;
+
+    /// <summary>
+    /// The settings as they were before the test changed them, in memory and in the file (the
+    /// service saves a new id), for the tests after it.
+    /// </summary>
+    private static Action SaveSettings()
+    {
+        var json = Newtonsoft.Json.JsonConvert.SerializeObject(RaConfig.Instance);
+        var file = File.Exists(RaConfig.FileFullName()) ? File.ReadAllText(RaConfig.FileFullName()) : null;
+        return () =>
+        {
+            Newtonsoft.Json.JsonConvert.PopulateObject(json, RaConfig.Instance,
+                new Newtonsoft.Json.JsonSerializerSettings { ObjectCreationHandling = Newtonsoft.Json.ObjectCreationHandling.Replace });
+            if (file != null) File.WriteAllText(RaConfig.FileFullName(), file);
+            else File.Delete(RaConfig.FileFullName());
+        };
+    }
+
+    /// <summary>
+    /// A client of the relay: it addresses the service by its id and keeps what comes back.
+    /// </summary>
+    private sealed class RelayClient : IDisposable
+    {
+        private Socket _socket;
+        private readonly BlockingCollection<(string Event, JObject Data)> _answers = new();
+        public readonly string ClientId = Guid.NewGuid().ToString("N");
+
+        /// <summary>
+        /// SocketIoClientDotNet now and then leaves a new socket unconnected until its timeout; like the
+        /// service's reconnection, the client then tries again.
+        /// </summary>
+        public RelayClient()
+        {
+            for (var attempt = 0; attempt < 5; attempt++)
+            {
+                var connected = new ManualResetEventSlim();
+                _socket = IO.Socket($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ServerConnectConfig.Port}/",
+                    new IO.Options { ForceNew = true, Reconnection = false, AutoConnect = false, Timeout = 3000, Transports = System.Collections.Immutable.ImmutableList.Create("websocket"), Query = new Dictionary<string, string> { ["role"] = "client" } });
+                _socket.On(Socket.EVENT_CONNECT, () => connected.Set());
+                foreach (var name in new[] { "SCKEYRESP", "SCUARESP", "SCUALOG2FAREQ", "SCUASTART" })
+                    _socket.On(name, data => _answers.Add((name, (JObject)data)));
+                _socket.Connect();
+                if (connected.Wait(4000)) return;
+                _socket.Off();
+                _socket.Close();
+            }
+            throw new TimeoutException("no connection to the relay stand-in");
+        }
+
+        public void Send(string name, byte[] data) =>
+            _socket.Emit(name, new JObject { ["serverId"] = RaConfig.Instance.ServerConfig.Id, ["clientId"] = ClientId, ["data"] = data });
+
+        public byte[] Next(string name, int timeoutMs)
+        {
+            Assert.True(_answers.TryTake(out var answer, timeoutMs), name);
+            Assert.Equal((name, ClientId), (answer.Event, (string)answer.Data["clientId"]));
+            return answer.Data["data"]?.ToObject<byte[]>();
+        }
+
+        /// <summary>
+        /// SCKEYREQ with the encrypted session key, asked until the service has registered its id
+        /// and answers.
+        /// </summary>
+        public (bool Result, RaUaErrorCode Code) KeyExchange(byte[] encryptedKey)
+        {
+            var request = new ByteArrayBuilder();
+            request.AppendString(ClientId, typeof(byte));
+            request.AppendBytes(encryptedKey, typeof(int));
+            for (var i = 0; i < 40 && _answers.Count == 0; i++)
+            {
+                Send("SCKEYREQ", request.Data());
+                Thread.Sleep(500);
+            }
+            var reply = new ByteArrayExtractor(Next("SCKEYRESP", 0));
+            var result = reply.GetBool();
+            reply.GetString(typeof(int));
+            return (result, (RaUaErrorCode)reply.GetInt());
+        }
+
+        public void Dispose() => _socket.Disconnect();
+    }
+
+    /// <summary>
+    /// The session-key encryption as the client does it: nonce (12) | tag (16) | cipher text.
+    /// </summary>
+    private static byte[] Encrypt(byte[] key, byte[] data)
+    {
+        var result = new byte[28 + data.Length];
+        RandomNumberGenerator.Fill(result.AsSpan(0, 12));
+        using var aes = new AesGcm(key, 16);
+        aes.Encrypt(result.AsSpan(0, 12), data, result.AsSpan(28), result.AsSpan(12, 16));
+        return result;
+    }
+
+    private static byte[] Decrypt(byte[] key, byte[] data)
+    {
+        var result = new byte[data.Length - 28];
+        using var aes = new AesGcm(key, 16);
+        aes.Decrypt(data.AsSpan(0, 12), data.AsSpan(28), data.AsSpan(12, 16), result);
+        return result;
+    }
+
+    private static Action StartWithRelay()
+    {
+        var restore = SaveSettings();
+        var config = RaConfig.Instance;
+        config.ServerConfig.UnattendedAccessEnabled = true;
+        config.ServerConfig.IsEncryptionRequired = true;
+        config.ServerConfig.Id = null;
+        config.ServerConfig.TwoFa.Enabled = true;
+        config.ServerConfig.TwoFa.SecretCode = "JBSWY3DPEHPK3PXP";
+        config.AppConfig.ServerConnectConfig.Host = "127.0.0.1";
+        config.AppConfig.ServerConnectConfig.Port = Port("RELAY_PORT", 3000);
+        // A connect that the socket library leaves hanging ends after this, and the service tries again.
+        config.AppConfig.ServerConnectConfig.TimeoutSeconds = 5;
+        // As the service does at its start.
+        CommonOsObjects.Sync.Config(RaFolders.SyncPath());
+        RaRsaEncryptions.Instance.Init();
+        UnattendedAccess.Instance.OnStart();
+        // The relay knows no empty id: the service takes a new one and registers again.
+        Assert.True(Service.WaitUntil(() => config.ServerConfig.Id?.Length == 9, 30000));
+        return () =>
+        {
+            UnattendedAccess.Instance.OnStop(false);
+            restore();
+        };
+    }
+
+    [Fact]
+    public void ServiceRegistersWithTheRelayAndConfirmsAnEncryptedUnattendedAccessRequestAfterItsTwoFactorCode()
+    {
+        var stop = StartWithRelay();
+        using var client = new RelayClient();
+        try
+        {
+            using var rsa = RSA.Create();
+            rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(false)), out _);
+            var sessionKey = RandomNumberGenerator.GetBytes(32);
+            Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(rsa.Encrypt(sessionKey, RSAEncryptionPadding.OaepSHA256)));
+
+            var request = new ByteArrayBuilder();
+            request.AppendString(client.ClientId, typeof(byte));
+            request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
+            request.AppendString(string.Empty, typeof(short));
+            request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
+            request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
+            client.Send("SCUAREQ", Encrypt(sessionKey, request.Data()));
+
+            // 2FA is on: the service asks for the code; a wrong one is refused, the current one confirms
+            // at once (no password is set, nobody is logged on here).
+            Assert.Null(client.Next("SCUALOG2FAREQ", 10000));
+            (bool, RaUaErrorCode) SendCode(string code)
+            {
+                var login = new ByteArrayBuilder();
+                login.AppendString(client.ClientId, typeof(byte));
+                login.AppendString(code, typeof(byte));
+                client.Send("SCUALOG2FARESP", Encrypt(sessionKey, login.Data()));
+                var response = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUARESP", 10000)));
+                return (response.GetBool(), (RaUaErrorCode)response.GetInt());
+            }
+            var totp = new OtpNet.Totp(OtpNet.Base32Encoding.ToBytes(RaConfig.Instance.ServerConfig.TwoFa.SecretCode));
+            Assert.Equal((false, RaUaErrorCode.Invalid2FaCode), SendCode(((int.Parse(totp.ComputeTotp()) + 500000) % 1000000).ToString("D6")));
+            Assert.Equal((true, RaUaErrorCode.Success), SendCode(totp.ComputeTotp()));
+            // The app is started in the user's session or on the login screen; this machine has neither.
+            var start = new ByteArrayExtractor(Decrypt(sessionKey, client.Next("SCUASTART", 20000)));
+            Assert.False(start.GetBool());
+            Assert.Equal(RaUaErrorCode.SessionNotFound, (RaUaErrorCode)start.GetInt());
+        }
+        finally
+        {
+            stop();
+        }
+    }
+
+    [Fact]
+    public void KeyExchangeIsRefusedWithoutAKeyOrWithAKeyForAnotherService()
+    {
+        var stop = StartWithRelay();
+        try
+        {
+            using var other = RSA.Create(2048);
+            using var client = new RelayClient();
+            Assert.Equal((false, RaUaErrorCode.NoValidEncryptionKey), client.KeyExchange(Array.Empty<byte>()));
+            Assert.Equal((false, RaUaErrorCode.NoValidEncryptionKey), client.KeyExchange(other.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256)));
+        }
+        finally
+        {
+            stop();
+        }
+    }
+
+    /// <summary>
+    /// What the MBS stand-in's operator side (POST /invoke) gets back from the machine for an
+    /// ExecuteCommand, asked until the machine has registered.
+    /// </summary>
+    private static JObject ExecuteCommand(string commandName, JObject arguments)
+    {
+        using var http = new HttpClient();
+        var request = new JObject { ["method"] = "ExecuteCommand", ["args"] = new JObject { ["commandName"] = commandName, ["arguments"] = arguments.ToString() } };
+        for (var i = 0; i < 40; i++)
+        {
+            var response = http.PostAsync($"http://127.0.0.1:{RaConfig.Instance.AppConfig.ManagedConfig.ConnectConfig.Port}/invoke",
+                new StringContent(request.ToString(), Encoding.UTF8, "application/json")).Result;
+            var answer = JObject.Parse(response.Content.ReadAsStringAsync().Result);
+            if (answer["callId"] != null)
+                return JObject.Parse((string)(answer["result"] ?? answer["error"]));
+            Thread.Sleep(500);
+        }
+        throw new TimeoutException("the machine did not register with the MBS stand-in");
+    }
+
+    private static JObject Credentials(string password) =>
+        new JObject { ["Credentials"] = new JObject { ["Login"] = "admin@customer.example", ["Pass"] = password } };
+
+    [Fact]
+    public void ServiceRegistersWithTheMbsAndAnAccountEditSignsInAndImportsTheAccountsSettings()
+    {
+        var restore = SaveSettings();
+        var config = RaConfig.Instance;
+        config.ManagedSystemConfig.ProviderId = Guid.NewGuid().ToString();
+        config.ManagedSystemConfig.IsActive = true;
+        config.ServerConfig.PreventIncomingConnection = false;
+        config.ServerConfig.JoinSessionMode = JoinSessionMode.UserConfirmation;
+        config.AppConfig.ManagedConfig.ConnectConfig.Host = "127.0.0.1";
+        config.AppConfig.ManagedConfig.ConnectConfig.Port = Port("MBS_PORT", 3001);
+        config.AppConfig.ManagedConfig.ConnectConfig.TimeoutSeconds = 5;
+
+        RaManagedSystem.Instance.OnStart();
+        try
+        {
+            Assert.Equal("Invalid request ID", (string)ExecuteCommand("GetAsyncResult", new JObject { ["RequestId"] = "unknown" })["ErrorMessage"]);
+            // A sign-in cancels the settings download that the registration started; that one starts first.
+            Thread.Sleep(500);
+            Assert.Equal("Method execution failed", (string)ExecuteCommand("EditAccount", Credentials("wrong"))["ErrorMessage"]);
+            Assert.False(RaManagedSystem.Instance.IsAuthorized);
+
+            Assert.Equal(0, (int)ExecuteCommand("EditAccount", Credentials("stand-in-password"))["ResultCode"]);
+            Assert.True(RaManagedSystem.Instance.IsAuthorized);
+            // The account prescribes PIN-only joining (stubs/sio-servers/data/settings.json).
+            Assert.True(Service.WaitUntil(() => config.ServerConfig.JoinSessionMode == JoinSessionMode.PinCodeOnly));
+        }
+        finally
+        {
+            RaManagedSystem.Instance.OnStop();
+            File.Delete(GalroLio.Common.ManagedSystem.MsTokensManager.FileName());
+            restore();
+        }
+    }
+}
