@@ -53,14 +53,16 @@ public class LogTests : IDisposable
         AppLog.Instance.Init(file, null);
         AppLog.Instance.LoggingLevel = LoggingLevel.Info;
         AppLog.Instance.FileBackupsCount = 2;
-        for (int round = 1; round <= 4; round++)
+        AppLog.Instance.Info("SRC", "round 1 " + new string('x', 200));
+        LogBase writer = Writer();
+        writer.FileMaxLength = 100;
+        Thread.Sleep(400);
+        for (int round = 2; round <= 4; round++)
         {
-            AppLog.Instance.Info("SRC", $"round {round} " + new string('x', 200));
-            LogBase writer = Writer();
-            writer.FileMaxLength = 100;
             // The size is checked at most every 10 minutes: make the last check older than that.
             typeof(LogBase).GetField("_lastRollingCheckTime", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(writer, DateTime.Now.AddMinutes(-11));
+            AppLog.Instance.Info("SRC", $"round {round} " + new string('x', 200));
             Thread.Sleep(400);
         }
         AppLog.Instance.Stop();
