@@ -94,6 +94,7 @@ namespace JaldaNo
         // The watcher is stopped first so further deletion events cannot start a second uninstall.
         StopUninstallControl();
         Logger.Notice($"{ClsName}.OnAppDeleted: start uninstall process");
+        ServiceState.Instance.UninstallInProgress = true;
         new AppInstaller().UninstallAsync((AppInstaller.CloseAppDelegate)null);
       }
     }

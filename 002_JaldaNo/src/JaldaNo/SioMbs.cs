@@ -614,7 +614,11 @@ namespace JaldaNo
                 // default in InstallAppParametersExt.
                 var installAppParametersExt = new InstallAppParametersExt();
 
-                var asyncInstallCommand = new Func<Task<AppInstallerResult>>(() => new AppInstaller().UninstallAsync(UnattendedAccess.Instance.SendServerDisconnectCommand));
+                var asyncInstallCommand = new Func<Task<AppInstallerResult>>(() =>
+                {
+                    ServiceState.Instance.UninstallInProgress = true;
+                    return new AppInstaller().UninstallAsync(UnattendedAccess.Instance.SendServerDisconnectCommand);
+                });
                 ExecuteInstallCommand(jData, installAppParametersExt, asyncInstallCommand);
             }
             catch (Exception e)
