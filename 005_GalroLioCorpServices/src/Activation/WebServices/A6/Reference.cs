@@ -316,6 +316,43 @@ namespace GalroLio.CorpServices.Activation.WebServices.A6 {
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
+#if REPEATED_SOAP_BLOCK // a repeat of the Activation6Soap contract that A6/Activation6Soap.cs holds: kept out of the build
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://vendor.example/", ConfigurationName="GalroLio.CorpServices.Activation.WebServices.A6.Activation6Soap")]
+    public interface Activation6Soap {
+        
+        // CODEGEN: Generating message contract since the operation ActivateLicense is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/ActivateLicense", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        ActivateLicenseResponse ActivateLicense(ActivateLicenseRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/ReleaseLicenseActivation", ReplyAction="*")]
+        int ReleaseLicenseActivation(string code, string comment);
+        
+        // CODEGEN: Generating message contract since the operation RequestTrialLicense is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/RequestTrialLicense", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        RequestTrialLicenseResponse RequestTrialLicense(RequestTrialLicenseRequest request);
+        
+        // CODEGEN: Generating message contract since the operation RequestFreewareLicense is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/RequestFreewareLicense", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        RequestFreewareLicenseResponse RequestFreewareLicense(RequestFreewareLicenseRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/ActivateLicense", ReplyAction="*")]
+        System.Threading.Tasks.Task<ActivateLicenseResponse> ActivateLicenseAsync(ActivateLicenseRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/ReleaseLicenseActivation", ReplyAction="*")]
+        System.Threading.Tasks.Task<int> ReleaseLicenseActivationAsync(string code, string comment);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/RequestTrialLicense", ReplyAction="*")]
+        System.Threading.Tasks.Task<RequestTrialLicenseResponse> RequestTrialLicenseAsync(RequestTrialLicenseRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://vendor.example/RequestFreewareLicense", ReplyAction="*")]
+        System.Threading.Tasks.Task<RequestFreewareLicenseResponse> RequestFreewareLicenseAsync(RequestFreewareLicenseRequest request);
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
+#endif
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     public class Activation6SoapClient : System.ServiceModel.ClientBase<Activation6Soap>, Activation6Soap {
         

@@ -120,6 +120,51 @@ namespace GalroLio.CorpServices.Activation.WebServices.A7 {
             this.RequestFreewareResult = RequestFreewareResult;
             this.errorCode = errorCode;
         }
+#if REPEATED_SOAP_BLOCK // a repeat of the Activation7Soap contract that A7/Activation7Soap.cs holds: kept out of the build
+    }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://www.vendor.example/payment", ConfigurationName="GalroLio.CorpServices.Activation.WebServices.A7.Activation7Soap")]
+    public interface Activation7Soap {
+        
+        // CODEGEN: Generating message contract since the operation ActivateLicense is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/ActivateLicense", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        ActivateLicenseResponse ActivateLicense(ActivateLicenseRequest request);
+        
+        // CODEGEN: Generating message contract since the operation RequestTrial is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestTrial", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        RequestTrialResponse RequestTrial(RequestTrialRequest request);
+        
+        // CODEGEN: Generating message contract since the operation RequestFreewareOp is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestFreewareOp", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        RequestFreewareOpResponse RequestFreewareOp(RequestFreewareOpRequest request);
+        
+        // CODEGEN: Generating message contract since the operation RequestFreeware is neither RPC nor document wrapped.
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestFreeware", ReplyAction="*")]
+        [System.ServiceModel.XmlSerializerFormatAttribute(SupportFaults=true)]
+        RequestFreewareResponse RequestFreeware(RequestFreewareRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/ReleaseLicenseActivation", ReplyAction="*")]
+        int ReleaseLicenseActivation(string code, string comment);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/ActivateLicense", ReplyAction="*")]
+        System.Threading.Tasks.Task<ActivateLicenseResponse> ActivateLicenseAsync(ActivateLicenseRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestTrial", ReplyAction="*")]
+        System.Threading.Tasks.Task<RequestTrialResponse> RequestTrialAsync(RequestTrialRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestFreewareOp", ReplyAction="*")]
+        System.Threading.Tasks.Task<RequestFreewareOpResponse> RequestFreewareOpAsync(RequestFreewareOpRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/RequestFreeware", ReplyAction="*")]
+        System.Threading.Tasks.Task<RequestFreewareResponse> RequestFreewareAsync(RequestFreewareRequest request);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://www.vendor.example/payment/ReleaseLicenseActivation", ReplyAction="*")]
+        System.Threading.Tasks.Task<int> ReleaseLicenseActivationAsync(string code, string comment);
+#endif
     }
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.Tools.ServiceModel.Svcutil", "2.2.0-preview1.23462.5")]
