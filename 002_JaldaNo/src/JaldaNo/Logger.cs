@@ -1,3 +1,5 @@
+using Log = GalroLio.Log;
+
 namespace JaldaNo;
 
 /// <summary>
@@ -11,7 +13,7 @@ internal static class Logger
     #region public functions
     public static void Debug(string message)
     {
-        GalroLio.Log.AppLog.Instance.Debug(Source, message);
+        Log.AppLog.Instance.Debug(Source, message);
     }
 
     /// <summary>
@@ -20,42 +22,42 @@ internal static class Logger
     /// </summary>
     public static void DebugFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.DebugFormat(Source, format, args);
+        Log.AppLog.Instance.DebugFormat(Source, format, args);
     }
 
     public static void Info(string message)
     {
-        GalroLio.Log.AppLog.Instance.Info(Source, message);
+        Log.AppLog.Instance.Info(Source, message);
     }
 
     public static void InfoFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.InfoFormat(Source, format, args);
+        Log.AppLog.Instance.InfoFormat(Source, format, args);
     }
 
     public static void Notice(string message)
     {
-        GalroLio.Log.AppLog.Instance.Notice(Source, message);
+        Log.AppLog.Instance.Notice(Source, message);
     }
 
     public static void NoticeFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.NoticeFormat(Source, format, args);
+        Log.AppLog.Instance.NoticeFormat(Source, format, args);
     }
 
     public static void Warn(string message)
     {
-        GalroLio.Log.AppLog.Instance.Warn(Source, message);
+        Log.AppLog.Instance.Warn(Source, message);
     }
 
     public static void WarnFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.WarnFormat(Source, format, args);
+        Log.AppLog.Instance.WarnFormat(Source, format, args);
     }
 
     public static void Error(string message)
     {
-        GalroLio.Log.AppLog.Instance.Error(Source, message);
+        Log.AppLog.Instance.Error(Source, message);
     }
 
     /// <summary>
@@ -63,27 +65,27 @@ internal static class Logger
     /// </summary>
     public static void Error(string message, Exception exception)
     {
-        GalroLio.Log.AppLog.Instance.Error(Source, message, exception);
+        Log.AppLog.Instance.Error(Source, message, exception);
     }
 
     public static void ErrorFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.ErrorFormat(Source, format, args);
+        Log.AppLog.Instance.ErrorFormat(Source, format, args);
     }
 
     public static void Fatal(string message)
     {
-        GalroLio.Log.AppLog.Instance.Fatal(Source, message);
+        Log.AppLog.Instance.Fatal(Source, message);
     }
 
     public static void Fatal(string message, Exception exception)
     {
-        GalroLio.Log.AppLog.Instance.Fatal(Source, message, exception);
+        Log.AppLog.Instance.Fatal(Source, message, exception);
     }
 
     public static void FatalFormat(string format, params object[] args)
     {
-        GalroLio.Log.AppLog.Instance.FatalFormat(Source, format, args);
+        Log.AppLog.Instance.FatalFormat(Source, format, args);
     }
     #endregion
 }
