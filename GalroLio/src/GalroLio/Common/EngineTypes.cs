@@ -11,9 +11,10 @@ namespace GalroLio.Common
 
     public enum RaSoundState : byte
     {
-        Off,
-        On,
-        Muted
+        Unmuted,
+        Muted,
+        Speaker,
+        RaMuted
     }
 
     [Serializable]

@@ -1,4 +1,5 @@
 using System;
+using GalroLio.Common;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
@@ -21,19 +22,6 @@ namespace GalroLio.CommonHelpers
         public static void Dispose()
         {
             App.Dispose();
-        }
-
-        internal static bool ProcessIsRunning(int pid)
-        {
-            try
-            {
-                using var process = Process.GetProcessById(pid);
-                return !process.HasExited;
-            }
-            catch (ArgumentException)
-            {
-                return false;
-            }
         }
 
         /// <summary>
@@ -64,7 +52,7 @@ namespace GalroLio.CommonHelpers
                 try
                 {
                     var file = EventFile(name);
-                    return File.Exists(file) && int.TryParse(File.ReadAllText(file), out var pid) && ProcessIsRunning(pid);
+                    return File.Exists(file) && int.TryParse(File.ReadAllText(file), out var pid) && pid.IsRunning();
                 }
                 catch (IOException)
                 {
@@ -171,7 +159,7 @@ namespace GalroLio.CommonHelpers
             /// A session is alive while its leading process runs (on macOS a session id is the pid of
             /// its loginwindow).
             /// </summary>
-            public bool UserSessionIsAlive(int sessionId) => ProcessIsRunning(sessionId);
+            public bool UserSessionIsAlive(int sessionId) => sessionId.IsRunning();
         }
 
         public class SysConfigObjects

@@ -71,6 +71,6 @@ namespace GalroLio.Common.Sd
                 Clear(int.Parse(item));
         }
 
-        protected static bool ProcessIsRunning(int pid) => CommonOsObjects.ProcessIsRunning(pid);
+        protected static bool ProcessIsRunning(int pid) => pid.IsRunning();
     }
 }
