@@ -7,7 +7,7 @@ namespace GalroLio.Common
     /// <summary>
     /// The product's own processes and service as OS objects.
     /// </summary>
-    public static class CommonRaOsObjects
+    public static partial class CommonRaOsObjects
     {
         public static readonly RaAppObjects RaApp = new RaAppObjects();
 

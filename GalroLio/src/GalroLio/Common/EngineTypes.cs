@@ -52,10 +52,8 @@ namespace GalroLio.Common
     /// The monitors a session shows and how.
     /// </summary>
     [Serializable]
-    public class ScreenConfig : ToAndFromString<ScreenConfig>
+    public partial class ScreenConfig : ScreenViewConfigBase
     {
-        public int MonitorIndex;
-        public bool AllMonitors;
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ namespace GalroLio.CommonHelpers
     /// The OS objects that every process of the product uses: named events, process marks, delays
     /// and system state.
     /// </summary>
-    public static class CommonOsObjects
+    public static partial class CommonOsObjects
     {
         public static readonly SyncObjects Sync = new SyncObjects();
         public static readonly AppObjects App = new AppObjects();
@@ -133,7 +133,7 @@ namespace GalroLio.CommonHelpers
             public Task DelayTask(int ms) => Task.Delay(ms);
         }
 
-        public class SysStateObjects
+        public partial class SysStateObjects
         {
             public DateTime? GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
 

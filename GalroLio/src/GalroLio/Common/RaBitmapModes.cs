@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// How the screen picture is encoded.
+    /// </summary>
+    public enum BitmapQualityMode : byte
+    {
+        Old,
+        HighQuality,
+        LimitSize,
+        Lossless,
+        HardwareJpegSse41
+    }
+
+    /// <summary>
+    /// A picture quality with its description.
+    /// </summary>
+    public class RaBitmapQuality
+    {
+        public BitmapQualityMode Mode { get; }
+
+        public string Dsc => GetDsc(Mode);
+
+        public RaBitmapQuality(BitmapQualityMode mode)
+        {
+            Mode = mode;
+        }
+
+        public static string GetDsc(BitmapQualityMode mode) => mode switch
+        {
+            BitmapQualityMode.Old => "Best performance",
+            BitmapQualityMode.HighQuality => "High quality",
+            BitmapQualityMode.LimitSize => "Best quality, limited size",
+            BitmapQualityMode.Lossless => "Lossless",
+            BitmapQualityMode.HardwareJpegSse41 => "Lowest traffic (JPEG, SSE4.1)",
+            _ => mode.ToString()
+        };
+
+        /// <summary>
+        /// The qualities a side of that version encodes: Old and HighQuality always; LimitSize, Lossless
+        /// and, with withHardwareModes, HardwareJpegSse41 from version 2.9 on.
+        /// </summary>
+        public static List<BitmapQualityMode> GetValidModes(bool withHardwareModes, RaVersionInfo versionInfo)
+        {
+            var modes = new List<BitmapQualityMode> { BitmapQualityMode.Old, BitmapQualityMode.HighQuality };
+            if (versionInfo == null || !versionInfo.Supports(VersionFeatures.V2_9_0_19453))
+                return modes;
+            modes.Add(BitmapQualityMode.LimitSize);
+            modes.Add(BitmapQualityMode.Lossless);
+            if (withHardwareModes)
+                modes.Add(BitmapQualityMode.HardwareJpegSse41);
+            return modes;
+        }
+    }
+
+    /// <summary>
+    /// The picture's size in percent of the screen's.
+    /// </summary>
+    public enum BitmapSizeMode : byte
+    {
+        Size75 = 75,
+        Size100 = 100
+    }
+
+    public class RaBitmapSize
+    {
+        public BitmapSizeMode Mode { get; }
+
+        public string Dsc => $"{(int)Mode}%";
+
+        public RaBitmapSize(BitmapSizeMode mode)
+        {
+            Mode = mode;
+        }
+
+        /// <summary>
+        /// A coordinate on the scaled picture as a coordinate on the screen.
+        /// </summary>
+        public static int DescaleValue(int value, BitmapSizeMode mode) => value * 100 / (int)mode;
+    }
+}
