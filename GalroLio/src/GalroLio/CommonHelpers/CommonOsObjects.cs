@@ -133,7 +133,7 @@ namespace GalroLio.CommonHelpers
             public Task DelayTask(int ms) => Task.Delay(ms);
         }
 
-        public class SysStateObjects
+        public partial class SysStateObjects
         {
             public DateTime? GetBootTime() => DateTime.Now - TimeSpan.FromMilliseconds(Environment.TickCount64);
 
