@@ -308,7 +308,7 @@ public class ServiceRulesTests
 
         var passwords = new CustomPasswordsConfig();
         Assert.False(passwords.Validate("secret"));
-        passwords.Items.Add(new CustomPassword { Salt = "s1", Hash = CustomPassword.HashOf("s1", "secret") });
+        passwords.Add(new RaCustomPassword { Password = "secret" });
         Assert.True(passwords.Validate("secret"));
         Assert.False(passwords.Validate("Secret"));
         Assert.False(passwords.Validate(null));

@@ -28,6 +28,16 @@ namespace GalroLio.Common
     public class AppFeaturesConfig
     {
         public UpdateConfig UpdateConfig { get; set; } = new UpdateConfig();
+
+        // The main window and the tray icon.
+        public bool StartMinimized { get; set; }
+        public bool MinimizeToSysTray { get; set; }
+        public bool CloseToSysTray { get; set; }
+
+        /// <summary>
+        /// Ask before a viewer window is closed from its system menu.
+        /// </summary>
+        public bool ClientWindowSysCloseWarning { get; set; } = true;
     }
 
     public class UpdateConfig

@@ -15,6 +15,17 @@ namespace GalroLio.Common
         MonitorAndControl
     }
 
+    public static class JoinSessionModes
+    {
+        public static string GetDsc(JoinSessionMode mode) => mode switch
+        {
+            JoinSessionMode.NoConfirmation => "Without confirmation",
+            JoinSessionMode.UserConfirmation => "With the user's confirmation",
+            JoinSessionMode.PinCodeOnly => "With the PIN only",
+            _ => "Monitor and control"
+        };
+    }
+
     /// <summary>
     /// Whether an unattended connection joins the logged-on user's session, and in which mode.
     /// </summary>

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Xml.Linq;
 using GalroLio.Log;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,11 +27,15 @@ namespace GalroLio.Common
         private bool _loaded;
         private RaConfigChangesControl _changesControl;
 
-        public ServerConfig ServerConfig { get; set; } = new ServerConfig();
+        public RaServerConfig ServerConfig { get; set; } = new RaServerConfig();
         public AppConfig AppConfig { get; set; } = new AppConfig();
         public AppFeaturesConfig AppFeaturesConfig { get; set; } = new AppFeaturesConfig();
         public ManagedSystemConfig ManagedSystemConfig { get; set; } = new ManagedSystemConfig();
         public LoggerConfig LoggerConfig { get; set; } = new LoggerConfig();
+        public ClientConfig ClientConfig { get; set; } = new ClientConfig();
+        public NetworkConfig NetworkConfig { get; set; } = new NetworkConfig();
+        public PersonalizationConfig PersonalizationConfig { get; set; } = new PersonalizationConfig();
+        public List<WindowConfig> WindowsSettings { get; set; } = new List<WindowConfig>();
 
         /// <summary>
         /// An empty name means the machine's own name.
@@ -57,6 +63,72 @@ namespace GalroLio.Common
         public bool ManagedSystemConnectCondition => ManagedSystemConfig.IsActive && !ServerConfig.PreventIncomingConnection;
 
         public string GetComputerName() => string.IsNullOrEmpty(ComputerName) ? Environment.MachineName : ComputerName;
+
+        public string GetUserEMail() => RaLicenseSettings.Instance.UserEmail;
+
+        /// <summary>
+        /// Writes the settings that can move to another computer to an XML file: all but this
+        /// computer's id, its RSA key and its managed-system account.
+        /// </summary>
+        public bool ExportToMigrationFile(string file, out string message)
+        {
+            message = null;
+            try
+            {
+                JObject settings;
+                lock (_fileLock)
+                    settings = JObject.FromObject(this);
+                settings.Remove(nameof(ManagedSystemConfig));
+                ((JObject)settings[nameof(ServerConfig)]).Remove(nameof(RaServerConfig.Id));
+                ((JObject)settings[nameof(ServerConfig)]).Remove(nameof(RaServerConfig.RsaPrivateKey));
+                JsonConvert.DeserializeXNode(settings.ToString(), MigrationRoot, true).Save(file);
+                ExecuteMigrationProcessing(true, file);
+                return true;
+            }
+            catch (Exception e)
+            {
+                AppLog.Instance.Error("RA_CONFIG", "RaConfig.ExportToMigrationFile", e);
+                message = e.Message;
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Takes the settings of a file that ExportToMigrationFile wrote and saves them; Changed is
+        /// raised with what changed.
+        /// </summary>
+        public bool ImportFromMigrationFile(string file, out string message)
+        {
+            message = null;
+            try
+            {
+                ExecuteMigrationProcessing(false, file);
+                var root = XDocument.Load(file).Root;
+                if (root?.Name.LocalName != MigrationRoot)
+                    throw new InvalidDataException("The file holds no settings");
+                var changes = new RaConfigChangesControl();
+                if (ImportFromJson(JsonConvert.SerializeXNode(root, Formatting.None, true)))
+                    RaiseChanged(changes.GetChanges());
+                return true;
+            }
+            catch (Exception e)
+            {
+                AppLog.Instance.Error("RA_CONFIG", "RaConfig.ImportFromMigrationFile", e);
+                message = e.Message;
+                return false;
+            }
+        }
+
+        private const string MigrationRoot = "RaConfig";
+
+        /// <summary>
+        /// Runs when a file of settings (or of the address book) is written for another computer
+        /// (export) or read from one; the log keeps which file moved.
+        /// </summary>
+        public static void ExecuteMigrationProcessing(bool export, string file)
+        {
+            AppLog.Instance.Notice("RA_CONFIG", $"Migration {(export ? "export to" : "import from")} {file}");
+        }
 
         /// <summary>
         /// Loads the file once and starts following it.

@@ -9,8 +9,9 @@ namespace GalroLio.Common
 {
     /// <summary>
     /// This machine as a remote-access server: its id, unattended access, passwords and keys.
+    /// The rest of the class, the members the app's options read, is in RaServerConfig.cs.
     /// </summary>
-    public class ServerConfig
+    public partial class RaServerConfig
     {
         public string Id { get; set; }
         public bool IsEncryptionRequired { get; set; }
@@ -83,31 +84,43 @@ namespace GalroLio.Common
     }
 
     /// <summary>
-    /// Passwords set for unattended access, kept as salted SHA-256 hashes.
+    /// Passwords set for unattended access. The options page keeps one (GetFirst) and shows it;
+    /// IsSet, which the service checks, is recalculated when the list or Enabled changes.
     /// </summary>
     public class CustomPasswordsConfig
     {
-        public List<CustomPassword> Items { get; set; } = new List<CustomPassword>();
+        public bool Enabled { get; set; }
+        public bool ActsAsPin { get; set; }
+        public List<RaCustomPassword> Items { get; set; } = new List<RaCustomPassword>();
+        public bool IsSet { get; set; }
 
         [JsonIgnore]
-        public bool IsSet => Items.Count > 0;
+        public int Count => Items.Count;
+
+        public RaCustomPassword GetFirst() => Items.FirstOrDefault();
+
+        public void Add(RaCustomPassword password) => Items.Add(password);
+
+        public void RemoveAll() => Items.Clear();
+
+        public void RecalcIsSet() => IsSet = Enabled && Items.Any(item => !string.IsNullOrEmpty(item.Password));
 
         public bool Validate(string password) =>
-            password != null && Items.Any(item => item.Hash == CustomPassword.HashOf(item.Salt, password));
+            !string.IsNullOrEmpty(password) && Items.Any(item => item.Password == password);
     }
 
-    public class CustomPassword
-    {
-        public string Salt { get; set; }
-        public string Hash { get; set; }
-
-        public static string HashOf(string salt, string password) =>
-            Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(salt + password)));
-    }
-
+    /// <summary>
+    /// The session PIN: its length and how long it lives; and the failed logins.
+    /// </summary>
     public class PasswordConfig
     {
+        public int Length { get; set; } = 6;
+        public int Lifetime { get; set; } = 1;
+        public TimeUnits.TimeUnitsEnum LifetimeUnits { get; set; } = TimeUnits.TimeUnitsEnum.Days;
         public LoginAttemptsConfig LoginAttempts { get; set; } = new LoginAttemptsConfig();
+
+        public System.Collections.ObjectModel.ObservableCollection<int> ValidLengths() =>
+            new System.Collections.ObjectModel.ObservableCollection<int>(Enumerable.Range(RaPinCode.MinLength, RaPinCode.MaxLength - RaPinCode.MinLength + 1));
     }
 
     /// <summary>
@@ -139,15 +152,72 @@ namespace GalroLio.Common
         }
 
         public bool AreBanned() => DateTime.UtcNow < BannedUntil;
+
+        public void Reset() => OnSuccess();
+
+        public string GetUnlockTimeFormatted() => BannedUntil.ToLocalTime().ToString("g");
+
+        // The settings are read anew when another process saves them, which replaces this object:
+        // the subscribers and the tracking stay with the class.
+        private static EventHandler _onUpdate;
+        private static System.Threading.Timer _tracking;
+        private static bool _lastBanned;
+
+        /// <summary>
+        /// Raised while tracking runs, when logins become banned or the ban ends.
+        /// </summary>
+        public event EventHandler OnUpdateEventHandler
+        {
+            add => _onUpdate += value;
+            remove => _onUpdate -= value;
+        }
+
+        public void StartUnlockTracking()
+        {
+            lock (typeof(LoginAttemptsConfig))
+            {
+                _lastBanned = AreBanned();
+                _tracking ??= new System.Threading.Timer(_ => CheckBan(), null, 1000, 1000);
+            }
+        }
+
+        public void StopUnlockTracking()
+        {
+            lock (typeof(LoginAttemptsConfig))
+            {
+                _tracking?.Dispose();
+                _tracking = null;
+            }
+        }
+
+        private static void CheckBan()
+        {
+            var banned = RaConfig.Instance.ServerConfig.Password.LoginAttempts.AreBanned();
+            if (banned == _lastBanned)
+                return;
+            _lastBanned = banned;
+            _onUpdate?.Invoke(RaConfig.Instance.ServerConfig.Password.LoginAttempts, EventArgs.Empty);
+        }
     }
 
     /// <summary>
-    /// Two-factor login with a TOTP secret (Base32).
+    /// Two-factor login with a TOTP secret (Base32), and the backup codes.
     /// </summary>
     public class TwoFaConfig
     {
         public bool Enabled { get; set; }
         public string SecretCode { get; set; }
+        public TwoFactorAuthAlternativeCodes AlternativeCodes { get; set; } = new TwoFactorAuthAlternativeCodes();
+
+        public RaTwoFactorAuthParameters GetParameters() => new RaTwoFactorAuthParameters { SecretCode = SecretCode };
+
+        /// <summary>
+        /// Keeps the secret that the setup dialog made (and showed as a QR code).
+        /// </summary>
+        public void AcceptParameters(RaTwoFactorAuthParameters parameters)
+        {
+            SecretCode = parameters.SecretCode;
+        }
 
         [JsonIgnore]
         public bool EnabledExt => Enabled && !string.IsNullOrEmpty(SecretCode);

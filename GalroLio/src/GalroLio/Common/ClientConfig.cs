@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// This app as a viewer of remote computers: the address book, the computers connected to and
+    /// the viewer's settings.
+    /// </summary>
+    public class ClientConfig
+    {
+        public RaClientAddressBook ServersAddressBook { get; set; } = new RaClientAddressBook();
+        public RaClientServersList ServersList { get; set; } = new RaClientServersList();
+        public RaClientServersList ActiveServersList { get; set; } = new RaClientServersList();
+        public RaClientServersConfigList ServersConfigList { get; set; } = new RaClientServersConfigList();
+
+        /// <summary>
+        /// Where key combinations such as Alt+Tab go while the viewer has the focus; Configured once
+        /// the user chose.
+        /// </summary>
+        public ApplyReservedKeyCombinationsMode ApplyReservedKeyCombinationsMode { get; set; } = ApplyReservedKeyCombinationsMode.RemoteComputer;
+        public bool ApplyReservedKeyCombinationsModeConfigured { get; set; }
+
+        public bool ClipboardSharingEnabled { get; set; } = true;
+        public bool DragDropFilesEnabled { get; set; } = true;
+        public bool ImageStretchEnabled { get; set; } = true;
+        public bool FullScreenMode { get; set; }
+        public bool DisableVddOffers { get; set; }
+        public bool ConnRatingEnabled { get; set; } = true;
+        public DateTime ConnRatingLastAccess { get; set; }
+    }
+
+    /// <summary>
+    /// The settings kept per remote computer.
+    /// </summary>
+    public class RaClientServerConfigItem
+    {
+        public string Id { get; set; }
+
+        /// <summary>
+        /// The screen resolution chosen for each remote monitor (by its name).
+        /// </summary>
+        public Dictionary<string, string> Resolutions { get; set; } = new Dictionary<string, string>();
+    }
+
+    public class RaClientServersConfigList
+    {
+        public List<RaClientServerConfigItem> Items { get; set; } = new List<RaClientServerConfigItem>();
+
+        public RaClientServerConfigItem GetItem(string id) =>
+            Items.FirstOrDefault(item => string.Equals(item.Id, id, StringComparison.CurrentCultureIgnoreCase));
+
+        /// <summary>
+        /// Forgets the resolutions chosen for every computer.
+        /// </summary>
+        public void ClearResolutionsConfig()
+        {
+            foreach (var item in Items)
+                item.Resolutions.Clear();
+        }
+    }
+
+    public enum ApplyReservedKeyCombinationsMode
+    {
+        RemoteComputer,
+        LocalComputer,
+        None
+    }
+
+    public static class ApplyReservedKeyCombinationsModes
+    {
+        public static string GetDsc(ApplyReservedKeyCombinationsMode mode) => mode switch
+        {
+            ApplyReservedKeyCombinationsMode.RemoteComputer => "On the remote computer",
+            ApplyReservedKeyCombinationsMode.LocalComputer => "On this computer",
+            _ => "Nowhere"
+        };
+    }
+
+    public enum ProxyServerConfigMode
+    {
+        None,
+        AutoDetect,
+        Manual
+    }
+
+    /// <summary>
+    /// How the app reaches the internet: directly, through the system's proxy, or through the one
+    /// given here.
+    /// </summary>
+    public class NetworkConfig
+    {
+        public ProxyServerConfigMode ProxyServerConfigMode { get; set; } = ProxyServerConfigMode.AutoDetect;
+        public string ProxyServerHost { get; set; }
+        public string ProxyServerPort { get; set; }
+        public bool ProxyServerUseBasicAuth { get; set; }
+        public string ProxyServerUserName { get; set; }
+        public string ProxyServerPassword { get; set; }
+    }
+
+    /// <summary>
+    /// The colours the user chose: the viewer's and the player's background, and the colour
+    /// dialog's custom colours.
+    /// </summary>
+    public class PersonalizationConfig
+    {
+        public int RdwBackColor { get; set; }
+        public int VideoPlayerBackColor { get; set; }
+        public int[] CustomColors { get; set; } = new int[16];
+    }
+
+    /// <summary>
+    /// Where a window was left (by its name), so that it opens there again.
+    /// </summary>
+    public class WindowConfig
+    {
+        public string Name { get; set; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public bool IsMaximized { get; set; }
+        public bool Topmost { get; set; }
+        public bool OrientationVertical { get; set; }
+        public bool IsCollapsed { get; set; }
+    }
+}
