@@ -1,7 +1,8 @@
 // Stand-in for the remote-desktop engine (screen capture, codecs, input, WebRTC transport, relay
 // registration of the session server), which the first commit doesn't hold and no package provides.
-// It keeps the state the service asks for and reports its changes to the events handler, so that the
-// service's srv-s channel (RaServer) runs; it serves no remote session.
+// It keeps the state the service (or the app, without the service) asks for and reports its changes
+// to the events handler, so that the service's srv-s channel (RaServer) and the app's main window
+// run; it serves no remote session.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -20,6 +21,7 @@ namespace GalroLio.Server
         private SioState _state = SioState.Offline;
         private SioServerIdentity _identity;
 
+        public bool IsExternal => false;
         public int ActiveSessionId { get; private set; }
         public bool OnSecureScreen => false;
         public WindowInfoBase SelectedWindow { get; set; }
@@ -30,13 +32,13 @@ namespace GalroLio.Server
         /// Starts for the session: the server identity is the configured id with a new password, and
         /// the state goes to Connecting (the relay registration is the engine's).
         /// </summary>
-        public void Start(int sessionId)
+        public bool Start(int sessionId)
         {
             ActiveSessionId = sessionId;
             var identity = new SioServerIdentity
             {
-                ServerId = RaConfig.Instance.ServerConfig.Id,
-                Credentials = new ServerCredentials { Password = NewPassword() }
+                Credentials = new ServerCredentials { Id = RaConfig.Instance.ServerConfig.Id, Password = NewPassword() },
+                RsaPublicKeyBase64 = RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(false)
             };
             lock (_lock)
             {
@@ -44,9 +46,14 @@ namespace GalroLio.Server
             }
             _eventsHandler?.SioServerIdentityChanged(identity);
             SetState(SioState.Connecting);
+            return true;
         }
 
-        public void Attach(int sessionId) => ActiveSessionId = sessionId;
+        public bool Attach(int sessionId)
+        {
+            ActiveSessionId = sessionId;
+            return true;
+        }
 
         public void StopSessionProcessing(int sessionId)
         {
@@ -102,17 +109,42 @@ namespace GalroLio.Server
 
         public void RevertInvitation(Invitation invitation) => Log("RevertInvitation");
         public void ResolveInvitation(string invitationId) =>
-            _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.Incoming, InvitationType.Session, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
+            _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
         public void DeleteInvitation(Invitation invitation) => Log("DeleteInvitation");
         public void SendInvitationRefusal(string clientId, string refusalMessage) => Log($"SendInvitationRefusal({clientId})");
 
-        public void ResetPassword()
+        public void ResetPassword() => ChangeIdentity(identity => identity.Credentials.Password = NewPassword());
+
+        /// <summary>
+        /// A new id in the settings (the caller saves them) and in the identity.
+        /// </summary>
+        public void ChangeId()
         {
+            RaConfig.Instance.ServerConfig.GenerateNewId();
+            ChangeIdentity(identity => identity.Credentials.Id = RaConfig.Instance.ServerConfig.Id);
+        }
+
+        public void GenerateStandaloneRsaParameters()
+        {
+            var key = RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(true);
+            RaConfig.Instance.Save();
+            ChangeIdentity(identity => identity.RsaPublicKeyBase64 = key);
+        }
+
+        public void ApplyConfigChangesOnTheFly() => Log("ApplyConfigChangesOnTheFly");
+        public void SendLocalClipboardData(RaClipboardData data) => Log("SendLocalClipboardData");
+
+        private void ChangeIdentity(Action<SioServerIdentity> change)
+        {
+            SioServerIdentity identity;
             lock (_lock)
             {
-                if (_identity != null)
-                    _identity.Credentials.Password = NewPassword();
+                identity = _identity;
+                if (identity == null)
+                    return;
+                change(identity);
             }
+            _eventsHandler?.SioServerIdentityChanged(identity);
         }
 
         public void SendFileTransferSendRequest(string clientId, string folderPath) => Log($"SendFileTransferSendRequest({clientId})");

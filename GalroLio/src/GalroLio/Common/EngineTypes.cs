@@ -3,42 +3,12 @@ using GalroLio.CommonHelpers;
 
 namespace GalroLio.Common
 {
-    public enum InvitationType : byte
-    {
-        Session,
-        Unattended
-    }
-
     public enum RaSoundState : byte
     {
         Unmuted,
         Muted,
         Speaker,
         RaMuted
-    }
-
-    [Serializable]
-    public class Invitation : ToAndFromString<Invitation>
-    {
-        public string Id;
-        public InvitationType Type;
-        public DateTime? StartDate;
-        public DateTime? EndDate;
-    }
-
-    [Serializable]
-    public class RaChatMessage : ToAndFromString<RaChatMessage>
-    {
-        public string Sender;
-        public string Text;
-        public DateTime Time;
-    }
-
-    [Serializable]
-    public class RaChatTypeNotification : ToAndFromString<RaChatTypeNotification>
-    {
-        public string Sender;
-        public bool Typing;
     }
 
     [Serializable]

@@ -4,14 +4,17 @@ using GalroLio.Common;
 namespace GalroLio.Server
 {
     /// <summary>
-    /// The remote-desktop engine as the service drives it (RaServer): start and stop in a session,
-    /// the relay state and identity, incoming connections, invitations, chat, screen and recording.
+    /// The remote-desktop engine as the service (RaServer) and the app drive it: start and stop in a
+    /// session, the relay state and identity, incoming connections, invitations, chat, screen and
+    /// recording. CoreServerFactory gives the app the engine in its own process or, with the service
+    /// running, a client of the service's engine (IsExternal).
     /// </summary>
     public interface ICoreServerControl
     {
+        bool IsExternal { get; }
         void SetEventsHandler(ICoreServerEventsHandler eventsHandler);
-        void Start(int sessionId);
-        void Attach(int sessionId);
+        bool Start(int sessionId);
+        bool Attach(int sessionId);
         void StopSessionProcessing(int sessionId);
         void Terminate(bool restartContext);
 
@@ -45,6 +48,10 @@ namespace GalroLio.Server
         void DeleteInvitation(Invitation invitation);
         void SendInvitationRefusal(string clientId, string refusalMessage);
         void ResetPassword();
+        void ChangeId();
+        void GenerateStandaloneRsaParameters();
+        void ApplyConfigChangesOnTheFly();
+        void SendLocalClipboardData(RaClipboardData data);
 
         void SendFileTransferSendRequest(string clientId, string folderPath);
         void ToggleSessionRecording();

@@ -12,10 +12,14 @@ namespace GalroLio.Server
         SystemShutdown
     }
 
+    /// <summary>
+    /// Direct: the invited side connects to this machine; Inverted: this machine connects to it.
+    /// </summary>
     public enum InvitationDirection : byte
     {
-        Incoming,
-        Outgoing
+        NotApplicable,
+        Direct,
+        Inverted
     }
 
     public enum ScreenState : byte
@@ -39,6 +43,7 @@ namespace GalroLio.Server
     [Serializable]
     public class ServerCredentials
     {
+        public string Id;
         public string Password;
     }
 
@@ -48,8 +53,8 @@ namespace GalroLio.Server
     [Serializable]
     public class SioServerIdentity : ToAndFromString<SioServerIdentity>
     {
-        public string ServerId;
         public ServerCredentials Credentials = new ServerCredentials();
+        public string RsaPublicKeyBase64;
     }
 
     /// <summary>

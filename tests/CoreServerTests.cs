@@ -1,0 +1,173 @@
+using System.Collections.Concurrent;
+using System.Reflection;
+using GalroLio.Common;
+using GalroLio.CommonHelpers;
+using GalroLio.Server;
+using JaldaNo.Server;
+using Xunit;
+
+namespace GalroLio.Tests;
+
+/// <summary>
+/// An events handler that keeps each call with its arguments and answers with the type's default.
+/// </summary>
+public class EventsRecorder : DispatchProxy
+{
+    public readonly BlockingCollection<(string Name, object[] Args)> Calls = new();
+
+    public static EventsRecorder Create(out ICoreServerEventsHandler handler)
+    {
+        handler = Create<ICoreServerEventsHandler, EventsRecorder>();
+        return (EventsRecorder)(object)handler;
+    }
+
+    protected override object Invoke(MethodInfo method, object[] args)
+    {
+        Calls.Add((method.Name, args));
+        return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+    }
+
+    public object[] Wait(string name)
+    {
+        while (Calls.TryTake(out var call, 10000))
+            if (call.Name == name)
+                return call.Args;
+        throw new TimeoutException(name);
+    }
+}
+
+public class CoreServerClientTests : IClassFixture<RunningService>
+{
+    [Fact]
+    public void WithTheServiceTheAppsEngineIsTheServicesOverSrvS()
+    {
+        Assert.False(CoreServerFactory.Create(false).IsExternal);
+        var server = CoreServerFactory.Create(RaServiceClient.ServiceIsRunning());
+        Assert.True(server.IsExternal);
+        var events = EventsRecorder.Create(out var handler);
+        server.SetEventsHandler(handler);
+        try
+        {
+            Assert.Equal(SioState.Offline, server.GetServerState());
+
+            // A configuration change as the app makes it: a new id, saved; the engine starts under it.
+            server.ChangeId();
+            RaConfig.Instance.Save();
+            Assert.True(server.Start(CommonOsObjects.App.CurrentSessionId));
+            var identity = (SioServerIdentity)events.Wait(nameof(ICoreServerEventsHandler.SioServerIdentityChanged))[0];
+            Assert.Equal(RaConfig.Instance.ServerConfig.Id, identity.Credentials.Id);
+            Assert.NotEmpty(identity.RsaPublicKeyBase64);
+            Assert.Equal(SioState.Connecting, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
+            Assert.Equal(SioState.Connecting, server.GetServerState());
+            Assert.Equal(identity.Credentials.Password, server.GetServerIdentity().Credentials.Password);
+
+            server.ResetPassword();
+            var reset = (SioServerIdentity)events.Wait(nameof(ICoreServerEventsHandler.SioServerIdentityChanged))[0];
+            Assert.Equal(reset.Credentials.Password, server.GetServerIdentity().Credentials.Password);
+            Assert.Empty(server.GetActiveIncomingConnections());
+
+            // The service's engine stops: the app sees it offline.
+            RaServer.Instance.CoreDisposeInternal("test end");
+            Assert.Equal(SioState.Offline, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
+        }
+        finally
+        {
+            RaServer.Instance.CoreDisposeInternal("test end");
+            server.Terminate(false);
+        }
+    }
+}
+
+public class InvitationTests
+{
+    [Fact]
+    public void AnInvitationLinkGivesItsIdAndAMeetingIdIsFormattedAndValidated()
+    {
+        var invitation = new Invitation(InvitationType.Normal, Invitation.NewInvitationId());
+        var id = Invitation.ExtractIdFromLink(" " + invitation.Link.ToLowerInvariant() + " ");
+        Assert.Equal(invitation.Id, id);
+        Assert.True(Invitation.IsInvitationId(id));
+        Assert.Null(Invitation.ValidateInvitationId(invitation.Link));
+        Assert.NotNull(Invitation.ValidateInvitationId("ABCD-EFGH-JK2O"));
+        Assert.NotNull(Invitation.ValidateInvitationId(""));
+        Assert.Equal(invitation, Invitation.FromString(invitation.ToString()));
+        Assert.NotEqual(invitation, new Invitation(InvitationType.Meeting, invitation.Id));
+
+        Assert.Equal("123-456-7890", Invitation.FormatMeetingId("1234567890"));
+        Assert.True(Invitation.IsMeetingId("123 456-7890"));
+        Assert.Null(Invitation.ValidateMeetingId("123-456-7890"));
+        Assert.NotNull(Invitation.ValidateMeetingId("123456789"));
+        Assert.Equal("1234567890", new Invitation(InvitationType.Meeting, "1234567890").MeetingId);
+        Assert.Null(invitation.MeetingId);
+    }
+
+    [Fact]
+    public void TheInvitationsListKeepsOneOfEachIdAndDropsTheExpired()
+    {
+        var list = new RaInvitationsConfigList();
+        var expired = new Invitation(InvitationType.Normal, "AAAAAAAAAAAA") { EndDate = DateTime.Now.AddMinutes(-1) };
+        list.Add(expired);
+        var invitation = new Invitation(InvitationType.Normal, "BBBBBBBBBBBB") { EndDate = DateTime.Now.AddHours(1) };
+        list.Add(invitation);
+        var again = list.Add(invitation);
+        Assert.Same(again, Assert.Single(list.Items));
+        Assert.Same(again, list.GetItem(new Invitation(InvitationType.Normal, "BBBBBBBBBBBB")));
+        Assert.Null(list.GetItem(expired));
+    }
+}
+
+public class ChatTests
+{
+    [Fact]
+    public void AMessageIsKeptInItsChatAndOneTypedHereGoesToItsServer()
+    {
+        var chats = new RaChats();
+        var chatId = RaChatId.Encode("123456789", "1234567890");
+        ChatDataEventArgs sent = null;
+        chats.OnOutgoingMessage += (s, e) => sent = e;
+
+        chats.AddIncomingMessage(new RaChatMessage { ChatId = chatId, ComputerName = "client", Text = "hello" });
+        Assert.True(chats.ChatExists(chatId));
+        Assert.Equal("hello", Assert.Single(chats.GetChat(chatId).Messages).Text);
+
+        chats.OnTypeNotification(new RaChatTypeNotification { ChatId = chatId, ComputerName = "client", StartedButStopped = true });
+        Assert.Contains("client", chats.GetChat(chatId).TypingComputerNames);
+        chats.AddIncomingMessage(new RaChatMessage { ChatId = chatId, ComputerName = "client", Text = "again" });
+        Assert.Empty(chats.GetChat(chatId).TypingComputerNames);
+
+        chats.AddOutgoingMessage(chatId, "host", "hi");
+        Assert.Equal("123456789", sent.GetServerId());
+        Assert.Equal("1234567890", chats.GetChat(chatId).MeetingId);
+        Assert.Equal(3, chats.GetChat(chatId).Messages.Count);
+
+        chats.DeleteChat(chatId);
+        Assert.False(chats.ChatExists(chatId));
+    }
+
+    [Fact]
+    public void AChatsHistoryIsSavedOnceAndOnlyWhenItHasNewMessages()
+    {
+        var chats = new RaChats();
+        var chatId = "chat-test-" + Guid.NewGuid().ToString("N");
+        var file = Path.Combine(RaChats.HistoryPath(), chatId + ".txt");
+        chats.AddChat(chatId);
+        chats.ConditionalSaveChats();
+        Assert.False(File.Exists(file));
+        try
+        {
+            chats.AddOutgoingMessage(chatId, "host", "one");
+            chats.ConditionalSaveChat(chatId);
+            chats.ConditionalSaveChat(chatId);
+            chats.AddIncomingMessage(new RaChatMessage { ChatId = chatId, ComputerName = "client", Text = "two" });
+            chats.ConditionalSaveChats();
+            var lines = File.ReadAllLines(file);
+            Assert.Equal(2, lines.Length);
+            Assert.EndsWith("> host: one", lines[0]);
+            Assert.EndsWith("< client: two", lines[1]);
+        }
+        finally
+        {
+            File.Delete(file);
+        }
+    }
+}
