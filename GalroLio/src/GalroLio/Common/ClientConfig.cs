@@ -124,5 +124,6 @@ namespace GalroLio.Common
         public bool Topmost { get; set; }
         public bool OrientationVertical { get; set; }
         public bool IsCollapsed { get; set; }
+        public bool IsPinned { get; set; }
     }
 }

@@ -14,6 +14,8 @@ namespace GalroLio.Common
         public const string ProductId = "3f1c8a52-6d0e-4b7a-9c21-5e8d7f4a2b90";
         public static readonly Version ProductVersion = typeof(RaConfigStatic).Assembly.GetName().Version;
         public const string SupportEmail = "support@vendor.example";
+        public const string Website = "https://www.vendor.example";
+        public const string BuyPage = Website + "/buy";
 
         // The service (002): Windows service name, process and assembly names.
         public const string ServiceName = "GalroLioService";

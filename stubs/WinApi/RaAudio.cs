@@ -1,0 +1,106 @@
+// Stand-in for GalroLio.Common.RaAudio, the app's Windows audio (sound of the remote side played,
+// the microphone sent, the volume of both), which is not in the sources and needs Windows' audio
+// devices. It keeps the sound streams the engine hands it, the volume and the on/off switches, and
+// plays nothing: the blocks of samples that come in are dropped.
+using System;
+using System.Collections.Concurrent;
+using System.ComponentModel;
+using GalroLio.Common.Server;
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// What the volume control changes: the volume (0 to 100) and muting.
+    /// </summary>
+    public interface IVolumeControl : INotifyPropertyChanged
+    {
+        int Volume { get; set; }
+        bool Muted { get; set; }
+    }
+
+    public class RaAudio : IVolumeControl, IAudioEventsHandler
+    {
+        public static RaAudio Instance { get; } = new RaAudio();
+
+        private readonly ConcurrentDictionary<string, ISoundItem> _soundItems = new ConcurrentDictionary<string, ISoundItem>();
+        private int _volume = 100;
+        private bool _muted;
+        private bool _recordedSoundOutEnabled = true;
+        private bool _forwardedSoundOutEnabled = true;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        public int Volume
+        {
+            get => _volume;
+            set => Set(ref _volume, Math.Clamp(value, 0, 100), nameof(Volume));
+        }
+
+        public bool Muted
+        {
+            get => _muted;
+            set => Set(ref _muted, value, nameof(Muted));
+        }
+
+        /// <summary>
+        /// The remote side's sound is played here.
+        /// </summary>
+        public bool RecordedSoundOutEnabled
+        {
+            get => _recordedSoundOutEnabled;
+            set => Set(ref _recordedSoundOutEnabled, value, nameof(RecordedSoundOutEnabled));
+        }
+
+        /// <summary>
+        /// This side's sound goes to the remote side.
+        /// </summary>
+        public bool ForwardedSoundOutEnabled
+        {
+            get => _forwardedSoundOutEnabled;
+            set => Set(ref _forwardedSoundOutEnabled, value, nameof(ForwardedSoundOutEnabled));
+        }
+
+        public void AddSoundItem(ISoundItem soundItem)
+        {
+            _soundItems[soundItem.Key] = soundItem;
+        }
+
+        public void RemoveSoundItem(string soundKey)
+        {
+            if (_soundItems.TryRemove(soundKey, out var item))
+                item.Disconnect();
+        }
+
+        public void UpdateExternalAudioParameters(string soundKey, RaAudioParameters parameters)
+        {
+            if (_soundItems.TryGetValue(soundKey, out var item))
+                item.UpdateExternalAudioParameters(parameters);
+        }
+
+        public void SetForwardedSoundOutEnabled(bool value) => ForwardedSoundOutEnabled = value;
+
+        public void Connect()
+        {
+            foreach (var item in _soundItems.Values)
+                item.Connect();
+        }
+
+        public void Disconnect()
+        {
+            foreach (var item in _soundItems.Values)
+                item.Disconnect();
+        }
+
+        public void SendData(byte[] data)
+        {
+        }
+
+        private void Set<T>(ref T field, T value, string name)
+        {
+            if (Equals(field, value))
+                return;
+            field = value;
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+        }
+    }
+}
