@@ -55,6 +55,10 @@ namespace GalroLio.Server
     {
         public ServerCredentials Credentials = new ServerCredentials();
         public string RsaPublicKeyBase64;
+        public string RsaPublicKey;
+        public RaSystemInfo SystemInfo = new RaSystemInfo();
+        public RaVersionInfo VersionInfo = new RaVersionInfo();
+        public MibeLorUserIdentity MibeLorUserIdentity = new MibeLorUserIdentity();
     }
 
     /// <summary>
