@@ -1,6 +1,7 @@
 // Stand-in for GalroLio.WinApi.WinApiCommon and WinApiInput, the app's Win32 structures (POINT,
-// SIZE) and input calls, which are not in the sources. The structures keep the Win32 layout; the
+// SIZE), constants and input calls, which are not in the sources. The structures keep the Win32 layout; the
 // click goes through Windows Forms' cursor and is not injected into other processes.
+using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 
@@ -8,6 +9,41 @@ namespace GalroLio.WinApi
 {
     public static class WinApiCommon
     {
+        // Window messages and system commands (winuser.h).
+        public const int WmSysCommand = 0x0112;
+        public const int ScMinimize = 0xF020;
+        public const int ScClose = 0xF060;
+
+        [Flags]
+        public enum EndSessionFlags : long
+        {
+            EndSessionCloseApp = 0x1,
+            EndSessionCritical = 0x40000000,
+            EndSessionLogoff = 0x80000000
+        }
+
+        [Flags]
+        public enum KeyboardEventFlags
+        {
+            ExtendedKey = 0x1,
+            KeyUp = 0x2
+        }
+
+        [Flags]
+        public enum MouseEventFlags
+        {
+            Move = 0x1,
+            LeftDown = 0x2,
+            LeftUp = 0x4,
+            Absolute = 0x8000
+        }
+
+        public enum VirtualKey
+        {
+            LBUTTON = 0x01,
+            ESCAPE = 0x1B
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         public struct PointApi
         {

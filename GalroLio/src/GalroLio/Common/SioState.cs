@@ -1,7 +1,8 @@
 namespace GalroLio.Common
 {
     /// <summary>
-    /// The state of a connection to the socket.io relay, from the first connect to registration.
+    /// The state of a connection to the socket.io relay, from the first connect to registration;
+    /// then, for the app's connections to another computer, from login to drawing its screen.
     /// </summary>
     public enum SioState
     {
@@ -13,6 +14,15 @@ namespace GalroLio.Common
         Registered,
         NoValidId,
         Disconnected,
-        Failed
+        Failed,
+        NotConnected,
+        Online,
+        Reconnecting,
+        LoggedIn,
+        SioDataTransfer,
+        Draw,
+        CommandLine,
+        Disconnecting,
+        Error
     }
 }
