@@ -4,7 +4,6 @@ using System.Windows;
 using GalroLio.Client;
 using GalroLio.Common;
 using GalroLio.FileTransfer;
-using GalroLio.Video;
 using GalroLio.Wpf.ViewModel;
 using TorbeRo.Shared;
 

@@ -1,7 +1,6 @@
 using TorbeRo.Shared.Controls;
 using GalroLio.CorpServices.Promo.WebServices;
 using GalroLio.Common;
-using GalroLio.Wpf.Shapes;
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -14,7 +13,6 @@ using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using UserControl = System.Windows.Controls.UserControl;
-using GalroLio.Common.Rest;
 
 namespace GalroLio.Wpf.Controls
 {

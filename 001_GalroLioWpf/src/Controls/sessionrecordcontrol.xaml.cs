@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
-using GalroLio.Wpf.DialogWindows;
 using GalroLio.Wpf.ViewModel;
 using Button = System.Windows.Controls.Button;
 using Image = System.Windows.Controls.Image;

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
 using GalroLio.Common;
-using GalroLio.Common.Resources;
 using GalroLio.Wpf.Properties;
 using TorbeRo.Shared;
 using Clipboard = System.Windows.Clipboard;

@@ -2,10 +2,8 @@ using System;
 using System.ComponentModel;
 using System.Reflection;
 using System.Windows.Input;
-using TorbeRo.Shared.Runtime;
 using TorbeRo.Shared.WPF;
 using GalroLio.Common;
-using GalroLio.Wpf.Support;
 
 namespace GalroLio.Wpf.ViewModel
 {

@@ -8,7 +8,6 @@ using TorbeRo.Shared;
 using TorbeRo.Shared.WPF;
 using GalroLio.CommonHelpers;
 using GalroLio.Common;
-using GalroLio.Corp;
 using GalroLio.CorpServices.Feedback;
 using GalroLio.Log;
 using GalroLio.WinApi;

@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using GalroLio.WinApi;
-using GalroLio.Wpf.Windows;
 using TorbeRo.Shared;
 using TorbeRo.Shared.WPF;
 using System.Runtime.InteropServices;

@@ -18,8 +18,6 @@ using TorbeRo.Shared;
 using TorbeRo.Shared.WPF;
 using GalroLio.CommonHelpers;
 using GalroLio.CorpServices;
-using GalroLio.Wpf.Providers;
-using GalroLio.Wpf.ViewModel.Options.SignDialog;
 
 namespace GalroLio.Wpf.ViewModel
 {

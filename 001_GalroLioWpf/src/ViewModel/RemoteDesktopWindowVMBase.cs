@@ -21,7 +21,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 
-using MessageBox = TorbeRo.Shared.WPF.MessageBox;
 using MouseEventArgs = GalroLio.Client.MouseEventArgs;
 using KeyboardEventArgs = GalroLio.Client.KeyboardEventArgs;
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Interop;
 
@@ -223,5 +224,128 @@ namespace GalroLio.Wpf.Shared.WPF {
         public System.Windows.FrameworkElement ControlExpand { get; set; }
 
         public System.Collections.Generic.List<System.Windows.FrameworkElement> ListMiniToolBarControls { get; set; }
+    }
+
+    /// <summary>
+    /// Docks a WPF window to the edges of its screen's work area: a window moved or resized to
+    /// within DockDistance pixels of an edge is snapped to it, and PlacementModePosition tells
+    /// which edge (Center when none). An auto-expand panel also collapses to a strip along that
+    /// edge and expands again under the mouse, unless pinned (AutoExpandPanelAnimation).
+    /// </summary>
+    public class DockWpfWindow : IDockExpandPanel {
+        private const int DockDistance = 20;
+        private readonly DockWpfWindowParams _params;
+        private readonly DockWpfWindowHelper _helper;
+        private readonly AutoExpandPanelAnimation _animation;
+        private PlacementMode _placementMode = PlacementMode.Center;
+        private bool _isMoving;
+        private bool _isDocking;
+
+        public event EventHandler PlacementModeChanged;
+        public event EventHandler<PlacementMode> ChangedEventEdgeShow;
+
+        public DockWpfWindow(DockWpfWindowParams parameters) {
+            _params = parameters;
+            _helper = new DockWpfWindowHelper(parameters.WpfWindow, parameters.MarginShadow);
+            if (parameters.IsAutoExpandPanel) {
+                _animation = new AutoExpandPanelAnimation(this, parameters.WpfWindow, parameters.ControlExpand, parameters.ListMiniToolBarControls, parameters.SizeEdge);
+            }
+            if (parameters.DockOnMove) {
+                parameters.WpfWindow.LocationChanged += (s, e) => { if (_isMoving) Dock(); };
+            }
+            if (parameters.DockOnResize) {
+                parameters.WpfWindow.SizeChanged += (s, e) => Dock();
+            }
+        }
+
+        public PlacementMode PlacementModePosition => _placementMode;
+        public bool IsAutoExpandPanel => _params.IsAutoExpandPanel;
+        public bool IsVerticalWin { get; set; }
+        public bool IsCollapsed => _animation != null && _animation.IsCollapsed;
+
+        public bool IsPinned {
+            get => _animation != null && _animation.IsPinnedPanel;
+            set { if (_animation != null) _animation.IsPinnedPanel = value; }
+        }
+
+        public bool IsFocused {
+            get => _animation != null && _animation.IsFocused;
+            set { if (_animation != null) _animation.IsFocused = value; }
+        }
+
+        public void StartMove(Point point) {
+            _isMoving = true;
+            _helper.ResetOriginiPoint();
+        }
+
+        public void EndMove() {
+            _isMoving = false;
+            Dock();
+        }
+
+        /// <summary>
+        /// Docks the window at the screen edge nearest to the point, pinned or not.
+        /// </summary>
+        public void StartDocking(Point point, bool isPinned) {
+            IsPinned = isPinned;
+            Dock();
+        }
+
+        public void ExitPinned() {
+            IsPinned = false;
+            if (!_params.WpfWindow.IsMouseOver) {
+                _animation?.MouseOutPanel(_params.WpfWindow, null);
+            }
+        }
+
+        public void MouseInPanel() {
+            _animation?.MouseInPanel();
+        }
+
+        public void CallChangedEventEdgeShow(PlacementMode placementMode) {
+            ChangedEventEdgeShow?.Invoke(this, placementMode);
+        }
+
+        private void Dock() {
+            if (_isDocking || !_params.DockToScreen || !_params.WpfWindow.IsLoaded) {
+                return;
+            }
+            try {
+                _isDocking = true;
+                _helper.ResetOriginiPoint();
+                var bounds = _helper.Bounds;
+                var area = System.Windows.Forms.Screen.FromRectangle(bounds).WorkingArea;
+                var mode = PlacementMode.Center;
+                var docked = bounds;
+                if (Math.Abs(bounds.Left - area.Left) <= DockDistance) {
+                    docked.X = area.Left;
+                    mode = PlacementMode.Left;
+                } else if (Math.Abs(bounds.Right - area.Right) <= DockDistance) {
+                    docked.X = area.Right - bounds.Width;
+                    mode = PlacementMode.Right;
+                }
+                if (Math.Abs(bounds.Top - area.Top) <= DockDistance) {
+                    docked.Y = area.Top;
+                    mode = mode == PlacementMode.Center ? PlacementMode.Top : mode;
+                } else if (Math.Abs(bounds.Bottom - area.Bottom) <= DockDistance) {
+                    docked.Y = area.Bottom - bounds.Height;
+                    mode = mode == PlacementMode.Center ? PlacementMode.Bottom : mode;
+                }
+                if (docked != bounds) {
+                    _helper.Bounds = docked;
+                }
+                if (_animation != null) {
+                    _animation.PlacementModePanel = mode;
+                }
+                if (mode != _placementMode) {
+                    _placementMode = mode;
+                    PlacementModeChanged?.Invoke(this, EventArgs.Empty);
+                }
+            } catch (Exception e) {
+                Logger.Error("DockWpfWindow.Dock", e);
+            } finally {
+                _isDocking = false;
+            }
+        }
     }
 }

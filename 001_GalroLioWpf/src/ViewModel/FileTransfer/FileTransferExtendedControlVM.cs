@@ -6,15 +6,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using GalroLio.Common;
-using GalroLio.Common.Constants;
 using GalroLio.CommonHelpers;
 using GalroLio.FileTransfer;
 using GalroLio.Wpf.Controls;
 using GalroLio.Wpf.Controls.FileTransfer;
-using GalroLio.Wpf.Ctl2.ViewModels;
 using GalroLio.Wpf.Properties;
 using TorbeRo.Shared;
-using TorbeRo.Shared.Interfaces;
 using TorbeRo.Shared.WPF;
 using Point = System.Windows.Point;
 

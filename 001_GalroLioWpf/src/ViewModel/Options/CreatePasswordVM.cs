@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Input;
 using TorbeRo.Shared.WPF;
-using TorbeRo.Shared.WpfDialog;
 using GalroLio.Common;
 using GalroLio.Wpf.Properties;
 

@@ -8,9 +8,7 @@ using GalroLio.Common;
 using GalroLio.CommonHelpers;
 using GalroLio.Wpf.Controls.Options;
 using GalroLio.Wpf.Dialogs;
-using GalroLio.Wpf.Helpers;
 using GalroLio.Wpf.Properties;
-using GalroLio.Wpf.ViewModel.Options.ConfigProxies;
 
 namespace GalroLio.Wpf.ViewModel.Options
 {

@@ -5,8 +5,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using GalroLio.Wpf.Utils;
-using GalroLio.Wpf.Utils.Helper;
-using GalroLio.Wpf.View;
 using GalroLio.Wpf.ViewModel;
 using TorbeRo.Shared;
 using Action = System.Action;

@@ -12,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using CommonOsObjects = GalroLio.CommonHelpers.CommonOsObjects;
 using Drawing = System.Drawing;
-using Y0_ConnectArq_DotNet.Resources.Log;
 using GalroLio.Common;
 using GalroLio.CommonHelpers;
 using GalroLio.CommonHelpers.SystemInfo;

@@ -1,0 +1,44 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using GalroLio.Wpf.ViewModel;
+
+namespace GalroLio.Wpf.Controls
+{
+    /// <summary>
+    /// Shows a control inside the chrome of its DialogWindowVM (title, bottom panel with the
+    /// OK, Cancel, Apply and extra buttons). In a BaseDialog it shows the dialog's UserControl;
+    /// given a UserControl (an item of ModalControlsVM) it shows that one and tells its view
+    /// model it is loaded.
+    /// </summary>
+    [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
+    public partial class ModalControl : UserControl
+    {
+        public static readonly DependencyProperty UserControlProperty =
+            DependencyProperty.Register(nameof(UserControl), typeof(UserControl), typeof(ModalControl),
+                new FrameworkPropertyMetadata(null, (d, e) => ((ModalControl)d).DataContext = (e.NewValue as UserControl)?.DataContext as DialogWindowVM));
+
+        public UserControl UserControl
+        {
+            get => (UserControl)GetValue(UserControlProperty);
+            set => SetValue(UserControlProperty, value);
+        }
+
+        public ModalControl()
+        {
+            InitializeComponent();
+        }
+
+        private void ModalControl_OnLoaded(object sender, RoutedEventArgs e)
+        {
+            if (UserControl == null)
+            {
+                if (Window.GetWindow(this) is BaseDialog dialog)
+                    SetBinding(UserControlProperty, new Binding(nameof(BaseDialog.UserControl)) { Source = dialog });
+                return;
+            }
+
+            (DataContext as DialogWindowVM)?.OnLoaded(UserControl, e);
+        }
+    }
+}
