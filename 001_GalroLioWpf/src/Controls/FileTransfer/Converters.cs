@@ -6,7 +6,7 @@ using System.Windows;
 using TorbeRo.Shared;
 using GalroLio.FileTransfer;
 using GalroLio.FileTransfer.SystemFolders;
-using GalroLio.CommonHelpers.CommonOsObjects.FileSystem;
+using static GalroLio.CommonHelpers.CommonOsObjects.FileSystem;
 using GalroLio.Wpf.Properties;
 
 namespace GalroLio.Wpf.Controls.FileTransfer

@@ -36,6 +36,12 @@ namespace GalroLio.CommonHelpers
             }
 
             /// <summary>
+            /// A full path of a folder or file that exists.
+            /// </summary>
+            public static bool IsValidPath(string path) =>
+                Path.IsPathFullyQualified(path) && (Directory.Exists(path) || File.Exists(path));
+
+            /// <summary>
             /// What the file browser shows for a file type: its description, whether it prints, its icon.
             /// </summary>
             public class FileTypeInfo
