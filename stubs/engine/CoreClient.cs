@@ -103,6 +103,7 @@ namespace GalroLio.Client
         public void ToggleSessionRecording() => NotSent("recording toggle");
         public void OnConfigChangeRequest() => NotSent("screen settings");
         public string GetWebRtcConnectionStatistics() => null;
+        public void OnShowOrCloseChatRequest(ShowChatRequestEventArgs showChatRequest) => _eventsHandler?.OnShowOrCloseChatRequest(showChatRequest);
         public void StartNewOutgoingConnection() => _eventsHandler?.StartNewOutgoingConnection();
         public List<OutgoingConnection> GetOutgoingConnections(bool activeOnly) => _eventsHandler?.GetOutgoingConnections(activeOnly) ?? new List<OutgoingConnection>();
         public void ActivateConnectionWindow(string clientId) => _eventsHandler?.ActivateConnectionWindow(clientId);

@@ -35,6 +35,7 @@ namespace GalroLio.Client
         void OnConnectionStateChanged(SioState state);
         void OnChatMessage(RaChatMessage message);
         void OnChatTypeNotification(RaChatTypeNotification typeNotification);
+        void OnShowOrCloseChatRequest(ShowChatRequestEventArgs showChatRequest);
         void StartNewOutgoingConnection();
         void SetServerCredentials(ServerCredentials serverCredentials);
         List<OutgoingConnection> GetOutgoingConnections(bool activeOnly);
@@ -54,6 +55,7 @@ namespace GalroLio.Client
         void RefreshConnectionState();
         bool Ready();
         void SetImage(int monitorIndex, IntPtr hBitmap);
+        void SetImageSize(int monitorIndex, BitmapSizeMode bitmapSizeMode, System.Drawing.Size size);
         void SetCursor(CursorInfo cursorInfo);
         void OnIdleModeChanged(bool isIdleMode, bool isReconnectionInProgress);
         void OnCommandLineResponse(string response);
@@ -71,6 +73,7 @@ namespace GalroLio.Client
         void SetAlienConnectionSoundState(string clientId, RaSoundState soundState);
         void SetAlienConnectionIsTypingInChat(string clientId, bool startedButStopped);
         void SetServerCredentials(ServerCredentials serverCredentials);
+        void ShowFullScreenMessageBox(byte contextId, string text, RaMessageBoxConstants.Image image);
         void OnConnectionQualityLevelChanged(int level);
         void OnInactivityNotification(int milliseconds);
         void OnServerVideoRecorderState(bool inProgress);
@@ -104,6 +107,7 @@ namespace GalroLio.Client
         void OnConfigChangeRequest();
         string GetWebRtcConnectionStatistics();
         bool SessionRecordingInProgress { get; }
+        void OnShowOrCloseChatRequest(ShowChatRequestEventArgs showChatRequest);
         void StartNewOutgoingConnection();
         List<OutgoingConnection> GetOutgoingConnections(bool activeOnly);
         void ActivateConnectionWindow(string clientId);

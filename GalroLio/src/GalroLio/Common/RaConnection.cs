@@ -11,6 +11,7 @@ namespace GalroLio.Common
     {
         public SioState State;
         public bool ControlEnabled;
+        public ClientControlState ControlState;
         /// <summary>Set when no other client may join the session.</summary>
         public bool Exclusive;
         public UnattendedParameters Unattended = new UnattendedParameters();
@@ -24,6 +25,7 @@ namespace GalroLio.Common
             public bool IsSet;
             public bool RequestControl;
             public CommandLineMode CommandLineMode = new CommandLineMode();
+            public UnattendedJoinSessionMode JoinSessionMode = new UnattendedJoinSessionMode();
         }
     }
 }
