@@ -4,6 +4,7 @@ using System.Security.Cryptography;
 using System.Text;
 using GalroLio.Common;
 using GalroLio.CommonHelpers;
+using GalroLio.DirectConnection;
 using JaldaNo;
 using Newtonsoft.Json.Linq;
 using Quobject.SocketIoClientDotNet.Client;
@@ -207,6 +208,49 @@ public class UnattendedAccessTests
         finally
         {
             stop();
+        }
+    }
+
+    [Fact]
+    public void AfterTheSettingsAreReloadedWithoutAKeyTheKeyThatSrvSGivesIsTheOneTheKeyExchangeTakes()
+    {
+        var service = Service.Start();
+        var app = new SrvSClient();
+        try
+        {
+            // As the app saves the settings: unattended access on, encrypted, through the relay, and no key.
+            var file = RaConfig.FileFullName();
+            var settings = JObject.Parse(File.ReadAllText(file));
+            settings["ServerConfig"]["UnattendedAccessEnabled"] = true;
+            settings["ServerConfig"]["IsEncryptionRequired"] = true;
+            settings["ServerConfig"]["RsaPrivateKey"] = null;
+            settings["AppConfig"]["ServerConnectConfig"]["Host"] = "127.0.0.1";
+            settings["AppConfig"]["ServerConnectConfig"]["Port"] = Port("RELAY_PORT", 3000);
+            settings["AppConfig"]["ServerConnectConfig"]["TimeoutSeconds"] = 5;
+            File.WriteAllText(file + ".app", settings.ToString());
+            File.Move(file + ".app", file, true);
+            Assert.True(Service.WaitUntil(() => RaConfig.Instance.ServerConfig.UnattendedAccessEnabled));
+
+            Assert.True(app.Connect());
+            var attach = new ByteArrayBuilder();
+            attach.AppendInt(CommonOsObjects.App.CurrentSessionId);
+            Assert.True(app.SendNetCommand(RaCommands.Srv.Attach, attach.Data()));
+            var request = new ByteArrayBuilder();
+            request.AppendString("OUT-TEST-RSA-PK", typeof(byte));
+            Assert.True(app.SendNetCommand(RaCommands.Srv.GetSaRsaPubKey, request.Data()));
+            var publicKey = new ByteArrayExtractor(app.WaitEvent("OUT-TEST-RSA-PK").Data).GetString(typeof(short));
+
+            using var rsa = RSA.Create();
+            rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(publicKey), out _);
+            using var client = new RelayClient();
+            Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(rsa.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256)));
+            // The settings file keeps that key, so the next reload keeps it too.
+            Assert.Equal(RaConfig.Instance.ServerConfig.RsaPrivateKey, (string)JObject.Parse(File.ReadAllText(file))["ServerConfig"]["RsaPrivateKey"]);
+        }
+        finally
+        {
+            app.NetDisconnect();
+            Service.Stop(service);
         }
     }
 

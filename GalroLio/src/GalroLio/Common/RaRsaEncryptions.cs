@@ -21,6 +21,7 @@ namespace GalroLio.Common
 
         private readonly object _lock = new object();
         private RSA _rsa;
+        private string _loadedKey;
         private DateTime _loadedUtc;
 
         private RaRsaEncryptions()
@@ -29,7 +30,8 @@ namespace GalroLio.Common
         }
 
         /// <summary>
-        /// Loads the key from the settings, making one when there is none.
+        /// Follows the key in the settings (they may have been reloaded or imported meanwhile): loads
+        /// it when it is not the one loaded, and makes and saves one when the settings have none.
         /// </summary>
         public void Init()
         {
@@ -37,9 +39,24 @@ namespace GalroLio.Common
             {
                 var config = RaConfig.Instance.ServerConfig;
                 var hadKey = !string.IsNullOrEmpty(config.RsaPrivateKey);
+                if (hadKey && config.RsaPrivateKey == _loadedKey)
+                    return;
                 config.GetRsaPublicKeyBase64(false);
                 Load(config.RsaPrivateKey);
                 if (!hadKey) RaConfig.Instance.Save();
+            }
+        }
+
+        /// <summary>
+        /// The public key (SubjectPublicKeyInfo, Base64) of the key that Decrypt uses, which the
+        /// settings keep.
+        /// </summary>
+        public string PublicKeyBase64()
+        {
+            lock (_lock)
+            {
+                Init();
+                return Convert.ToBase64String(_rsa.ExportSubjectPublicKeyInfo());
             }
         }
 
@@ -47,7 +64,11 @@ namespace GalroLio.Common
         {
             try
             {
-                lock (_lock) return _rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+                lock (_lock)
+                {
+                    Init();
+                    return _rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+                }
             }
             catch (CryptographicException e)
             {
@@ -83,6 +104,7 @@ namespace GalroLio.Common
             rsa.ImportRSAPrivateKey(Convert.FromBase64String(privateKeyBase64), out _);
             _rsa?.Dispose();
             _rsa = rsa;
+            _loadedKey = privateKeyBase64;
             _loadedUtc = DateTime.UtcNow;
         }
     }
