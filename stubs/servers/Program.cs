@@ -1,9 +1,10 @@
 // Stand-in servers for the vendor web services that 005 (corp services) calls and that can't be had
 // here: the licence server (SOAP activation7/activation6/Registration and the REST licence lookup),
 // which always refuses; the product-info REST endpoint and the promo service, which answer from
-// data/products.json and data/promo.json; and the feedback services (reportissue and
-// reportissue2), which accept a report, write what they received to RECEIVED_DIR (one JSON file a
-// report, named by case id) and answer with that case id. HTTPS on 127.0.0.1 and ::1 port 443
+// data/products.json and data/promo.json, and the download link that the product info names, which
+// serves data/setup.sh as the setup; and the feedback services (reportissue and reportissue2),
+// which accept a report, write what they received to RECEIVED_DIR (one JSON file a report, named by
+// case id) and answer with that case id. HTTPS on 127.0.0.1 and ::1 port 443
 // with the certificate that start-servers.sh makes (STUB_CERT / STUB_KEY).
 using System.Text.Json;
 using System.Xml.Linq;
@@ -37,6 +38,9 @@ app.MapGet("/api/products/{id}/{alias}", (string id, string alias) =>
     }
     return Results.NotFound();
 });
+
+// The release's download: the stand-in setup.
+app.MapGet("/galrolio/download", () => Results.File(Path.Combine(dataDir, "setup.sh"), "application/octet-stream"));
 
 // Error codes the client reads as a refusal: 16 = licence key does not exist, 1 = refused (trial
 // or free licence already requested).
@@ -83,6 +87,17 @@ app.MapPost("/{**path}", async (HttpRequest request) =>
             answer.Add(new XElement(ns + "ReportIssueResult", new XElement(t + "Result", true), new XElement(t + "SupportCaseId", Keep(op, call))));
             break;
         }
+        case "ReportIssueSTS":
+        case "ReportIssueEmail":
+        {
+            // Their result types are in this namespace; the email call gives back only the result.
+            XNamespace t = "http://mbs.backupvendor.example/v2";
+            var result = new XElement(ns + (op + "Result"), new XElement(t + "Result", true));
+            if (op == "ReportIssueSTS") result.Add(new XElement(t + "SupportCaseId", Keep(op, call)));
+            else Keep(op, call);
+            answer.Add(result);
+            break;
+        }
         default:
             return Results.Text(Fault($"{op} is not served here"), "text/xml; charset=utf-8", statusCode: 500);
     }
@@ -109,6 +124,6 @@ int Keep(string op, XElement call)
 static string Fault(string text)
 {
     XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
-    return new XDocument(new XElement(soap + "Envelope", new XElement(soap + "Body",
+    return new XDocument(new XElement(soap + "Envelope", new XAttribute(XNamespace.Xmlns + "soap", soap), new XElement(soap + "Body",
         new XElement(soap + "Fault", new XElement("faultcode", "soap:Client"), new XElement("faultstring", text))))).ToString();
 }
