@@ -214,10 +214,15 @@ public class UnattendedAccessTests
     [Fact]
     public void AfterTheSettingsAreReloadedWithoutAKeyTheKeyThatSrvSGivesIsTheOneTheKeyExchangeTakes()
     {
+        // The service starts on its defaults (unattended access off), not on what the tests before left.
+        RaConfig.Dispose();
         var service = Service.Start();
         var app = new SrvSClient();
         try
         {
+            // The key that the service holds once a client has exchanged keys with it.
+            RaRsaEncryptions.Instance.Init();
+
             // As the app saves the settings: unattended access on, encrypted, through the relay, and no key.
             var file = RaConfig.FileFullName();
             var settings = JObject.Parse(File.ReadAllText(file));
@@ -244,7 +249,7 @@ public class UnattendedAccessTests
             rsa.ImportSubjectPublicKeyInfo(Convert.FromBase64String(publicKey), out _);
             using var client = new RelayClient();
             Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(rsa.Encrypt(RandomNumberGenerator.GetBytes(32), RSAEncryptionPadding.OaepSHA256)));
-            // The settings file keeps that key, so the next reload keeps it too.
+            // The settings file keeps that key again.
             Assert.Equal(RaConfig.Instance.ServerConfig.RsaPrivateKey, (string)JObject.Parse(File.ReadAllText(file))["ServerConfig"]["RsaPrivateKey"]);
         }
         finally

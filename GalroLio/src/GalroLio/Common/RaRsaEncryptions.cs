@@ -30,20 +30,28 @@ namespace GalroLio.Common
         }
 
         /// <summary>
-        /// Follows the key in the settings (they may have been reloaded or imported meanwhile): loads
-        /// it when it is not the one loaded, and makes and saves one when the settings have none.
+        /// Follows the key in the settings, which may have been reloaded or imported meanwhile: loads
+        /// it when it is not the one loaded. When the settings have none, they keep the loaded key
+        /// again, or a new one on the first start, and are saved.
         /// </summary>
         public void Init()
         {
             lock (_lock)
             {
                 var config = RaConfig.Instance.ServerConfig;
-                var hadKey = !string.IsNullOrEmpty(config.RsaPrivateKey);
-                if (hadKey && config.RsaPrivateKey == _loadedKey)
+                if (!string.IsNullOrEmpty(config.RsaPrivateKey))
+                {
+                    if (config.RsaPrivateKey != _loadedKey) Load(config.RsaPrivateKey);
                     return;
-                config.GetRsaPublicKeyBase64(false);
-                Load(config.RsaPrivateKey);
-                if (!hadKey) RaConfig.Instance.Save();
+                }
+                if (_loadedKey != null)
+                    config.RsaPrivateKey = _loadedKey;
+                else
+                {
+                    config.GetRsaPublicKeyBase64(false);
+                    Load(config.RsaPrivateKey);
+                }
+                RaConfig.Instance.Save();
             }
         }
 
