@@ -80,4 +80,23 @@ namespace GalroLio.Common
         /// </summary>
         public static int DescaleValue(int value, BitmapSizeMode mode) => value * 100 / (int)mode;
     }
+
+    /// <summary>
+    /// A quality and size pair; equal when both modes are.
+    /// </summary>
+    public class BitmapMode
+    {
+        public BitmapQualityMode QualityMode { get; set; }
+        public BitmapSizeMode SizeMode { get; set; }
+
+        public BitmapMode(BitmapQualityMode qualityMode, BitmapSizeMode sizeMode)
+        {
+            QualityMode = qualityMode;
+            SizeMode = sizeMode;
+        }
+
+        public override bool Equals(object obj) => obj is BitmapMode other && other.QualityMode == QualityMode && other.SizeMode == SizeMode;
+
+        public override int GetHashCode() => System.HashCode.Combine(QualityMode, SizeMode);
+    }
 }
