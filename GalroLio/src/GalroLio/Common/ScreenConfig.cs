@@ -27,6 +27,7 @@ namespace GalroLio.Common
         public BitmapQualityMode BitmapQualityMode = BitmapQualityMode.Lossless;
         public BitmapSizeMode BitmapSizeMode = BitmapSizeMode.Size100;
         public FrameRateMode FrameRateMode = FrameRateMode.Fps15;
+        public bool AutoAdjustBitmapSize;
 
         /// <summary>
         /// Copies the frame rate into target, and the quality and the size when asked.
@@ -166,7 +167,6 @@ namespace GalroLio.Common
         /// </summary>
         public List<ActiveMonitorConfig> SavedMonitors;
 
-        public bool AutoAdjustBitmapSize;
         public bool DisableAero;
         public bool DisableDesktopWallpaper;
         public bool DrawCursor = true;
