@@ -7,7 +7,8 @@ namespace GalroLio.Sd;
 /// <summary>
 /// The start shared by the WPF App.Main (Windows) and the agent's Main (macOS): starts AppControl on
 /// the arguments (run &lt;secure&gt;), keeps the process until the host's IN-A-TERM (or the OS's
-/// SIGTERM/SIGINT) ends it, then stops it. Bad arguments end it at once with 1.
+/// SIGTERM/SIGINT) ends it, then stops it. Bad arguments end it at once with 1. On Windows the WPF
+/// App runs meanwhile and tells AppControl of the end of the Windows session.
 /// </summary>
 public static class EntryPointImplementation {
 	public static int EntryPoint(string[] args) {
@@ -22,6 +23,7 @@ public static class EntryPointImplementation {
 		var app = new App();
 		app.InitializeComponent();
 		handler.Terminated = () => app.Dispatcher.BeginInvoke(new Action(app.Shutdown));
+		app.SessionEnding += (sender, e) => appControl.OnOsEndSession();
 		if (!handler.TerminateRequested) {
 			app.Run();
 		}
