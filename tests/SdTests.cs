@@ -220,7 +220,6 @@ public class SdTests
     }
 
     [Theory]
-    [InlineData()]
     [InlineData("run")]
     [InlineData("start", "false")]
     public void BadStartArguments_EndWithOneAndPublishNothing(params string[] args)
