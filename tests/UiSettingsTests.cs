@@ -1,0 +1,214 @@
+using System.Text;
+using System.Xml;
+using System.Xml.Serialization;
+using GalroLio.Common;
+using OtpNet;
+using Xunit;
+
+namespace GalroLio.Tests;
+
+/// <summary>
+/// The settings that the app's options and address-book screens change, as their view models change
+/// them, saved to the settings file and read back as the service (another process) reads them.
+/// </summary>
+public class UiSettingsTests : IDisposable
+{
+    private readonly string _saved;
+    private readonly string _tempFile = Path.GetTempFileName();
+
+    public UiSettingsTests()
+    {
+        var file = RaConfig.FileFullName();
+        _saved = File.Exists(file) ? File.ReadAllText(file) : null;
+        RaConfig.Dispose();
+        if (File.Exists(file))
+            File.Delete(file);
+        RaConfig.Instance.Idle();
+    }
+
+    public void Dispose()
+    {
+        RaConfig.Dispose();
+        File.Delete(_tempFile);
+        if (_saved != null)
+            File.WriteAllText(RaConfig.FileFullName(), _saved);
+        else
+            File.Delete(RaConfig.FileFullName());
+    }
+
+    private static RaConfig SaveAndReadBack()
+    {
+        RaConfig.Instance.Save();
+        RaConfig.Dispose();
+        RaConfig.Instance.Idle();
+        return RaConfig.Instance;
+    }
+
+    [Fact]
+    public void TheSecretOfThe2FaSetupIsKeptWhereTheServiceChecksCodes()
+    {
+        // Setup2FaControlVM: a copy of the parameters gets a new secret, its QR code and manual code.
+        var parameters = new RaTwoFactorAuthParameters();
+        RaConfig.Instance.ServerConfig.TwoFa.GetParameters().Copy(parameters);
+        parameters.PrepareForSetup();
+        var png = new GoogleAuthenticator(parameters).GenerateQrCode(out var manualCode);
+        Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4));
+        Assert.Null(RaConfig.Instance.ServerConfig.TwoFa.SecretCode);
+
+        // SecurityOptionsControlVM on OK, then the options page's save.
+        RaConfig.Instance.ServerConfig.TwoFa.AcceptParameters(parameters);
+        RaConfig.Instance.ServerConfig.TwoFa.Enabled = true;
+        var config = SaveAndReadBack();
+
+        Assert.True(config.ServerConfig.TwoFa.EnabledExt);
+        var code = new Totp(Base32Encoding.ToBytes(manualCode.Replace(" ", ""))).ComputeTotp();
+        Assert.True(RaGoogleAuthenticator.Validate(code, out var error), error);
+
+        Assert.Null(new GoogleAuthenticator(new RaTwoFactorAuthParameters()).GenerateQrCode(out _));
+    }
+
+    [Fact]
+    public void BackupCodesAreGeneratedRegeneratedAndKept()
+    {
+        var codes = RaConfig.Instance.ServerConfig.TwoFa.AlternativeCodes;
+        Assert.False(codes.ValidExists);
+        var changes = 0;
+        codes.DataChanged += (_, _) => changes++;
+
+        codes.Generate();
+        var first = codes.Codes.Select(c => c.Code).ToList();
+        Assert.Equal(TwoFactorAuthAlternativeCodes.CodesCount, first.Distinct().Count());
+        Assert.All(first, c => Assert.Matches("^[0-9]{8}$", c));
+        Assert.All(first, c => Assert.Contains(c, codes.ToClipboardString()));
+
+        codes.Generate();
+        var second = codes.Codes.Select(c => c.Code).ToList();
+        Assert.Equal(2, changes);
+        Assert.Empty(first.Intersect(second));
+
+        var config = SaveAndReadBack();
+        Assert.True(config.ServerConfig.TwoFa.AlternativeCodes.ValidExists);
+        Assert.Equal(second, config.ServerConfig.TwoFa.AlternativeCodes.Codes.Select(c => c.Code));
+    }
+
+    [Fact]
+    public void AGeneratedCustomPasswordIsAcceptedByTheServiceWhileEnabled()
+    {
+        // CreatePasswordVM.RegeneratePassword, then SecurityOptionsVM.Save.
+        var password = RaCustomPassword.GenerateNew().Password;
+        Assert.Equal(RaCustomPassword.GeneratedLength, password.Length);
+        Assert.NotEqual(password, RaCustomPassword.GenerateNew().Password);
+        var passwords = RaConfig.Instance.ServerConfig.CustomPasswords;
+        passwords.Enabled = true;
+        passwords.RemoveAll();
+        passwords.Add(new RaCustomPassword { Password = password });
+        passwords.RecalcIsSet();
+
+        var config = SaveAndReadBack();
+        Assert.True(config.ServerConfig.CustomPasswords.IsSet);
+        Assert.Equal(password, config.ServerConfig.CustomPasswords.GetFirst().Password);
+        Assert.True(config.ServerConfig.CustomPasswords.Validate(password));
+        Assert.False(config.ServerConfig.CustomPasswords.Validate(password.ToUpperInvariant() + "x"));
+
+        // Switched off on the page: the password is kept, and the service no longer asks for it.
+        config.ServerConfig.CustomPasswords.Enabled = false;
+        config.ServerConfig.CustomPasswords.RecalcIsSet();
+        Assert.False(SaveAndReadBack().ServerConfig.CustomPasswords.IsSet);
+    }
+
+    [Fact]
+    public void AWindowsPlacementIsSavedByItsNameAndReadBack()
+    {
+        // BaseDialogExtension.SaveWindowLocation, then RestoreWindowLocation.
+        foreach (var name in new[] { "OptionsDialog", "AddressBook" })
+        {
+            var windowConfig = RaConfig.Instance.WindowsSettings.FirstOrDefault(a => a.Name == name);
+            Assert.Null(windowConfig);
+            windowConfig = new WindowConfig { Name = name };
+            RaConfig.Instance.WindowsSettings.Add(windowConfig);
+            windowConfig.Width = name.Length * 100;
+            windowConfig.Height = 480;
+            windowConfig.Left = -1200;
+            windowConfig.Top = 40;
+            windowConfig.IsMaximized = name == "AddressBook";
+            windowConfig.Topmost = true;
+        }
+
+        var config = SaveAndReadBack();
+        var options = config.WindowsSettings.FirstOrDefault(a => a.Name == "OptionsDialog");
+        Assert.Equal((1300, 480, -1200, 40, false, true),
+            (options.Width, options.Height, options.Left, options.Top, options.IsMaximized, options.Topmost));
+        Assert.True(config.WindowsSettings.Single(a => a.Name == "AddressBook").IsMaximized);
+    }
+
+    [Fact]
+    public void OptionsExportedToAMigrationFileAreImportedButNotThisComputersIdentity()
+    {
+        var config = RaConfig.Instance;
+        config.ServerConfig.Id = "111222333";
+        config.ServerConfig.GetRsaPublicKeyBase64(true);
+        var key = config.ServerConfig.RsaPrivateKey;
+        config.NetworkConfig.ProxyServerConfigMode = ProxyServerConfigMode.Manual;
+        config.NetworkConfig.ProxyServerHost = "proxy.example";
+        config.NetworkConfig.ProxyServerPort = "3128";
+        config.ServerConfig.CustomPasswords.Add(new RaCustomPassword { Password = "only-one" });
+        config.ClientConfig.ServersAddressBook.Add(new RaClientAddressBookItem { Id = "444555666", ContactName = "Office" }, true);
+        config.Save();
+        Assert.True(config.ExportToMigrationFile(_tempFile, out var message), message);
+
+        // Another computer: its own id and key, other options.
+        config.ServerConfig.Id = "777888999";
+        config.ServerConfig.GetRsaPublicKeyBase64(true);
+        config.NetworkConfig.ProxyServerConfigMode = ProxyServerConfigMode.None;
+        config.ServerConfig.CustomPasswords.RemoveAll();
+        config.ClientConfig.ServersAddressBook.Items.Clear();
+        config.Save();
+        var otherKey = config.ServerConfig.RsaPrivateKey;
+
+        Assert.True(config.ImportFromMigrationFile(_tempFile, out message), message);
+        config = SaveAndReadBack();
+        Assert.Equal(ProxyServerConfigMode.Manual, config.NetworkConfig.ProxyServerConfigMode);
+        Assert.Equal(("proxy.example", "3128"), (config.NetworkConfig.ProxyServerHost, config.NetworkConfig.ProxyServerPort));
+        Assert.Equal("only-one", config.ServerConfig.CustomPasswords.GetFirst().Password);
+        Assert.Equal("Office", config.ClientConfig.ServersAddressBook.GetItem("444555666").ContactName);
+        Assert.Equal(("777888999", otherKey), (config.ServerConfig.Id, config.ServerConfig.RsaPrivateKey));
+        Assert.NotEqual(key, otherKey);
+
+        File.WriteAllText(_tempFile, "<AddressBook />");
+        Assert.False(config.ImportFromMigrationFile(_tempFile, out message));
+        Assert.False(string.IsNullOrEmpty(message));
+    }
+
+    [Fact]
+    public void AnAddressBookIsSavedInTheSettingsAndInItsFileAndReadBack()
+    {
+        // EditAddressBookControlVM.Validate: the id, and the key of a contact that requires encryption.
+        var publicKey = new RaServerConfig().GetRsaPublicKeyBase64(true);
+        var contact = new RaClientAddressBookItem
+        {
+            Id = "123 456 789", ContactName = "Home", Comment = "desk", IsEncryptionRequired = true, RsaPublicKeyBase64 = publicKey
+        };
+        Assert.True(RaServerConfig.IsValidId(contact.Id, out var error), error);
+        Assert.True(RsaEncryption.ValidateBase64(contact.RsaPublicKeyBase64, out error), error);
+        Assert.False(RaServerConfig.IsValidId("12345678", out error));
+        Assert.False(RsaEncryption.ValidateBase64(publicKey.Substring(8), out error));
+
+        // AddressBookControlVM.Apply: the stored items are replaced with copies.
+        var book = RaConfig.Instance.ClientConfig.ServersAddressBook;
+        book.Items.Clear();
+        var copy = new RaClientAddressBookItem();
+        contact.Copy(copy);
+        book.Add(copy, true);
+        var stored = SaveAndReadBack().ClientConfig.ServersAddressBook.GetItem("123 456 789");
+        Assert.Equal(("Home", "desk", true, publicKey), (stored.ContactName, stored.Comment, stored.IsEncryptionRequired, stored.RsaPublicKeyBase64));
+
+        // AddressBookControlVM.SaveToFile and ReadFromFile.
+        var serializer = new XmlSerializer(typeof(RaClientAddressBook));
+        using (var writer = new XmlTextWriter(_tempFile, Encoding.UTF8) { Formatting = Formatting.Indented })
+            serializer.Serialize(writer, RaConfig.Instance.ClientConfig.ServersAddressBook);
+        using var stream = File.OpenRead(_tempFile);
+        var read = (RaClientAddressBook)serializer.Deserialize(stream);
+        Assert.Equal("Home (123 456 789)", read.Items.Single().GetDisplayName());
+        Assert.Equal(publicKey, read.GetItem("123 456 789").RsaPublicKeyBase64);
+    }
+}
