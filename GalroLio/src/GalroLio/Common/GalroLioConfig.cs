@@ -7,5 +7,10 @@ namespace GalroLio.Common
     {
         public static bool IsManaged => false;
         public static bool IsQuickSupport => false;
+
+        /// <summary>
+        /// Whether a managed build's account sets the options (the options pages are then closed).
+        /// </summary>
+        public static bool ManagedSettingsMode => IsManaged;
     }
 }

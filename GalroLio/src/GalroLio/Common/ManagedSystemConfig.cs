@@ -10,6 +10,12 @@ namespace GalroLio.Common
         public bool IsActive { get; set; }
 
         /// <summary>
+        /// What the account lets the app do: show its windows, connect to other computers.
+        /// </summary>
+        public bool AllowGui { get; set; } = true;
+        public bool AllowOutgoingConnections { get; set; } = true;
+
+        /// <summary>
         /// Which managed settings were imported last (their source and modification time).
         /// </summary>
         public SettingsServiceDataConfig SettingsServiceData { get; set; }

@@ -16,7 +16,16 @@ namespace GalroLio.Common
         FreeBsd32Bit,
         Android,
         iOS,
-        BrowserSession
+        BrowserSession,
+        // The ids that older versions of the app report.
+        Win,
+        Unix,
+        MacTight,
+        MacUnix,
+        MacUnixTight,
+        MacV1,
+        MacV2,
+        MacArmV2
     }
 
     /// <summary>

@@ -72,3 +72,42 @@ namespace GalroLio.Common
         public static string ProductDisplayNameForAboutWindow => ProductDisplayNameWithLicense;
     }
 }
+
+namespace GalroLio.Common
+{
+    /// <summary>
+    /// A picture quality with a picture size: a preset of the viewer's quality dialog.
+    /// </summary>
+    public class BitmapMode
+    {
+        /// <summary>
+        /// LimitSize keeps its quality for frames up to this many pixels (1920x1200).
+        /// </summary>
+        public const long LimitSizeMaxPixels = 1920L * 1200;
+
+        public BitmapQualityMode QualityMode { get; set; }
+        public BitmapSizeMode SizeMode { get; set; }
+
+        public BitmapMode(BitmapQualityMode qualityMode, BitmapSizeMode sizeMode)
+        {
+            QualityMode = qualityMode;
+            SizeMode = sizeMode;
+        }
+
+        /// <summary>
+        /// Whether the pair suits a remote monitor of this size: LimitSize only while the scaled frame
+        /// stays within LimitSizeMaxPixels.
+        /// </summary>
+        public bool IsValidForSize(System.Drawing.Size size)
+        {
+            if (QualityMode != BitmapQualityMode.LimitSize)
+                return true;
+            var scale = (int)SizeMode / 100.0;
+            return size.Width * scale * size.Height * scale <= LimitSizeMaxPixels;
+        }
+
+        public override bool Equals(object obj) => obj is BitmapMode other && other.QualityMode == QualityMode && other.SizeMode == SizeMode;
+
+        public override int GetHashCode() => System.HashCode.Combine(QualityMode, SizeMode);
+    }
+}

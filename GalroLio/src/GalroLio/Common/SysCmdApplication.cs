@@ -19,6 +19,13 @@ namespace GalroLio.Common
         /// </summary>
         public static string GetCommandLineArg(SysCmdApplication application) =>
             application == SysCmdApplication.SysCmdNone ? string.Empty : "cmd:" + application.ToString().ToLowerInvariant();
+
+        public static string GetDsc(SysCmdApplication application) => application switch
+        {
+            SysCmdApplication.Default => "Command prompt",
+            SysCmdApplication.PowerShell => "PowerShell",
+            _ => string.Empty
+        };
     }
 
     /// <summary>
