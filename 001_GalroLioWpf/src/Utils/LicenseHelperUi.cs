@@ -71,7 +71,7 @@ namespace GalroLio.Wpf.Utils
 
             switch (status)
             {
-                case TrialCheckStatus.TrialRunning:
+                case TrialCheckStatus.OK:
                     // The display name is used only when ProductName is non-empty; otherwise the
                     // generic free label is shown.
                     BaseProductEdition? edition = RaLicense.Instance.SupportedProductEditions.FirstOrDefault(p => p.Id == RaLicense.Instance.LicenseProductId);
@@ -87,7 +87,7 @@ namespace GalroLio.Wpf.Utils
                     activationTypes.First(a => a.ActivationType == ActivationTypeEnum.Trial).Checked = true;
                     break;
 
-                case TrialCheckStatus.Unavailable:
+                case TrialCheckStatus.Failed:
                     texts.RadioButtonText = GalroLio.Common.RaLicense.PreventActivationFree
                         ? GalroLio.Common.RaLicense.ActivationFreeAlternative
                         : Resources.strLicensing_ContinueFreeware;
@@ -99,7 +99,7 @@ namespace GalroLio.Wpf.Utils
                     activationTypes.First(a => a.ActivationType == ActivationTypeEnum.Trial).Enabled = false;
                     break;
 
-                case TrialCheckStatus.TrialExpired:
+                case TrialCheckStatus.Expired:
                     texts.RadioButtonText = RaLicense.PreventActivationFree
                         ? RaLicense.ActivationFreeAlternative
                         : Resources.strLicensing_ContinueFreeware;
@@ -109,12 +109,12 @@ namespace GalroLio.Wpf.Utils
                     activationTypes.First(a => a.ActivationType == ActivationTypeEnum.Trial).Enabled = false;
                     break;
 
-                case TrialCheckStatus.Error:
+                case TrialCheckStatus.HIDError:
                     // The error box is modal and blocks until dismissed; after it closes, the
                     // dialog is set up as for an expired trial.
                     MessageBox.Show(string.Format(Resources.strLicensing_ErrorOccurredOnGettingLicense,
                         RaLicense.Instance.GetSupportEmail()));
-                    goto case TrialCheckStatus.TrialExpired;
+                    goto case TrialCheckStatus.Expired;
             }
 
             return texts;
@@ -132,7 +132,7 @@ namespace GalroLio.Wpf.Utils
 
             // Any started, expired, unavailable or failed trial status gets the continue-trial
             // variant.
-            if (RaLicense.Instance.GetTrialStatus() != TrialCheckStatus.TrialNotStarted)
+            if (RaLicense.Instance.GetTrialStatus() != TrialCheckStatus.NotExists)
             {
                 return GetContinueTrialDialog();
             }

@@ -190,11 +190,11 @@ namespace GalroLio.Wpf.ViewModel
         #endregion Properties
 
         #region IDialogWindowVM Members
-        public override string Title { get => Ra.Wpf.Properties.Resources.CheckForUpdateDialog_Title; }
+        public override string Title { get => Properties.Resources.CheckForUpdateDialog_Title; }
         public override Visibility BottomPanelVisibility { get => Visibility.Visible; }
 
         public override Visibility CancelButtonVisibility => Visibility.Visible;
-        public override string CancelButtonText => Ra.Wpf.Properties.Resources.btnCancel_Text;
+        public override string CancelButtonText => Properties.Resources.btnCancel_Text;
 
         public override Visibility OkButtonVisibility
         {
@@ -212,7 +212,7 @@ namespace GalroLio.Wpf.ViewModel
             }
         }
 
-        public override string OkButtonText => Ra.Wpf.Properties.Resources.btnInstallNewVersion_Text;
+        public override string OkButtonText => Properties.Resources.btnInstallNewVersion_Text;
 
         #endregion
 
@@ -296,7 +296,7 @@ namespace GalroLio.Wpf.ViewModel
                         // NewVersion is used here before this method assigns it, so only a value
                         // set by the caller can appear in this text.
                         NewVersionAvailableText =
-                            string.Format(Ra.Wpf.Properties.Resources.strNewerVersionAvailableUpgradeWinToInstall,
+                            string.Format(Properties.Resources.strNewerVersionAvailableUpgradeWinToInstall,
                                 NewVersion, RaConfigStatic.ProductDisplayName);
                     }
                     else
@@ -304,7 +304,7 @@ namespace GalroLio.Wpf.ViewModel
                         IsLatestVersion = !result.UpdateRequired;
                         IsNewVersionAvailable = !IsLatestVersion;
                         NewVersion = result.ProductInformation.lastVersion;
-                        NewVersionAvailableText = string.Format(Ra.Wpf.Properties.Resources.strNewerVersionAvailable, NewVersion, RaConfigStatic.ProductDisplayName);
+                        NewVersionAvailableText = string.Format(Properties.Resources.strNewerVersionAvailable, NewVersion, RaConfigStatic.ProductDisplayName);
                         NewFeaturesText = result.ProductInformation.releaseDescription;
                         DownloadUrl = result.ProductInformation.downloadUrl;
                     }

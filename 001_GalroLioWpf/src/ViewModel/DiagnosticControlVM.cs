@@ -247,12 +247,12 @@ namespace GalroLio.Wpf.ViewModel
                             Logger.Error(procName, t.Exception.InnerException);
                             isError = true;
                         }
-                        else if (t.Result == FeedbackHelperBase.SendReportResult.CanCancel)
+                        else if (t.Result == FeedbackHelperBase.SendReportResult.Cancelled)
                         {
                             CloseWindow(null);
                             return;
                         }
-                        else if (t.Result == FeedbackHelperBase.SendReportResult.Failed)
+                        else if (t.Result == FeedbackHelperBase.SendReportResult.Failure)
                         {
                             isError = true;
                         }

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Input;
 using TorbeRo.Shared.WPF;
 
-using GalroLio.Client;
 using GalroLio.CommonHelpers;
 using GalroLio.Common;
 using GalroLio.WinApi;

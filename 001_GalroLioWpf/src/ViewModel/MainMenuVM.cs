@@ -24,6 +24,7 @@ using GalroLio.Wpf.Properties;
 using GalroLio.Wpf.Shared.WPF.Controls;
 using GalroLio.Wpf.Utils;
 using GalroLio.Wpf.ViewModel.Activation;
+using GalroLio.WinApi;
 using WinApiMonitors = GalroLio.WinApi.WinApiMonitors;
 
 namespace GalroLio.Wpf.ViewModel
@@ -428,12 +429,12 @@ namespace GalroLio.Wpf.ViewModel
                         realeseLicenseTaskitem.ContinueWith((t) =>
                                 {
                                     var releaseLicenseResult = t.Result;
-                                    if (releaseLicenseResult != ActivationErrorCodes.Success)
+                                    if (releaseLicenseResult != ActivationErrorCodes.NoError)
                                     {
-                                        // LicenseAlreadyReleased counts as success. It is only
+                                        // NothingToReset (already released) counts as success. It is only
                                         // logged as a warning and then falls through to the
                                         // success path.
-                                        if (releaseLicenseResult != ActivationErrorCodes.LicenseAlreadyReleased)
+                                        if (releaseLicenseResult != ActivationErrorCodes.NothingToReset)
                                         {
                                             Logger.Error($"Releasing license. Error code: {t.Result}");
 

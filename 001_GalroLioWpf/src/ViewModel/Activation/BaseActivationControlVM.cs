@@ -7,11 +7,10 @@ using GalroLio.Wpf.Controls;
 using GalroLio.Wpf.Controls.Activation;
 using GalroLio.Wpf.Controls.Options;
 using GalroLio.Wpf.Properties;
-using GalroLio.CommonHelpers.CommonOsObjects;
+using static GalroLio.CommonHelpers.CommonOsObjects;
 using GalroLio.CorpServices;
 using GalroLio.CorpServices.Activation;
 using GalroLio.Common;
-using GalroLio.Common.Activation;
 using System.Xml;
 
 #pragma warning disable CS0436 // Type conflicts with imported type

@@ -3,7 +3,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using GalroLio.Common;
-using GalroLio.Common.Activation;
 using GalroLio.CorpServices.Activation;
 using GalroLio.CorpServices;
 using GalroLio.Wpf.Properties;

@@ -25,7 +25,7 @@ namespace GalroLio.Wpf.ViewModel.EditObjects
         public bool ValidateRsaPublicKeyBase64()
         {
             var result = true;
-            if (RsaEncryption.ValidateBase64(GetMember(IdRsaPublicKeyBase64), out string error) == false)
+            if (RsaEncryption.ValidateBase64(GetMember(IdRsaPublicKeyBase64) as string, out string error) == false)
             {
                 AddValidationResult(IdRsaPublicKeyBase64, error);
                 result = false;

@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using GalroLio.CorpServices.Activation;
 using GalroLio.CorpServices.Installation;
@@ -27,6 +28,12 @@ namespace GalroLio.Common
             public bool UpdateRequired;
 
             /// <summary>
+            /// False when the product-info service gave no answer; Error then says why.
+            /// </summary>
+            public bool Result;
+            public string Error;
+
+            /// <summary>
             /// An update can be done when the release names where to download it.
             /// </summary>
             public bool UpdateEnabled() => !string.IsNullOrEmpty(ProductInformation?.downloadUrl);
@@ -48,6 +55,63 @@ namespace GalroLio.Common
                 ProductInformation = info,
                 UpdateRequired = info != null && Version.TryParse(info.lastVersion, out var last) && last > RaConfigStatic.ProductVersion
             };
+        }
+
+        /// <summary>
+        /// The check of the update dialog: the answer with Result/Error, its end told to
+        /// onStateChanged (Succeeded or Failed).
+        /// </summary>
+        public static UpdateDetails CheckForUpdate(Action<CheckForUpdateState> onStateChanged, string host = null)
+        {
+            UpdateDetails details;
+            try
+            {
+                details = CheckForUpdate(host);
+                details.Result = details.ProductInformation != null;
+                if (!details.Result)
+                    details.Error = "The product information service did not answer.";
+            }
+            catch (Exception e)
+            {
+                Logger.Error("AppInstaller.CheckForUpdate", e);
+                details = new UpdateDetails { Error = e.Message };
+            }
+            onStateChanged?.Invoke(details.Result ? CheckForUpdateState.Succeeded : CheckForUpdateState.Failed);
+            return details;
+        }
+
+        /// <summary>
+        /// Downloads the setup program into the temporary folder (named fileName, or as in the
+        /// URL) and returns its full path; a file already there is kept unless overwrite. Progress
+        /// goes from 0 to 1 when the size is known.
+        /// </summary>
+        public static async Task<string> DownloadSetupFileAsync(string url, string fileName, bool overwrite, IProgress<float> progress, CancellationTokenSource cancellation)
+        {
+            var token = cancellation?.Token ?? CancellationToken.None;
+            var file = Path.Combine(Path.GetTempPath(), $"{RaConfigStatic.ProductAlias}-setup",
+                string.IsNullOrEmpty(fileName) ? Path.GetFileName(new Uri(url).LocalPath) : fileName);
+            if (File.Exists(file) && !overwrite)
+                return file;
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            using var response = await Http.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, token);
+            response.EnsureSuccessStatusCode();
+            var length = response.Content.Headers.ContentLength;
+            await using (var source = await response.Content.ReadAsStreamAsync(token))
+            await using (var target = File.Create(file))
+            {
+                var buffer = new byte[81920];
+                long done = 0;
+                int read;
+                while ((read = await source.ReadAsync(buffer, token)) > 0)
+                {
+                    await target.WriteAsync(buffer.AsMemory(0, read), token);
+                    done += read;
+                    if (length > 0)
+                        progress?.Report((float)done / length.Value);
+                }
+            }
+            progress?.Report(1);
+            return file;
         }
 
         public Task<AppInstallerResult> InstallAsync(CloseAppDelegate closeApp, InstallAppParametersExt parameters) =>
@@ -156,6 +220,10 @@ namespace GalroLio.Common
     {
         public string SetupFileName { get; set; }
         public int SessionId { get; set; }
+        /// <summary>
+        /// The setup shows its own window while it updates.
+        /// </summary>
+        public bool WithAutoUpdateGui { get; set; }
         public Action<string> InstallStateChanged;
 
         public InstallAppParametersExt()

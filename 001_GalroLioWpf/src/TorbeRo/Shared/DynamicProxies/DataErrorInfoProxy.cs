@@ -62,7 +62,8 @@ namespace TorbeRo.Shared.DynamicProxies
             if (property == null || !property.CanWrite)
                 return false;
             property.SetValue(ProxiedObject, value);
-            OnPropertyChanged(name);
+            if (!(ProxiedObject is INotifyPropertyChanged))
+                OnPropertyChanged(name);
             return true;
         }
 
