@@ -70,10 +70,10 @@ namespace GalroLio.Wpf.Utils
         {
             switch (value)
             {
-                case MultiMonitorMode.SingleWindow:
+                case MultiMonitorMode.AllMonitorsOnSingleWindow:
                     return Resources.mnuMultipleMonitorsInOneWindow;
 
-                case MultiMonitorMode.MultiWindow:
+                case MultiMonitorMode.AllMonitorsOnMultipleWindows:
                     return Resources.mnuMultipleMonitorsInSeparateWindows;
             }
 
