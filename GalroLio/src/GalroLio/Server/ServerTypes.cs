@@ -36,8 +36,11 @@ namespace GalroLio.Server
     [Serializable]
     public class RaInvitationLifetime : ToAndFromString<RaInvitationLifetime>
     {
-        public int Value;
-        public string Units;
+        /// <summary>
+        /// From now to the start (none: at once).
+        /// </summary>
+        public TimeInterval StartInterval = new TimeInterval();
+        public TimeInterval LifetimeInterval = new TimeInterval();
     }
 
     [Serializable]
