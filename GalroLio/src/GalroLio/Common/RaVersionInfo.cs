@@ -33,6 +33,8 @@ namespace GalroLio.Common
 
         public bool Supports2Fa(RaSystemId systemId) => Supports(VersionFeatures.TwoFactorAuthentication);
 
+        public bool SupportsSwitchRolesGeneral(RaSystemId systemId) => Supports(VersionFeatures.SwitchRolesGeneral);
+
         /// <summary>
         /// A peer that sent its version without a feature list gets the V* features that its version
         /// reaches.

@@ -19,6 +19,7 @@ namespace GalroLio.Common
         SendOsPassword,
         UnattendedAccessLoggedOnUsersExt,
         ForceJoinSessionModeOsCheck,
-        TwoFactorAuthentication
+        TwoFactorAuthentication,
+        SwitchRolesGeneral
     }
 }

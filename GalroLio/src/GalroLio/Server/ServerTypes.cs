@@ -9,7 +9,8 @@ namespace GalroLio.Server
         Unknown,
         ByServer,
         SystemSleepMode,
-        SystemShutdown
+        SystemShutdown,
+        WinSessionTerminationOrCtrlAltDelPressed
     }
 
     /// <summary>
