@@ -21,6 +21,7 @@ namespace GalroLio.Common
 
         private readonly object _lock = new object();
         private RSA _rsa;
+        private string _loadedKey;
         private DateTime _loadedUtc;
 
         private RaRsaEncryptions()
@@ -29,17 +30,41 @@ namespace GalroLio.Common
         }
 
         /// <summary>
-        /// Loads the key from the settings, making one when there is none.
+        /// Follows the key in the settings, which may have been reloaded or imported meanwhile: loads
+        /// it when it is not the one loaded. When the settings have none, they keep the loaded key
+        /// again, or a new one on the first start, and are saved.
         /// </summary>
         public void Init()
         {
             lock (_lock)
             {
                 var config = RaConfig.Instance.ServerConfig;
-                var hadKey = !string.IsNullOrEmpty(config.RsaPrivateKey);
-                config.GetRsaPublicKeyBase64(false);
-                Load(config.RsaPrivateKey);
-                if (!hadKey) RaConfig.Instance.Save();
+                if (!string.IsNullOrEmpty(config.RsaPrivateKey))
+                {
+                    if (config.RsaPrivateKey != _loadedKey) Load(config.RsaPrivateKey);
+                    return;
+                }
+                if (_loadedKey != null)
+                    config.RsaPrivateKey = _loadedKey;
+                else
+                {
+                    config.GetRsaPublicKeyBase64(false);
+                    Load(config.RsaPrivateKey);
+                }
+                RaConfig.Instance.Save();
+            }
+        }
+
+        /// <summary>
+        /// The public key (SubjectPublicKeyInfo, Base64) of the key that Decrypt uses, which the
+        /// settings keep.
+        /// </summary>
+        public string PublicKeyBase64()
+        {
+            lock (_lock)
+            {
+                Init();
+                return Convert.ToBase64String(_rsa.ExportSubjectPublicKeyInfo());
             }
         }
 
@@ -47,7 +72,11 @@ namespace GalroLio.Common
         {
             try
             {
-                lock (_lock) return _rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+                lock (_lock)
+                {
+                    Init();
+                    return _rsa.Decrypt(data, RSAEncryptionPadding.OaepSHA256);
+                }
             }
             catch (CryptographicException e)
             {
@@ -83,6 +112,7 @@ namespace GalroLio.Common
             rsa.ImportRSAPrivateKey(Convert.FromBase64String(privateKeyBase64), out _);
             _rsa?.Dispose();
             _rsa = rsa;
+            _loadedKey = privateKeyBase64;
             _loadedUtc = DateTime.UtcNow;
         }
     }
