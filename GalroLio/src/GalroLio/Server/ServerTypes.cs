@@ -9,7 +9,8 @@ namespace GalroLio.Server
         Unknown,
         ByServer,
         SystemSleepMode,
-        SystemShutdown
+        SystemShutdown,
+        WinSessionTerminationOrCtrlAltDelPressed
     }
 
     /// <summary>
@@ -36,8 +37,11 @@ namespace GalroLio.Server
     [Serializable]
     public class RaInvitationLifetime : ToAndFromString<RaInvitationLifetime>
     {
-        public int Value;
-        public string Units;
+        /// <summary>
+        /// From now to the start (none: at once).
+        /// </summary>
+        public TimeInterval StartInterval = new TimeInterval();
+        public TimeInterval LifetimeInterval = new TimeInterval();
     }
 
     [Serializable]
