@@ -16,6 +16,18 @@ namespace GalroLio.Common
     }
 
     /// <summary>
+    /// Which secret a client logs in with: the session PIN, a custom password, a 2FA code, or the
+    /// machine's own secret (a managed system).
+    /// </summary>
+    public enum PasswordType
+    {
+        RandomPin,
+        CustomPasswords,
+        AuthCode,
+        MachineSecret
+    }
+
+    /// <summary>
     /// The way a connection's data goes: through the relay, directly over the network, or WebRTC.
     /// </summary>
     public enum RaChannelType
