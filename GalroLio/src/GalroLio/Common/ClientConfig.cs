@@ -29,6 +29,75 @@ namespace GalroLio.Common
         public bool DisableVddOffers { get; set; }
         public bool ConnRatingEnabled { get; set; } = true;
         public DateTime ConnRatingLastAccess { get; set; }
+
+        /// <summary>
+        /// The picture settings a new viewer window starts with.
+        /// </summary>
+        public ScreenViewConfigBase ScreenViewConfig { get; set; } = new ScreenViewConfigBase();
+        public ClientAudioConfig AudioConfig { get; set; } = new ClientAudioConfig();
+    }
+
+    public class ClientAudioConfig
+    {
+        /// <summary>
+        /// This computer's sound goes to the remote one.
+        /// </summary>
+        public bool ForwardedSoundOutEnabled { get; set; }
+    }
+
+    /// <summary>
+    /// The app's own sound: whether a session starts with the remote side's sound on.
+    /// </summary>
+    public class AudioConfig
+    {
+        public bool DefaultSoundOutEnabled { get; set; } = true;
+    }
+
+    /// <summary>
+    /// The session-record player's settings.
+    /// </summary>
+    public class VideoConfig
+    {
+        public bool PlayerMuted { get; set; }
+        public string PlayerFilesRecentDirectory { get; set; }
+    }
+
+    /// <summary>
+    /// The folder a file-transfer pane showed last, per remote computer (and "Local").
+    /// </summary>
+    public class RaFileTransferDirectory
+    {
+        public string Id { get; set; }
+        public string Directory { get; set; }
+
+        public RaFileTransferDirectory()
+        {
+        }
+
+        public RaFileTransferDirectory(string id, string directory)
+        {
+            Id = id;
+            Directory = directory;
+        }
+    }
+
+    public class RaFileTransferDirectories
+    {
+        public List<RaFileTransferDirectory> Items { get; set; } = new List<RaFileTransferDirectory>();
+
+        public string GetDirectory(string id) =>
+            Items.FirstOrDefault(item => string.Equals(item.Id, id, StringComparison.CurrentCultureIgnoreCase))?.Directory;
+
+        public void Update(RaFileTransferDirectory directory)
+        {
+            Items.RemoveAll(item => string.Equals(item.Id, directory.Id, StringComparison.CurrentCultureIgnoreCase));
+            Items.Add(directory);
+        }
+    }
+
+    public class FileTransferConfig
+    {
+        public RaFileTransferDirectories LastDirectories { get; set; } = new RaFileTransferDirectories();
     }
 
     /// <summary>

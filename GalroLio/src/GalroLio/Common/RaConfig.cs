@@ -36,6 +36,16 @@ namespace GalroLio.Common
         public NetworkConfig NetworkConfig { get; set; } = new NetworkConfig();
         public PersonalizationConfig PersonalizationConfig { get; set; } = new PersonalizationConfig();
         public List<WindowConfig> WindowsSettings { get; set; } = new List<WindowConfig>();
+        public AudioConfig AudioConfig { get; set; } = new AudioConfig();
+        public VideoConfig VideoConfig { get; set; } = new VideoConfig();
+        public FileTransferConfig FileTransferConfig { get; set; } = new FileTransferConfig();
+
+        /// <summary>
+        /// Connections in both directions at once (this computer controlled while it controls
+        /// another); the managed functions open to every connection (for testing).
+        /// </summary>
+        public bool EnableTunnelConnections { get; set; }
+        public bool DebugOpenManagedFunctions { get; set; }
 
         /// <summary>
         /// An empty name means the machine's own name.

@@ -17,6 +17,17 @@ namespace GalroLio.Common
         public bool ResetRsaPublicKeyAfterManagedSession { get; set; }
         public InactivityConfig DisconnectIfInactiveConfig { get; set; } = new InactivityConfig();
 
+        // The main window's mode (meeting, or controlling another computer) and its invitations.
+        public bool MeetingMode { get; set; }
+        public bool ControlRemoteComputer { get; set; } = true;
+        public int InvitationLifetime { get; set; } = 1;
+        public TimeUnits.TimeUnitsEnum InvitationLifetimeUnits { get; set; } = TimeUnits.TimeUnitsEnum.Days;
+
+        /// <summary>
+        /// Close the app once its incoming connections are over.
+        /// </summary>
+        public bool DefaultShutdownAppOnInConnectionsTerminate { get; set; }
+
         public static string NormalizeId(string id) => id == null ? null : new string(id.Where(c => !char.IsWhiteSpace(c) && c != '-').ToArray());
 
         public static bool IsValidId(string id) => IsValidId(id, out _);
