@@ -32,6 +32,8 @@ namespace GalroLio.Wpf
     public enum OutConnDisplayTerminateArgs
     {
         None = 0,
+        No = None,
+        Default = None,
         ManageLicense = 1 << 0
     }
 }

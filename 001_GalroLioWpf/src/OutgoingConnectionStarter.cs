@@ -4,6 +4,7 @@ using System.Windows;
 using GalroLio.Client;
 using GalroLio.Common;
 using GalroLio.FileTransfer;
+using GalroLio.Server;
 using GalroLio.Wpf.ViewModel;
 using TorbeRo.Shared;
 

@@ -6,6 +6,7 @@ using System.Windows;
 using GalroLio.Client;
 using GalroLio.Common;
 using GalroLio.FileTransfer;
+using GalroLio.Server;
 using GalroLio.Wpf.ViewModel;
 
 namespace GalroLio.Wpf

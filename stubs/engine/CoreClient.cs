@@ -89,6 +89,7 @@ namespace GalroLio.Client
         public void MissingUnattendedAccessLicenseHandled(ConfirmJoinSessionMode confirmJoinSessionMode) => NotSent("join session answer");
         public void UnattendedAccessCredentialsEntered(EnterUserCredentials userCredentials) => NotSent("credentials");
         public void FullScreenMessageBoxCompleted(byte contextId) { }
+        public void SendCommandLineCommand(string command) => NotSent("command line");
         public void RetryConnection() => Start();
         public bool IsRetryConnectionEnabled() => _connection?.State == SioState.Disconnected;
         public bool IsServerShutdownInProgress() => false;

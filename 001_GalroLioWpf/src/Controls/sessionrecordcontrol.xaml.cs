@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using GalroLio.Wpf.ViewModel;
 using Button = System.Windows.Controls.Button;
 using Image = System.Windows.Controls.Image;
-using MessageBox = GalroLio.Common.MessageBox;
 
 namespace GalroLio.Wpf.Controls
 {

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Input;
 using TorbeRo.Shared.WPF;
 using GalroLio.Common;
+using GalroLio.Server;
 using GalroLio.WinApi;
 
 namespace GalroLio.Wpf.ViewModel

@@ -326,7 +326,7 @@ namespace GalroLio.Wpf.ViewModel
                 {
                     Logger.Error(_clsName + ".SetFullScreenMode: MonitorInfoFromWindow failed, " +
                                  $"error={Marshal.GetLastWin32Error()}");
-                    var monitorsInfo = new SystemInfo.MonitorsInfo();
+                    var monitorsInfo = new CommonHelpers.SystemInfo.MonitorsInfo();
                     monitorInfo = monitorsInfo.PrimaryMonitorInfo();
                 }
 

@@ -5,6 +5,7 @@ using GalroLio.Wpf.Dialogs;
 using GalroLio.Wpf.Utils;
 using GalroLio.Wpf.ViewModel.Options;
 using GalroLio.Client;
+using GalroLio.Server;
 using GalroLio.WinApi;
 using System;
 using System.Collections.Generic;
@@ -532,7 +533,7 @@ namespace GalroLio.Wpf.ViewModel
         /// off, so the local cursor stays as it is in view-only sessions.
         /// </summary>
         [System.Reflection.Obfuscation(Exclude = false)]
-        public void SetCursor(Screen.CursorInfo cursorInfo)
+        public void SetCursor(Common.Screen.CursorInfo cursorInfo)
         {
             WpfHelper.InvokeMethod(() =>
             {
@@ -783,7 +784,7 @@ namespace GalroLio.Wpf.ViewModel
         {
             SelectMonitor.SetMonitorsOnClient(_outgoingConnection.ServerScreenConfig, IsMeetingMode, _outgoingConnection.IsManaged, _outgoingConnection.Identity.ProviderInfo);
             OnPropertyChanged(nameof(IsOneMonitorPerWindow));
-			OnPropertyChanged(nameof(IsMultipleMonitorsPerPerWindow));
+			OnPropertyChanged(nameof(IsMultipleMonitorsPerWindow));
 			SetScreenResolutionsList();
         }
 
@@ -2987,7 +2988,7 @@ namespace GalroLio.Wpf.ViewModel
             try
             {
                 ActiveMonitorConfig activeMonitorConfig = _outgoingConnection.ServerScreenConfig.ActiveMonitorByIndex(monitorIndex);
-                SystemInfo.ScreenResolution screenResolution = activeMonitorConfig.Resolutions[resolutionIndex];
+                CommonHelpers.SystemInfo.ScreenResolution screenResolution = activeMonitorConfig.Resolutions[resolutionIndex];
 
                 // Picking the current size sends nothing and asks nothing.
                 if (screenResolution.SizeEquals(activeMonitorConfig.Size))
@@ -3010,7 +3011,7 @@ namespace GalroLio.Wpf.ViewModel
         /// Asks about saving only in unattended sessions, without VDD, on servers that support
         /// setting the resolution, and when a saved server entry exists.
         /// </summary>
-        private void ProcessScreenResolutionConfig(int monitorIndex, SystemInfo.ScreenResolution newScreenResolution)
+        private void ProcessScreenResolutionConfig(int monitorIndex, CommonHelpers.SystemInfo.ScreenResolution newScreenResolution)
         {
             try
             {

@@ -269,7 +269,7 @@ namespace GalroLio.Wpf.ViewModel
         /// Keeps the local field, the RaAudio flag and the player control in step. The UI follows
         /// SoundInIsTurnedOn/Off, which are refreshed through RaiseVideoPlayerSoundInChangeEvents.
         /// </summary>
-        private bool Muted
+        public bool Muted
         {
             get => _muted;
             set
@@ -278,6 +278,14 @@ namespace GalroLio.Wpf.ViewModel
                 RaAudio.Instance.VideoPlayerMuted = value;
                 _videoPlayer.SetMuted(_muted);
             }
+        }
+        /// <summary>
+        /// The player's sound plays at the app's volume.
+        /// </summary>
+        public int Volume
+        {
+            get => RaAudio.Instance.Volume;
+            set => RaAudio.Instance.Volume = value;
         }
 #endregion // Sound handling
 

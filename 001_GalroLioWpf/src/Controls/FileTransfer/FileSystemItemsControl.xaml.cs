@@ -10,7 +10,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using GalroLio.FileTransfer;
-using GalroLio.WinApi.WinApiCommon;
+using static GalroLio.WinApi.WinApiCommon;
 using GalroLio.Wpf.ViewModel;
 using GalroLio.Wpf.ViewModel.FileTransfer;
 using GalroLio.Wpf.Utils;

@@ -93,6 +93,8 @@ namespace GalroLio.Client
         void MissingUnattendedAccessLicenseHandled(ConfirmJoinSessionMode confirmJoinSessionMode);
         void UnattendedAccessCredentialsEntered(EnterUserCredentials userCredentials);
         void FullScreenMessageBoxCompleted(byte contextId);
+        /// <summary>A command line for the remote shell of a command-line session; null cancels the running command.</summary>
+        void SendCommandLineCommand(string command);
         void RetryConnection();
         bool IsRetryConnectionEnabled();
         bool IsServerShutdownInProgress();

@@ -31,7 +31,7 @@ namespace GalroLio.Client
     [Serializable]
     public class KeyboardBriefInput
     {
-        public ushort VirtualKey;
+        public int VirtualKeyCode;
         public ushort ScanCode;
         public int Flags;
     }

@@ -15,9 +15,17 @@ namespace GalroLio.Common
         /// <summary>Set when no other client may join the session.</summary>
         public bool Exclusive;
         public UnattendedParameters Unattended = new UnattendedParameters();
+        public RaChannelInfo ChannelInfo = new RaChannelInfo();
 
         public abstract string GetPartnerDisplayComputerName();
         public abstract SioServerIdentity GetPartnerIdentity();
+
+        /// <summary>The channel the session's data goes over.</summary>
+        [Serializable]
+        public class RaChannelInfo
+        {
+            public RaChannelType Type;
+        }
 
         [Serializable]
         public class UnattendedParameters
@@ -26,6 +34,8 @@ namespace GalroLio.Common
             public bool RequestControl;
             public CommandLineMode CommandLineMode = new CommandLineMode();
             public UnattendedJoinSessionMode JoinSessionMode = new UnattendedJoinSessionMode();
+            /// <summary>What the server does with its user's session when this unattended client leaves.</summary>
+            public UnattendedAccessDisconnect.Mode DisconnectMode = UnattendedAccessDisconnect.Mode.Undefined;
         }
     }
 }

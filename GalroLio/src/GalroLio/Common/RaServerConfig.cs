@@ -20,8 +20,6 @@ namespace GalroLio.Common
         // The main window's mode (meeting, or controlling another computer) and its invitations.
         public bool MeetingMode { get; set; }
         public bool ControlRemoteComputer { get; set; } = true;
-        public int InvitationLifetime { get; set; } = 1;
-        public TimeUnits.TimeUnitsEnum InvitationLifetimeUnits { get; set; } = TimeUnits.TimeUnitsEnum.Days;
 
         /// <summary>
         /// Close the app once its incoming connections are over.

@@ -1,0 +1,21 @@
+using System.Windows;
+using GalroLio.Wpf.ViewModel;
+
+namespace GalroLio.Wpf
+{
+    /// <summary>
+    /// Hands a display window's life and mouse events to its view model.
+    /// </summary>
+    internal static class DisplaySessionWindow
+    {
+        public static void Wire(Window window, DisplaySessionWindowVMBase viewModel)
+        {
+            window.Loaded += viewModel.OnLoaded;
+            window.ContentRendered += viewModel.OnContentRendered;
+            window.Closing += viewModel.Closing;
+            window.Closed += viewModel.Closed;
+            window.LocationChanged += (s, e) => viewModel.OnLocationChanged();
+            window.MouseMove += (s, e) => viewModel.AnimationToolBox(e);
+        }
+    }
+}

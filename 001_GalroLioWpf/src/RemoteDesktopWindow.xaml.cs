@@ -1,0 +1,24 @@
+using System.Windows;
+using System.Windows.Input;
+using GalroLio.Wpf.ViewModel;
+
+namespace GalroLio.Wpf
+{
+    /// <summary>
+    /// The viewer's window of an outgoing session (its DataContext is the RemoteDesktopWindowVM that the
+    /// engine draws into).
+    /// </summary>
+    [System.Reflection.Obfuscation]
+    public partial class RemoteDesktopWindow : Window
+    {
+        public RemoteDesktopWindow()
+        {
+            InitializeComponent();
+            DisplaySessionWindow.Wire(this, (RemoteDesktopWindowVMBase)DataContext);
+        }
+
+        private void Image_OnMouseEnter(object sender, MouseEventArgs e) => ((RemoteDesktopWindowVMBase)DataContext).OnImageMouseEnter(sender);
+
+        private void Image_OnMouseLeave(object sender, MouseEventArgs e) => ((RemoteDesktopWindowVMBase)DataContext).OnImageMouseLeave(sender);
+    }
+}

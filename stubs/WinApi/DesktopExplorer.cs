@@ -1,0 +1,48 @@
+// Stand-in for the app's Windows desktop and Explorer calls (the desktop's icon list view: icon
+// rectangles, positions, selection, auto-arrange; Explorer windows: the folder a window shows, selecting
+// items in it), which the first commit doesn't hold and which are Windows' shell. This machine has no
+// desktop icons or Explorer windows: nothing is placed or selected, no window shows a folder.
+using System;
+using System.Collections.Generic;
+
+namespace GalroLio.WinApi
+{
+    public static class WinApiExplorer
+    {
+        /// <summary>The desktop arranges its icons itself (there is none here to place by hand).</summary>
+        public static bool DesktopIconsAutoArrangeIsSet() => true;
+
+        public static void SetExplorerSelectedItems(List<string> paths)
+        {
+        }
+
+        /// <summary>The folder an Explorer window (or the desktop) shows; null for none.</summary>
+        public static string GetWindowDirectory(IntPtr windowHandle) => null;
+    }
+
+    /// <summary>
+    /// The desktop's icons by index or name.
+    /// </summary>
+    public class DesktopItemsOperations
+    {
+        public struct IconRect
+        {
+            public int Left;
+            public int Top;
+            public int Right;
+            public int Bottom;
+        }
+
+        public IconRect GetIconRect(int index) => default;
+
+        public IconRect GetIconRect(string name) => default;
+
+        public void SetIconPosition(string name, WinApiCommon.PointApi point)
+        {
+        }
+
+        public void SelectIconNames(List<string> names, bool clearOthers)
+        {
+        }
+    }
+}
