@@ -60,6 +60,44 @@ namespace GalroLio.Common
             set => Set(ref _forwardedSoundOutEnabled, value, nameof(ForwardedSoundOutEnabled));
         }
 
+        /// <summary>
+        /// The system's master volume, whose mute silences the player too.
+        /// </summary>
+        public MasterSound MasterSoundControl { get; } = new MasterSound();
+
+        private bool _videoPlayerMuted;
+
+        public bool VideoPlayerMuted
+        {
+            get => _videoPlayerMuted;
+            set
+            {
+                _videoPlayerMuted = value;
+                RaiseVideoPlayerSoundInChangeEvents();
+            }
+        }
+
+        public bool VideoPlayerSoundIsTurnedOn => !VideoPlayerMuted && !MasterSoundControl.Muted;
+        public bool VideoPlayerSoundIsTurnedOff => !VideoPlayerSoundIsTurnedOn;
+
+        public event EventHandler VideoPlayerSoundInChanged;
+
+        public void RaiseVideoPlayerSoundInChangeEvents() => VideoPlayerSoundInChanged?.Invoke(this, EventArgs.Empty);
+
+        /// <summary>
+        /// A viewer session starts with the remote side's sound on or off, as the settings say.
+        /// </summary>
+        public void OnSessionStart(bool soundOutEnabled) => RecordedSoundOutEnabled = soundOutEnabled;
+
+        /// <summary>
+        /// Stops playing what the remote sides send: their streams are disconnected and dropped.
+        /// </summary>
+        public void StopSoundOut()
+        {
+            foreach (var key in _soundItems.Keys)
+                RemoveSoundItem(key);
+        }
+
         public void AddSoundItem(ISoundItem soundItem)
         {
             _soundItems[soundItem.Key] = soundItem;
@@ -93,6 +131,11 @@ namespace GalroLio.Common
 
         public void SendData(byte[] data)
         {
+        }
+
+        public class MasterSound
+        {
+            public bool Muted { get; set; }
         }
 
         private void Set<T>(ref T field, T value, string name)

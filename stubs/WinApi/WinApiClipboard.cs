@@ -15,11 +15,14 @@ namespace GalroLio.WinApi
         }
 
         /// <summary>
-        /// False, with text null, when the clipboard holds no text.
+        /// False, with text null, when the clipboard holds no text; trim takes the white space off
+        /// its ends.
         /// </summary>
-        public static bool GetText(out string text)
+        public static bool GetText(out string text, bool trim = false)
         {
             text = Clipboard.ContainsText() ? Clipboard.GetText() : null;
+            if (trim)
+                text = text?.Trim();
             return text != null;
         }
     }

@@ -72,6 +72,14 @@ namespace GalroLio.WinApi
         {
             System.Windows.Forms.Cursor.Position = point;
         }
+
+        /// <summary>
+        /// Whether the key or mouse button is down now (GetAsyncKeyState): the mouse buttons from
+        /// Windows Forms, keys from WPF's keyboard.
+        /// </summary>
+        public static bool KeyIsDown(WinApiCommon.VirtualKey key) => key == WinApiCommon.VirtualKey.LBUTTON
+            ? System.Windows.Forms.Control.MouseButtons.HasFlag(System.Windows.Forms.MouseButtons.Left)
+            : System.Windows.Input.Keyboard.IsKeyDown(System.Windows.Input.KeyInterop.KeyFromVirtualKey((int)key));
     }
 
     public static class Win32

@@ -22,7 +22,7 @@ namespace GalroLio.WinApi
 
     public static class WinMonitors
     {
-        public static MonitorInfo MonitorInfoFromWindow(IntPtr hWnd, WinApiMonitors.MonitorFromPointFlags flags) =>
+        public static MonitorInfo MonitorInfoFromWindow(IntPtr hWnd, WinApiMonitors.MonitorFromPointFlags flags = WinApiMonitors.MonitorFromPointFlags.MONITOR_DEFAULTTONEAREST) =>
             FromScreen(hWnd == IntPtr.Zero ? null : Screen.FromHandle(hWnd), flags);
 
         public static MonitorInfo MonitorInfoFromPoint(int x, int y, WinApiMonitors.MonitorFromPointFlags flags)

@@ -1,6 +1,6 @@
 namespace GalroLio.Common
 {
-    public class AppState
+    public partial class AppState
     {
         public static AppState Instance { get; } = new AppState();
 

@@ -60,6 +60,12 @@ namespace GalroLio.Common
     {
         public bool PlayerMuted { get; set; }
         public string PlayerFilesRecentDirectory { get; set; }
+
+        /// <summary>
+        /// Record each session from its start: as the viewer, and as the computer viewed.
+        /// </summary>
+        public bool AutoStartRecorderOnClient { get; set; }
+        public bool AutoStartRecorderOnServer { get; set; }
     }
 
     /// <summary>
@@ -172,6 +178,14 @@ namespace GalroLio.Common
     /// The colours the user chose: the viewer's and the player's background, and the colour
     /// dialog's custom colours.
     /// </summary>
+    public static class RaPersonalizationConfig
+    {
+        /// <summary>
+        /// The background around the remote screen (COLORREF, black) until the user picks one.
+        /// </summary>
+        public const int DefaultClientAreaBackColor = 0;
+    }
+
     public class PersonalizationConfig
     {
         public int RdwBackColor { get; set; }

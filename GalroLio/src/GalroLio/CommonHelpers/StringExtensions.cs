@@ -9,5 +9,32 @@ namespace GalroLio.CommonHelpers
         /// </summary>
         public static string UCaseFirstLetter(this string text) =>
             string.IsNullOrEmpty(text) ? text : char.ToUpper(text[0], CultureInfo.CurrentCulture) + text.Substring(1);
+
+        /// <summary>
+        /// A flag handed over as an object (a command parameter, a dialog result): a bool, or text
+        /// that parses as one; anything else gives defaultValue.
+        /// </summary>
+        public static bool FromObject(this object value, bool defaultValue = false) => value switch
+        {
+            bool flag => flag,
+            string text when bool.TryParse(text, out var parsed) => parsed,
+            _ => defaultValue
+        };
+
+        /// <summary>
+        /// 1536 bytes as "1.5 KB": bytes, KB, MB, GB, TB in steps of 1024.
+        /// </summary>
+        public static string FormatDataSize(this ulong bytes)
+        {
+            string[] units = { "bytes", "KB", "MB", "GB", "TB" };
+            double size = bytes;
+            var unit = 0;
+            while (size >= 1024 && unit < units.Length - 1)
+            {
+                size /= 1024;
+                unit++;
+            }
+            return unit == 0 ? $"{bytes} {units[0]}" : $"{size:0.#} {units[unit]}";
+        }
     }
 }
