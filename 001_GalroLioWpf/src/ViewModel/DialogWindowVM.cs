@@ -212,6 +212,11 @@ namespace GalroLio.Wpf.ViewModel
         public DataErrorInfoProxy EditObject { get => _editObject; set => Set(ref _editObject, value, nameof(EditObject)); }
 
         /// <summary>
+        /// The colour style of the window under /Themes/; null keeps the default style.
+        /// </summary>
+        public virtual string ColorStyleFileName => null;
+
+        /// <summary>
         /// Merges the colour style dictionary /Themes/{fileName} into the window's resources.
         /// </summary>
         public void SetWindowColorStyle(string fileName)
