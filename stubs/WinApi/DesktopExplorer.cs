@@ -1,12 +1,22 @@
 // Stand-in for the app's Windows desktop and Explorer calls (the desktop's icon list view: icon
-// rectangles, positions, selection, auto-arrange; Explorer windows: the folder a window shows, selecting
-// items in it), which the first commit doesn't hold and which are Windows' shell. This machine has no
-// desktop icons or Explorer windows: nothing is placed or selected, no window shows a folder.
+// rectangles, positions, selection, auto-arrange, refresh; Explorer windows: the window under a point, the
+// folder a window shows, selecting items in it), which the first commit doesn't hold and which are Windows'
+// shell. This machine has no desktop icons or Explorer windows: nothing is placed or selected, no window is
+// found under a point, none shows a folder.
 using System;
 using System.Collections.Generic;
 
 namespace GalroLio.WinApi
 {
+    public static class WinApiWindows
+    {
+        public static void RefreshDesktopIcons()
+        {
+        }
+
+        public static IntPtr WindowFromPoint(WinApiCommon.PointApi point) => IntPtr.Zero;
+    }
+
     public static class WinApiExplorer
     {
         /// <summary>The desktop arranges its icons itself (there is none here to place by hand).</summary>

@@ -71,7 +71,7 @@ namespace GalroLio.Wpf.ViewModel
                 
                 try
                 {
-                    return WpfHelper.IconToImageSource(Resources.MainIcon);
+                    return WpfHelper.IconToImageSource(Properties.Resources.mainicon);
                 }
                 catch (Exception e)
                 {
