@@ -117,6 +117,33 @@ public class UiSettingsTests : IDisposable
     }
 
     [Fact]
+    public void TheEndOfALoginBanIsReportedAfterTheSettingsWereReadAgain()
+    {
+        // LoginAttemptsInfoControlVM waits for the ban to end; the service's writes make the app read
+        // the settings again, which replaces the object it subscribed on.
+        var attempts = RaConfig.Instance.ServerConfig.Password.LoginAttempts;
+        for (var i = 0; i < LoginAttemptsConfig.MaxFailures; i++)
+            attempts.OnFail("test");
+        Assert.True(attempts.AreBanned());
+        using var ended = new ManualResetEventSlim();
+        EventHandler handler = (_, _) => { if (!RaConfig.Instance.ServerConfig.Password.LoginAttempts.AreBanned()) ended.Set(); };
+        attempts.OnUpdateEventHandler += handler;
+        attempts.StartUnlockTracking();
+        try
+        {
+            var config = SaveAndReadBack();
+            Assert.NotSame(attempts, config.ServerConfig.Password.LoginAttempts);
+            config.ServerConfig.Password.LoginAttempts.BannedUntil = DateTime.UtcNow.AddSeconds(1);
+            Assert.True(ended.Wait(5000));
+        }
+        finally
+        {
+            attempts.StopUnlockTracking();
+            attempts.OnUpdateEventHandler -= handler;
+        }
+    }
+
+    [Fact]
     public void AWindowsPlacementIsSavedByItsNameAndReadBack()
     {
         // BaseDialogExtension.SaveWindowLocation, then RestoreWindowLocation.
