@@ -12,13 +12,10 @@ namespace GalroLio.Client
     public class OutgoingConnection : RaConnection
     {
         public SioState PreviousState;
-        /// <summary>This side's id at the relay.</summary>
-        public string ClientId;
         public SioServerIdentity ServerIdentity = new SioServerIdentity();
         public ClientIdentity Identity = new ClientIdentity();
         public Invitation Invitation;
         public ScreenConfig ServerScreenConfig = new ScreenConfig();
-        public AudioParameters Audio = new AudioParameters();
         public bool IsManaged;
         public bool IsMbsEndpoint;
         /// <summary>The first client of the server's session (the others see it as an alien connection).</summary>
@@ -48,13 +45,6 @@ namespace GalroLio.Client
         public class ClientIdentity
         {
             public ProviderInfo ProviderInfo;
-        }
-
-        [Serializable]
-        public class AudioParameters
-        {
-            public bool CanHear;
-            public bool CanSpeak;
         }
     }
 

@@ -16,6 +16,19 @@ namespace GalroLio.Common
     {
         public int SampleRate;
         public int Channels;
+        /// <summary>Whether the client hears the session's sound and may speak into it.</summary>
+        public bool CanHear;
+        public bool CanSpeak;
+
+        public RaAudioParameters()
+        {
+        }
+
+        public RaAudioParameters(bool canHear, bool canSpeak)
+        {
+            CanHear = canHear;
+            CanSpeak = canSpeak;
+        }
     }
 
     /// <summary>

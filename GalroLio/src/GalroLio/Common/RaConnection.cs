@@ -9,6 +9,8 @@ namespace GalroLio.Common
     [Serializable]
     public abstract class RaConnection
     {
+        /// <summary>The client's id at the relay (this side's, for an outgoing connection).</summary>
+        public string ClientId;
         public SioState State;
         public bool ControlEnabled;
         public ClientControlState ControlState;
@@ -16,6 +18,7 @@ namespace GalroLio.Common
         public bool Exclusive;
         public UnattendedParameters Unattended = new UnattendedParameters();
         public RaChannelInfo ChannelInfo = new RaChannelInfo();
+        public RaAudioParameters Audio = new RaAudioParameters();
 
         public abstract string GetPartnerDisplayComputerName();
         public abstract SioServerIdentity GetPartnerIdentity();
