@@ -17,9 +17,11 @@ namespace GalroLio.Common
         public bool ResetRsaPublicKeyAfterManagedSession { get; set; }
         public InactivityConfig DisconnectIfInactiveConfig { get; set; } = new InactivityConfig();
 
-        // The main window's mode: a meeting, or controlling another computer.
+        // The main window's mode (meeting, or controlling another computer) and its invitations.
         public bool MeetingMode { get; set; }
         public bool ControlRemoteComputer { get; set; } = true;
+        public int InvitationLifetime { get; set; } = 1;
+        public TimeUnits.TimeUnitsEnum InvitationLifetimeUnits { get; set; } = TimeUnits.TimeUnitsEnum.Days;
 
         /// <summary>
         /// Close the app once its incoming connections are over.
