@@ -22,6 +22,11 @@ namespace GalroLio.Common
     {
         public static RaAudio Instance { get; } = new RaAudio();
 
+        /// <summary>
+        /// Off while the app is on the secure desktop, where it may not use the audio devices.
+        /// </summary>
+        public static bool Enabled { get; set; } = true;
+
         private readonly ConcurrentDictionary<string, ISoundItem> _soundItems = new ConcurrentDictionary<string, ISoundItem>();
         private int _volume = 100;
         private bool _muted;
@@ -98,6 +103,19 @@ namespace GalroLio.Common
                 RemoveSoundItem(key);
         }
 
+        /// <summary>
+        /// The microphone's sound goes to the remote sides.
+        /// </summary>
+        public bool SoundInEnabled { get; set; } = true;
+
+        public string GetDevicesInfo() => $"Audio: {(Enabled ? "enabled" : "disabled")}, no audio devices (stand-in), {_soundItems.Count} sound streams";
+
+        public void Terminate()
+        {
+            StopSoundOut();
+            SoundInEnabled = false;
+        }
+
         public void AddSoundItem(ISoundItem soundItem)
         {
             _soundItems[soundItem.Key] = soundItem;
@@ -145,5 +163,18 @@ namespace GalroLio.Common
             field = value;
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
         }
+    }
+
+    /// <summary>
+    /// Stand-in for the app's echo and noise processing of the microphone (RaDsp), which needs the
+    /// Windows audio pipeline: Init marks it ready; it processes nothing.
+    /// </summary>
+    public class RaDsp
+    {
+        public static RaDsp Instance { get; } = new RaDsp();
+
+        public bool Initialized { get; private set; }
+
+        public void Init() => Initialized = true;
     }
 }

@@ -27,8 +27,12 @@ namespace GalroLio.Common
         public bool ImageStretchEnabled { get; set; } = true;
         public bool FullScreenMode { get; set; }
         public bool DisableVddOffers { get; set; }
-        public bool ConnRatingEnabled { get; set; } = true;
-        public DateTime ConnRatingLastAccess { get; set; }
+        /// <summary>
+        /// When the connection rating was last offered; DateTime.MinValue: "do not show" was chosen.
+        /// </summary>
+        public DateTime? ConnRatingLastAccess { get; set; }
+
+        public bool ConnRatingEnabled() => ConnRatingLastAccess != DateTime.MinValue;
 
         /// <summary>
         /// The picture settings a new viewer window starts with.

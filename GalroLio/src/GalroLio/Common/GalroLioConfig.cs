@@ -12,5 +12,12 @@ namespace GalroLio.Common
         /// Whether a managed build's account sets the options (the options pages are then closed).
         /// </summary>
         public static bool ManagedSettingsMode => IsManaged;
+
+        public static bool IsNotQuickSupport => !IsQuickSupport;
+
+        /// <summary>
+        /// This standalone build joined to a managed account (the account then sets its limits).
+        /// </summary>
+        public static bool IsStandaloneRunAsManaged => !IsManaged && RaConfig.Instance.ManagedSystemConfig.IsActive;
     }
 }

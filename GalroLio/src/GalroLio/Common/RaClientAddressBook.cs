@@ -66,12 +66,13 @@ namespace GalroLio.Common
     }
 
     /// <summary>
-    /// The address book, kept in the settings and written to (read from) an XML file. MaxItems of
-    /// zero or below means no limit.
+    /// The address book, kept in the settings and written to (read from) an XML file; the licence
+    /// sets how many contacts it holds.
     /// </summary>
     public class RaClientAddressBook
     {
-        public int MaxItems { get; set; }
+        [Newtonsoft.Json.JsonIgnore]
+        public int MaxItems => RaLicensedConfig.AddressBookMaxItems;
         public List<RaClientAddressBookItem> Items { get; set; } = new List<RaClientAddressBookItem>();
 
         public RaClientAddressBookItem GetItem(string id) => Items.FirstOrDefault(item => item.IdEquals(id));

@@ -77,6 +77,40 @@ namespace GalroLio.Common
         public string GetUserEMail() => RaLicenseSettings.Instance.UserEmail;
 
         /// <summary>
+        /// The options' password (SHA-256, Base64), set by a managed account's settings; empty: none.
+        /// </summary>
+        public string ConfigPasswordHash { get; set; }
+
+        [JsonIgnore]
+        public bool ConfigPasswordIsSet => !string.IsNullOrEmpty(ConfigPasswordHash);
+
+        public bool VerifyConfigPassword(string password) =>
+            ConfigPasswordIsSet && password != null &&
+            ConfigPasswordHash == Convert.ToBase64String(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(password)));
+
+        /// <summary>
+        /// The main window goes to controlling another computer (a connection is about to start).
+        /// </summary>
+        public void EnableOutgoingConnections()
+        {
+            ServerConfig.MeetingMode = false;
+            ServerConfig.ControlRemoteComputer = true;
+        }
+
+        /// <summary>
+        /// This computer takes connections again (auto start, a reverted invitation); saved, so the
+        /// service follows.
+        /// </summary>
+        public void EnableIncomingConnections()
+        {
+            ServerConfig.ControlRemoteComputer = false;
+            if (!ServerConfig.PreventIncomingConnection)
+                return;
+            ServerConfig.PreventIncomingConnection = false;
+            Save();
+        }
+
+        /// <summary>
         /// Writes the settings that can move to another computer to an XML file: all but this
         /// computer's id, its RSA key and its managed-system account.
         /// </summary>

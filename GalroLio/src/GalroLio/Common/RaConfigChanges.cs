@@ -10,9 +10,35 @@ namespace GalroLio.Common
         public bool RsaKeyUpdated;
         public bool ManagedSystemConnectionConditionChanged;
         public bool ManagedSystemReconnectionRequired;
+        public bool PasswordResetRequired;
+        public bool AudioDspResetRequired;
+        public bool ManagedOutgoingConnectionsEnabledChanged;
+        public bool ManagedGuiEnabledChanged;
 
         public bool Any => UnattendedAccessEnabledChanged || ServerReconnectionRequired || RsaKeyUpdated ||
-                           ManagedSystemConnectionConditionChanged || ManagedSystemReconnectionRequired;
+                           ManagedSystemConnectionConditionChanged || ManagedSystemReconnectionRequired ||
+                           PasswordResetRequired || AudioDspResetRequired || ManagedOutgoingConnectionsEnabledChanged ||
+                           ManagedGuiEnabledChanged;
+
+        public bool Exist() => Any;
+
+        /// <summary>
+        /// Adds the other's changes to these.
+        /// </summary>
+        public void Combine(RaConfigChanges other)
+        {
+            if (other == null)
+                return;
+            UnattendedAccessEnabledChanged |= other.UnattendedAccessEnabledChanged;
+            ServerReconnectionRequired |= other.ServerReconnectionRequired;
+            RsaKeyUpdated |= other.RsaKeyUpdated;
+            ManagedSystemConnectionConditionChanged |= other.ManagedSystemConnectionConditionChanged;
+            ManagedSystemReconnectionRequired |= other.ManagedSystemReconnectionRequired;
+            PasswordResetRequired |= other.PasswordResetRequired;
+            AudioDspResetRequired |= other.AudioDspResetRequired;
+            ManagedOutgoingConnectionsEnabledChanged |= other.ManagedOutgoingConnectionsEnabledChanged;
+            ManagedGuiEnabledChanged |= other.ManagedGuiEnabledChanged;
+        }
     }
 
     /// <summary>
@@ -26,6 +52,10 @@ namespace GalroLio.Common
         private readonly string _rsaKey;
         private readonly bool _managedSystemConnectCondition;
         private readonly string _managedConnect;
+        private readonly string _password;
+        private readonly string _audio;
+        private readonly bool _managedOutgoing;
+        private readonly bool _managedGui;
 
         public RaConfigChangesControl()
         {
@@ -35,7 +65,17 @@ namespace GalroLio.Common
             _rsaKey = config.ServerConfig.RsaPrivateKey;
             _managedSystemConnectCondition = config.ManagedSystemConnectCondition;
             _managedConnect = config.AppConfig.ManagedConfig.ConnectConfig + "|" + config.ManagedSystemConfig.ProviderId;
+            _password = PasswordOf(config);
+            _audio = AudioOf(config);
+            _managedOutgoing = config.ManagedSystemConfig.AllowOutgoingConnections;
+            _managedGui = config.ManagedSystemConfig.AllowGui;
         }
+
+        // The PIN's length and lifetime: a change makes a new PIN.
+        private static string PasswordOf(RaConfig config) =>
+            $"{config.ServerConfig.Password.Length}|{config.ServerConfig.Password.Lifetime}|{config.ServerConfig.Password.LifetimeUnits}";
+
+        private static string AudioOf(RaConfig config) => Newtonsoft.Json.JsonConvert.SerializeObject(config.AudioConfig);
 
         public RaConfigChanges GetChanges()
         {
@@ -46,7 +86,11 @@ namespace GalroLio.Common
                 ServerReconnectionRequired = _serverConnect != config.AppConfig.ServerConnectConfig.ToString(),
                 RsaKeyUpdated = _rsaKey != config.ServerConfig.RsaPrivateKey,
                 ManagedSystemConnectionConditionChanged = _managedSystemConnectCondition != config.ManagedSystemConnectCondition,
-                ManagedSystemReconnectionRequired = _managedConnect != config.AppConfig.ManagedConfig.ConnectConfig + "|" + config.ManagedSystemConfig.ProviderId
+                ManagedSystemReconnectionRequired = _managedConnect != config.AppConfig.ManagedConfig.ConnectConfig + "|" + config.ManagedSystemConfig.ProviderId,
+                PasswordResetRequired = _password != PasswordOf(config),
+                AudioDspResetRequired = _audio != AudioOf(config),
+                ManagedOutgoingConnectionsEnabledChanged = _managedOutgoing != config.ManagedSystemConfig.AllowOutgoingConnections,
+                ManagedGuiEnabledChanged = _managedGui != config.ManagedSystemConfig.AllowGui
             };
         }
     }

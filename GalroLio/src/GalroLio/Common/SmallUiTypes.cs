@@ -52,6 +52,17 @@ namespace GalroLio.Common
     }
 
     /// <summary>
+    /// What the licence allows: contacts in the address book (and computers remembered).
+    /// </summary>
+    public static class RaLicensedConfig
+    {
+        public const int FreeAddressBookMaxItems = 10;
+        public const int ProAddressBookMaxItems = 25;
+
+        public static int AddressBookMaxItems => RaLicense.Instance.IsProMode ? ProAddressBookMaxItems : FreeAddressBookMaxItems;
+    }
+
+    /// <summary>
     /// The product's name as the licence makes it: free, trial or licensed.
     /// </summary>
     public static class RaLicenseDependantConfigStatic
