@@ -195,7 +195,7 @@ namespace GalroLio.Wpf
             }
         }
         
-        public List<OutgoingConnection> GetOutgoingConnections(bool activeOnly)
+        public List<OutgoingConnection> GetOutgoingConnections(bool activeOnly = false)
         {
             List<OutgoingConnection> items = new List<OutgoingConnection>();
             
