@@ -2604,6 +2604,8 @@ namespace GalroLio.Wpf.ViewModel
         private readonly SignalMeterControlVM _connQualityVm = new SignalMeterControlVM();
         public SignalMeterControlVM ConnQualityVM { get { return _connQualityVm; } }
 
+        public bool ConnectionQualityIndicatorIsVisible => _connQualityVm.Level > 0;
+
         [System.Reflection.Obfuscation(Exclude = false)]
         public void OnConnectionQualityLevelChanged(int level)
 		{
@@ -2881,7 +2883,7 @@ namespace GalroLio.Wpf.ViewModel
 
 			if (_outgoingConnection.ServerScreenConfig.Vdd.Enabled)
 			{
-				RaConfig.Instance.ClientConfig.DisableVddOffers();
+				RaConfig.Instance.ClientConfig.DisableVddOffers = true;
 				_outgoingConnection.ServerScreenConfig.Vdd.FillClientMonitors(true);
 
 				if (!FullScreenMode)
