@@ -78,10 +78,14 @@ internal sealed class SdHelper : IDisposable
 
     public SdHelper()
     {
+        // The start warms the settings and the culture up in the background (LanguageHelper last);
+        // waiting for it keeps it from making new settings after the stop has disposed them.
+        System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = null;
         Run = Task.Factory.StartNew(() => EntryPointImplementation.EntryPoint(new[] { "run", "false" }), TaskCreationOptions.LongRunning);
         SdFiles.MacData data = null;
         Assert.True(Service.WaitUntil(() => (data = Mine()) != null || Run.IsCompleted), "the helper didn't publish itself");
         Data = data;
+        Assert.True(Service.WaitUntil(() => System.Globalization.CultureInfo.DefaultThreadCurrentUICulture != null), "warm-up");
         Assert.True(Client.NetConnect(Path.Combine(RaFolders.SdPath(), Data.UnixFileName)));
     }
 
