@@ -1,17 +1,20 @@
 using System;
 using System.Windows;
+using GalroLio.Common;
 
 namespace GalroLio.Wpf
 {
     /// <summary>
-    /// The UI's start (Windows): the application runs its main window, DialogWindow, until it
-    /// closes.
+    /// The UI's start (Windows): the start parameters from the command line (an invitation link or
+    /// id, "/server:id /rsakey:key /access:args", or a record file), then the main window,
+    /// DialogWindow, until it closes.
     /// </summary>
     public class App : Application
     {
         [STAThread]
-        public static void Main()
+        public static void Main(string[] args)
         {
+            StartWithParameter.InitFromCommandLine(args);
             new App().Run(new DialogWindow());
         }
     }

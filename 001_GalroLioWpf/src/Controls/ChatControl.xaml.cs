@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Documents;
 using System.Windows.Input;
 using GalroLio.Wpf.ViewModel;
 
@@ -22,6 +23,15 @@ namespace GalroLio.Wpf.Controls
 			// The DataContext is created in XAML, so it already exists right after
 			// InitializeComponent.
 			_chatControlVM = (ChatControlVM)DataContext;
+			// The document isn't bindable: the selected chat's text is put in it when it changes.
+			_chatControlVM.PropertyChanged += (sender, e) =>
+			{
+				if (e.PropertyName == nameof(ChatControlVM.ChatText))
+				{
+					chatParagraph.Inlines.Clear();
+					chatParagraph.Inlines.Add(new Run(_chatControlVM.ChatText));
+				}
+			};
 		}
 		#endregion Constructor - Destructors
 

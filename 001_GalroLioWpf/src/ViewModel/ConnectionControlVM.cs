@@ -19,17 +19,14 @@ using GalroLio.Common;
 using GalroLio.Common.Screen;
 using GalroLio.Common.WebRtc;
 using GalroLio.CommonHelpers;
-using GalroLio.CommonHelpers.CommonProcessObjects;
 using GalroLio.CommonHelpers.WinApi;
-using GalroLio.CommonHelpers.WpfHelpers;
 using GalroLio.CorpServices;
 using GalroLio.CorpServices.Activation;
-using GalroLio.CorpServices.CorpOsObjects;
+using static GalroLio.CorpServices.CorpOsObjects;
 using GalroLio.FileTransfer;
 using GalroLio.Log;
 using GalroLio.Server;
 using GalroLio.Wpf.Controls;
-using GalroLio.Wpf.Controls.Chat;
 using GalroLio.Wpf.Controls.InConnection;
 using GalroLio.Wpf.Controls.Invitations;
 using GalroLio.Wpf.Controls.Meeting;
@@ -1324,6 +1321,8 @@ namespace GalroLio.Wpf.ViewModel
                 }
                 // setting/clearing SelectedEvent
                 _coreServer.SelectedWindow = (WindowInfoBase)(dialogControlVm.ShareEntireScreen ? null : dialogControlVm.SelectedWindow.WindowInfo);
+                RaConfig.Instance.ServerConfig.LastConnectionsList.Set(incomingConnection.ClientIdentity.MibeLorUserIdentity.HardwareId, !dialogControlVm.ShareEntireScreen);
+                RaConfig.Instance.Save();
               }
               if (!result) {
                 refusalMessageBuffer = dialogControlVm.EnterRefusalMessage.RefusalMessage;
@@ -2620,7 +2619,7 @@ namespace GalroLio.Wpf.ViewModel
         _chats.OnOutgoingMessage += OnChatOutgoingData;
         _chats.OnOutgoingTypeNotification += OnChatOutgoingData;
         _chatControl = new ChatControl {Margin = new Thickness(5)};
-        ((ChatControlVM) _chatControl.DataContext).Сhats = _chats;
+        ((ChatControlVM) _chatControl.DataContext).Chats = _chats;
         ((ChatControlVM) _chatControl.DataContext).Owner = this;
       } catch (Exception e) {
         Logger.Error(ClsName + ".InitChat", e);
@@ -3234,17 +3233,6 @@ namespace GalroLio.Wpf.ViewModel
     #region Debug
 
     private void Debug() {
-    }
-
-    private void TestingTransferProgressPercent() {
-      try {
-        var testImage = new TestImage();
-        var window = new Window();
-        window.Content = testImage;
-        window.Show();
-      } catch (Exception e) {
-        Console.WriteLine(e.Message);
-      }
     }
 
     #endregion Debug

@@ -39,7 +39,7 @@ namespace GalroLio.Wpf.ViewModel
             if (_incomingConnection != null && _incomingConnection.ChannelInfo != null)
             {
                 // The toolkit label is added only when the channel type gives non-empty text.
-                string tookit = _incomingConnection.ChannelInfo.Type.ToString(false);
+                string tookit = RaConvert.ToString(_incomingConnection.ChannelInfo.Type, false);
                 if (!string.IsNullOrEmpty(tookit))
                 {
                     value += " [" + tookit + "]";

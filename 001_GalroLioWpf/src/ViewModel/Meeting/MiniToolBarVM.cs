@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Reflection;
 using GalroLio.Common;
-using GalroLio.Wpf.Controls.Connection;
 using GalroLio.Wpf.Dialogs;
 using TorbeRo.Shared.WPF;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using GalroLio.Common;
-using GalroLio.Wpf.Controls.Connection;
 using GalroLio.Wpf.Properties;
 using GalroLio.Wpf.ViewModel.Options;
 using TorbeRo.Shared.WPF;

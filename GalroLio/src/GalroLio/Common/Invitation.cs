@@ -157,14 +157,4 @@ namespace GalroLio.Common
 
         public void Remove(RaInvitationConfigInfo item) => Items.Remove(item);
     }
-
-    public partial class RaServerConfig
-    {
-        /// <summary>
-        /// The lifetime a new invitation gets: InvitationLifetime units of InvitationLifetimeUnits.
-        /// </summary>
-        public int InvitationLifetime { get; set; } = 1;
-        public TimeUnits.TimeUnitsEnum InvitationLifetimeUnits { get; set; } = TimeUnits.TimeUnitsEnum.Days;
-        public RaInvitationsConfigList LastInvitationsList { get; set; } = new RaInvitationsConfigList();
-    }
 }

@@ -70,6 +70,20 @@ namespace GalroLio.Common
 
         public bool MsIsAuthorized() => new ByteArrayExtractor(ExecuteRequest("MsIsAuthorized")).GetBool();
 
+        /// <summary>
+        /// The service signs in to the managed system with this account; false with the error.
+        /// </summary>
+        public bool MsUpdateAccount(string login, string password, out string error)
+        {
+            var args = new ByteArrayBuilder();
+            args.AppendString(login, typeof(byte));
+            args.AppendString(password, typeof(byte));
+            var reply = new ByteArrayExtractor(ExecuteRequest("MsUpdAcc", args.Data()));
+            var result = reply.GetBool();
+            error = reply.GetString(typeof(int));
+            return result;
+        }
+
         public void OnWindowsShutdownRequest()
         {
             Idle();

@@ -34,7 +34,7 @@ namespace GalroLio.Server
 
         public bool IsExternal => true;
         public int ActiveSessionId { get; private set; }
-        public bool OnSecureScreen => _screenState == ScreenState.SecureDesktop;
+        public bool OnSecureScreen => _screenState == ScreenState.Secure;
 
         public void SetEventsHandler(ICoreServerEventsHandler eventsHandler) => _eventsHandler = eventsHandler;
 

@@ -10,7 +10,9 @@ namespace GalroLio.Server
         ByServer,
         SystemSleepMode,
         SystemShutdown,
-        WinSessionTerminationOrCtrlAltDelPressed
+        WinSessionTerminationOrCtrlAltDelPressed,
+        OsRestart,
+        DisconnectedByUser
     }
 
     /// <summary>
@@ -28,7 +30,7 @@ namespace GalroLio.Server
         Unknown,
         Normal,
         Locked,
-        SecureDesktop
+        Secure
     }
 
     /// <summary>
@@ -42,13 +44,6 @@ namespace GalroLio.Server
         /// </summary>
         public TimeInterval StartInterval = new TimeInterval();
         public TimeInterval LifetimeInterval = new TimeInterval();
-    }
-
-    [Serializable]
-    public class ServerCredentials
-    {
-        public string Id;
-        public string Password;
     }
 
     /// <summary>
