@@ -71,7 +71,7 @@ namespace GalroLio.Wpf.ViewModel
                 
                 try
                 {
-                    return WpfHelper.IconToImageSource(Resources.MainIcon);
+                    return WpfHelper.IconToImageSource(Properties.Resources.mainicon);
                 }
                 catch (Exception e)
                 {
@@ -326,7 +326,7 @@ namespace GalroLio.Wpf.ViewModel
                 {
                     Logger.Error(_clsName + ".SetFullScreenMode: MonitorInfoFromWindow failed, " +
                                  $"error={Marshal.GetLastWin32Error()}");
-                    var monitorsInfo = new SystemInfo.MonitorsInfo();
+                    var monitorsInfo = new CommonHelpers.SystemInfo.MonitorsInfo();
                     monitorInfo = monitorsInfo.PrimaryMonitorInfo();
                 }
 
