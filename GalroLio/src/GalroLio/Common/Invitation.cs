@@ -157,9 +157,4 @@ namespace GalroLio.Common
 
         public void Remove(RaInvitationConfigInfo item) => Items.Remove(item);
     }
-
-    public partial class RaServerConfig
-    {
-        public RaInvitationsConfigList LastInvitationsList { get; set; } = new RaInvitationsConfigList();
-    }
 }
