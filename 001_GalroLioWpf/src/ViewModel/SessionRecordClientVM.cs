@@ -1,15 +1,11 @@
-using System.Reflection;
-using GalroLio.Common;
-
 namespace GalroLio.Wpf.ViewModel
 {
     /// <summary>The viewer's recording of the remote screen.</summary>
+    [System.Reflection.Obfuscation]
     public class SessionRecordClientVM : SessionRecordVM
     {
         public SessionRecordClientVM(ISessionRecordVmOwner owner) : base(owner)
         {
         }
-
-        protected override bool AutoStart => RaConfig.Instance.VideoConfig.AutoStartRecorderOnClient;
     }
 }
