@@ -1,8 +1,9 @@
 // Stand-in for the session-state API that the session helper calls (Windows: WTSQuerySessionInformation
 // for the lock state and the remote session, SystemParametersInfo for the screen saver; macOS:
-// CGSessionCopyCurrentDictionary). Here: the lock hint of this process's login session from
+// CGSessionCopyCurrentDictionary; keeping the display awake: SetThreadExecutionState, IOPMAssertion).
+// Here: the lock hint of this process's login session from
 // systemd-logind (loginctl), false where there is none; a session is remote when it came over SSH;
-// there is no screen saver to stop.
+// there is no screen saver to stop and no display to keep awake (the request is only kept).
 using System;
 using System.Diagnostics;
 using System.ComponentModel;
@@ -38,6 +39,12 @@ namespace GalroLio.CommonHelpers
             public void StopScreenSaver()
             {
             }
+
+            public bool PowerSavePrevented { get; private set; }
+
+            public void PreventPowerSave() => PowerSavePrevented = true;
+
+            public void RestorePowerSave() => PowerSavePrevented = false;
         }
     }
 }

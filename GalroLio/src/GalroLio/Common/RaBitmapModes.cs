@@ -79,6 +79,11 @@ namespace GalroLio.Common
         /// A coordinate on the scaled picture as a coordinate on the screen.
         /// </summary>
         public static int DescaleValue(int value, BitmapSizeMode mode) => value * 100 / (int)mode;
+
+        /// <summary>
+        /// A coordinate on the screen as a coordinate on the scaled picture.
+        /// </summary>
+        public static int ScaleValue(int value, BitmapSizeMode mode) => value * (int)mode / 100;
     }
 
     /// <summary>
@@ -94,6 +99,14 @@ namespace GalroLio.Common
             QualityMode = qualityMode;
             SizeMode = sizeMode;
         }
+
+        /// <summary>
+        /// Whether the pair suits a monitor of that size: LimitSize only while the scaled picture stays
+        /// within 1920x1200 pixels; the other qualities always.
+        /// </summary>
+        public bool IsValidForSize(System.Drawing.Size monitorSize) =>
+            QualityMode != BitmapQualityMode.LimitSize ||
+            (long)RaBitmapSize.ScaleValue(monitorSize.Width, SizeMode) * RaBitmapSize.ScaleValue(monitorSize.Height, SizeMode) <= 1920L * 1200;
 
         public override bool Equals(object obj) => obj is BitmapMode other && other.QualityMode == QualityMode && other.SizeMode == SizeMode;
 

@@ -16,8 +16,23 @@ namespace GalroLio.Common
     /// their list travels as a JSON array of full paths, and a paste or drop on the other side asks
     /// for them through OnPasteRemoteFilesRequest.
     /// </summary>
-    public abstract class RemoteFilesBase
+    public abstract class ClipboardFilesBase
     {
+        private static System.Drawing.Point? _desktopPastePoint;
+
+        /// <summary>
+        /// Where on the desktop the user pasted or dropped the files last, for placing them there.
+        /// </summary>
+        public static void SetDesktopPastePoint(System.Drawing.Point point) => _desktopPastePoint = point;
+
+        public static void ResetDesktopPastePoint() => _desktopPastePoint = null;
+
+        public static bool GetDesktopPastePoint(out System.Drawing.Point point)
+        {
+            point = _desktopPastePoint ?? default;
+            return _desktopPastePoint.HasValue;
+        }
+
         public PasteRemoteFilesRequestHandler OnPasteRemoteFilesRequest { get; set; }
 
         public string SerializeFiles(List<string> files) => JsonConvert.SerializeObject(files ?? new List<string>());
@@ -48,7 +63,7 @@ namespace GalroLio.Common
         }
     }
 
-    public class ClipboardFiles : RemoteFilesBase
+    public class ClipboardFiles : ClipboardFilesBase
     {
         public static ClipboardFiles Instance { get; } = new ClipboardFiles();
 
@@ -61,7 +76,7 @@ namespace GalroLio.Common
     /// Files dragged on the remote desktop: while the remote side drags them (SetFiles), a local drag
     /// can carry them out as a placeholder file (TempFile), whose drop asks for the real ones.
     /// </summary>
-    public class DragDropFiles : RemoteFilesBase
+    public class DragDropFiles : ClipboardFilesBase
     {
         public static DragDropFiles Instance { get; } = new DragDropFiles();
 

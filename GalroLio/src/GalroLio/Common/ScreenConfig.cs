@@ -234,25 +234,15 @@ namespace GalroLio.Common
             MultiMonitorMode == mode && GetActiveMonitorIndexes().SequenceEqual(IndexesOf(index));
 
         /// <summary>
-        /// The monitor menu's items: one per monitor, then, with several monitors, "all monitors in
-        /// one window" and "all monitors in separate windows". Gives the monitor index (-1: all)
-        /// and the mode of the item; false for an index outside the menu.
+        /// The monitor menu's items: a monitor's index for that monitor alone, -1 for all monitors in one
+        /// window, -2 for all monitors in separate windows. Gives the monitor index (-1: all) and the
+        /// mode; false for an item that isn't there.
         /// </summary>
         public bool ValidateMonitorItemIndex(int itemIndex, out int monitorIndex, out MultiMonitorMode mode)
         {
-            monitorIndex = itemIndex;
-            mode = MultiMonitorMode.AllMonitorsOnSingleWindow;
-            if (itemIndex < 0)
-                return false;
-            if (itemIndex < MonitorsCount)
-                return true;
-            monitorIndex = -1;
-            if (MonitorsCount < 2)
-                return false;
-            if (itemIndex == MonitorsCount)
-                return true;
-            mode = MultiMonitorMode.AllMonitorsOnMultipleWindows;
-            return itemIndex == MonitorsCount + 1;
+            monitorIndex = itemIndex < 0 ? -1 : itemIndex;
+            mode = itemIndex == -2 ? MultiMonitorMode.AllMonitorsOnMultipleWindows : MultiMonitorMode.AllMonitorsOnSingleWindow;
+            return itemIndex >= -2 && itemIndex < MonitorsCount;
         }
 
         private List<int> IndexesOf(int index) => index < 0 ? Enumerable.Range(0, MonitorsCount).ToList() : new List<int> { index };
