@@ -399,7 +399,7 @@ namespace GalroLio.Wpf.ViewModel
 
 			// Example: with active monitors [2,3] in AllMonitorsOnMultipleWindows mode, index 2
 			// draws here and index 3 goes to a sub-window.
-			return _outgoingConnection.ServerScreenConfig.ActiveMonitors[0].Index == monitorIndex || _outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.OneMonitorPerWindow;
+			return _outgoingConnection.ServerScreenConfig.ActiveMonitors[0].Index == monitorIndex || _outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.AllMonitorsOnMultipleWindows;
 		}
 
         protected override int ActiveMonitorIndex()
@@ -425,7 +425,7 @@ namespace GalroLio.Wpf.ViewModel
                 return true;
             }
 
-            return !(_outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.OneMonitorPerWindow);
+            return !(_outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.AllMonitorsOnMultipleWindows);
         }
 
         protected override System.Collections.ObjectModel.ObservableCollection<MonitorParameters> Monitors

@@ -34,6 +34,11 @@ namespace GalroLio.Wpf.ViewModel
         public int Index { get; }
         public bool IsPrimary { get; }
 
+        /// <summary>How the item shows the monitors (ScreenConfig.ValidateMonitorItemIndex's mapping).</summary>
+        public MultiMonitorMode MultiMonitorMode => Index == AllMonitorsInSeparateWindowsIndex
+            ? MultiMonitorMode.AllMonitorsOnMultipleWindows
+            : MultiMonitorMode.AllMonitorsOnSingleWindow;
+
         public string DisplayName => Index switch
         {
             AllMonitorsInOneWindowIndex => Resources.mnuMultipleMonitorsInOneWindow,
