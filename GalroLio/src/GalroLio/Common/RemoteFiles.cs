@@ -93,12 +93,12 @@ namespace GalroLio.Common
         /// </summary>
         public string TempFile { get; private set; }
 
-        public string SourceId { get; private set; }
-
-        public void SetFiles(string sourceId, string files)
+        /// <summary>
+        /// The files that the remote side drags (its OUT-DD-FILES list).
+        /// </summary>
+        public void SetFiles(string files)
         {
             ClearTempFile();
-            SourceId = sourceId;
             _files = DeserializeFiles(files);
             if (_files.Count == 0)
                 return;
