@@ -1,3 +1,5 @@
+using GalroLio.Wpf.ViewModel;
+
 namespace GalroLio.Wpf
 {
     /// <summary>

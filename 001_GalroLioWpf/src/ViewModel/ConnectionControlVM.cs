@@ -1257,8 +1257,8 @@ namespace GalroLio.Wpf.ViewModel
             needToConfirm = incomingConnection.Unattended.JoinSessionMode.DialogModeIsSet;
           } else {
             // Show confirmation dialog also in BidirectionalControl mode if reverse connections exists.
-            needToConfirm = RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.ShowConfirmationDialog ||
-              RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.BidirectionalControl ||
+            needToConfirm = RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.UserConfirmation ||
+              RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.MonitorAndControl ||
               _outgoingConnectionsCount > 0 && !AppState.Instance.SwitchRoles.ClientToHost.InProgress;
           }
         }
@@ -1583,7 +1583,7 @@ namespace GalroLio.Wpf.ViewModel
           _newOutConnectionVm = null; // thank you, no longer needed
           var connectionsVerificationItem = RaConfig.Instance.ClientConfig.ServersAddressBook.GetItem(ctrlVm.RemoteServerId);
           // A public key stored in the address book wins over the one entered in the UI.
-          parameters.ServerIdentity.RsaPublicKey = connectionsVerificationItem != null ? connectionsVerificationItem.RsaPublicKey : ctrlVm.RemoteServerRsaPublicKey;
+          parameters.ServerIdentity.RsaPublicKey = connectionsVerificationItem != null ? connectionsVerificationItem.RsaPublicKeyBase64 : ctrlVm.RemoteServerRsaPublicKey;
           parameters.Unattended.IsSet = true;
         }
       } catch (Exception e) {

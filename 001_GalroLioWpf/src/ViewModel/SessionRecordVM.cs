@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
+using GalroLio.Common;
 using GalroLio.Wpf.Properties;
 using TorbeRo.Shared.WPF;
 
@@ -53,11 +54,16 @@ namespace GalroLio.Wpf.ViewModel
         }
 
         /// <summary>
-        /// The sessions began (start) or ended: a recording running when they end is stopped.
+        /// Whether a session is recorded from its start (the settings).
+        /// </summary>
+        protected abstract bool AutoStart { get; }
+
+        /// <summary>
+        /// The sessions began (start: recorded when AutoStart) or ended (a recording running is stopped).
         /// </summary>
         public void AutoToggleSessionRecording(bool start)
         {
-            if (!start && SessionRecordingInProgress)
+            if (start ? AutoStart && !SessionRecordingInProgress : SessionRecordingInProgress)
             {
                 Owner.ToggleSessionRecording();
                 OnRecordingChanged();
@@ -80,5 +86,7 @@ namespace GalroLio.Wpf.ViewModel
         public SessionRecordServerVM(ISessionRecordVmOwner owner) : base(owner)
         {
         }
+
+        protected override bool AutoStart => RaConfig.Instance.VideoConfig.AutoStartRecorderOnServer;
     }
 }

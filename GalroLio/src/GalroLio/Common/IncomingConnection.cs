@@ -12,7 +12,6 @@ namespace GalroLio.Common
     [Serializable]
     public class IncomingConnection : RaConnection
     {
-        public string ClientId;
         public string ComputerName;
 
         /// <summary>
@@ -30,8 +29,6 @@ namespace GalroLio.Common
         /// </summary>
         public Invitation Invitation = new Invitation();
 
-        public ChannelInfoData ChannelInfo = new ChannelInfoData();
-
         /// <summary>
         /// What the client says about itself: its system, version and user identity.
         /// </summary>
@@ -46,11 +43,5 @@ namespace GalroLio.Common
         public override string ToString() => JsonConvert.SerializeObject(this);
 
         public static IncomingConnection FromString(string text) => ToAndFromString<IncomingConnection>.FromString(text);
-
-        [Serializable]
-        public class ChannelInfoData
-        {
-            public RaChannelType Type;
-        }
     }
 }
