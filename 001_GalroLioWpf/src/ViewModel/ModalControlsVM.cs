@@ -39,7 +39,20 @@ namespace GalroLio.Wpf.ViewModel
 
         public int Count => Items.Count;
 
-        public bool IsMainControlEnabled => Items.Count == 0;
+        private bool _isMainControlEnabled = true;
+
+        /// <summary>
+        /// False while a control is shown, or while the owner disables its main control itself.
+        /// </summary>
+        public bool IsMainControlEnabled
+        {
+            get => _isMainControlEnabled && Items.Count == 0;
+            set
+            {
+                _isMainControlEnabled = value;
+                Changed();
+            }
+        }
 
         public ModalControlItem Current => Items.LastOrDefault();
 
