@@ -9,7 +9,10 @@ namespace GalroLio.Server
         Unknown,
         ByServer,
         SystemSleepMode,
-        SystemShutdown
+        SystemShutdown,
+        WinSessionTerminationOrCtrlAltDelPressed,
+        OsRestart,
+        DisconnectedByUser
     }
 
     /// <summary>
@@ -27,7 +30,7 @@ namespace GalroLio.Server
         Unknown,
         Normal,
         Locked,
-        SecureDesktop
+        Secure
     }
 
     /// <summary>
@@ -36,15 +39,11 @@ namespace GalroLio.Server
     [Serializable]
     public class RaInvitationLifetime : ToAndFromString<RaInvitationLifetime>
     {
-        public int Value;
-        public string Units;
-    }
-
-    [Serializable]
-    public class ServerCredentials
-    {
-        public string Id;
-        public string Password;
+        /// <summary>
+        /// From now to the start (none: at once).
+        /// </summary>
+        public TimeInterval StartInterval = new TimeInterval();
+        public TimeInterval LifetimeInterval = new TimeInterval();
     }
 
     /// <summary>
@@ -55,6 +54,10 @@ namespace GalroLio.Server
     {
         public ServerCredentials Credentials = new ServerCredentials();
         public string RsaPublicKeyBase64;
+        public string RsaPublicKey;
+        public RaSystemInfo SystemInfo = new RaSystemInfo();
+        public RaVersionInfo VersionInfo = new RaVersionInfo();
+        public MibeLorUserIdentity MibeLorUserIdentity = new MibeLorUserIdentity();
     }
 
     /// <summary>
