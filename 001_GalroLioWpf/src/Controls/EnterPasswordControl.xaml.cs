@@ -3,9 +3,8 @@ using System.Windows.Controls;
 namespace GalroLio.Wpf.Controls
 {
     /// <summary>
-    /// Text typed for the remote computer (EnterPasswordVM).
+    /// A password or text with its preface (EnterPasswordVM).
     /// </summary>
-    [System.Reflection.Obfuscation]
     public partial class EnterPasswordControl : UserControl
     {
         public EnterPasswordControl()
