@@ -7,5 +7,7 @@ namespace GalroLio.Wpf.ViewModel
         public SessionRecordClientVM(ISessionRecordVmOwner owner) : base(owner)
         {
         }
+
+        protected override bool AutoStart => GalroLio.Common.RaConfig.Instance.VideoConfig.AutoStartRecorderOnClient;
     }
 }
