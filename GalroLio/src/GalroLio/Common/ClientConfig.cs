@@ -111,16 +111,51 @@ namespace GalroLio.Common
     }
 
     /// <summary>
+    /// An answer the viewer keeps for a remote computer: Enabled is the answer, Configured that the
+    /// user asked not to be asked again.
+    /// </summary>
+    public class ConfigPair
+    {
+        public string Name { get; set; }
+        public bool Enabled { get; set; }
+        public bool Configured { get; set; }
+    }
+
+    /// <summary>
+    /// The answers about a remote computer's screen: "Vdd" (keep the virtual display on) and
+    /// "ScrRes" (keep the changed screen resolution).
+    /// </summary>
+    public class RaClientScreenConfig
+    {
+        public const string ScreenResolutionPair = "ScrRes";
+
+        public List<ConfigPair> Pairs { get; set; } = new List<ConfigPair>();
+
+        /// <summary>
+        /// The pair of that name, added (not configured) when there is none.
+        /// </summary>
+        public ConfigPair GetConfigPair(string name)
+        {
+            var pair = Pairs.FirstOrDefault(p => p.Name == name);
+            if (pair == null)
+                Pairs.Add(pair = new ConfigPair { Name = name });
+            return pair;
+        }
+
+        public void SetConfigPair(ConfigPair pair)
+        {
+            Pairs.RemoveAll(p => p.Name == pair.Name);
+            Pairs.Add(pair);
+        }
+    }
+
+    /// <summary>
     /// The settings kept per remote computer.
     /// </summary>
     public class RaClientServerConfigItem
     {
         public string Id { get; set; }
-
-        /// <summary>
-        /// The screen resolution chosen for each remote monitor (by its name).
-        /// </summary>
-        public Dictionary<string, string> Resolutions { get; set; } = new Dictionary<string, string>();
+        public RaClientScreenConfig ScreenConfig { get; set; } = new RaClientScreenConfig();
     }
 
     public class RaClientServersConfigList
@@ -131,12 +166,30 @@ namespace GalroLio.Common
             Items.FirstOrDefault(item => string.Equals(item.Id, id, StringComparison.CurrentCultureIgnoreCase));
 
         /// <summary>
-        /// Forgets the resolutions chosen for every computer.
+        /// The computer's item, added when there is none.
+        /// </summary>
+        public RaClientServerConfigItem SaveItem(string id)
+        {
+            var item = GetItem(id);
+            if (item == null)
+                Items.Add(item = new RaClientServerConfigItem { Id = id });
+            return item;
+        }
+
+        public RaClientServerConfigItem SaveItem(string id, ConfigPair pair)
+        {
+            var item = SaveItem(id);
+            item.ScreenConfig.SetConfigPair(pair);
+            return item;
+        }
+
+        /// <summary>
+        /// Forgets, for every computer, whether a changed screen resolution is kept.
         /// </summary>
         public void ClearResolutionsConfig()
         {
             foreach (var item in Items)
-                item.Resolutions.Clear();
+                item.ScreenConfig.Pairs.RemoveAll(p => p.Name == RaClientScreenConfig.ScreenResolutionPair);
         }
     }
 

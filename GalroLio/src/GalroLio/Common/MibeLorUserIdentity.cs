@@ -11,5 +11,10 @@ namespace GalroLio.Common
     {
         public string HardwareId = string.Empty;
         public string EMail = string.Empty;
+
+        /// <summary>
+        /// The peer runs the quick-support build.
+        /// </summary>
+        public bool IsQuickSupport;
     }
 }

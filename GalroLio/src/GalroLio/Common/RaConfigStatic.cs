@@ -10,6 +10,11 @@ namespace GalroLio.Common
     {
         public const string ProductDisplayName = "GalroLio";
         public const string ProductAlias = "galrolio";
+        // The macOS builds, whose updates the product-info service names by these.
+        public const string MacProductAlias = ProductAlias + "-mac";
+        public const string MacV2ProductAlias = ProductAlias + "-mac-v2";
+        public const string MacArmProductAlias = ProductAlias + "-mac-arm";
+        public const string MacArmV2ProductAlias = ProductAlias + "-mac-arm-v2";
         public const string ProductFamily = "galrolio";
         public const string ProductId = "3f1c8a52-6d0e-4b7a-9c21-5e8d7f4a2b90";
         public static readonly Version ProductVersion = typeof(RaConfigStatic).Assembly.GetName().Version;
@@ -36,6 +41,8 @@ namespace GalroLio.Common
         public const string SdConsoleProcessName = "GalroLio.Sd";
         public const string SdConsoleServerId = "galrolio-sd";
         public const string SdConsoleNetMainObjectsPrefix = "d";
+
+        public static string ProductVersionAsString() => ProductVersion?.ToString() ?? string.Empty;
 
         public static string BuildText() => BuildText("Build {0}");
 

@@ -38,6 +38,7 @@ namespace GalroLio.Common
         public RaSystemId SystemId;
         public string ComputerName = string.Empty;
         public string OsVersion = string.Empty;
+        public string UserName = string.Empty;
 
         public RaSystemInfo()
         {
@@ -52,6 +53,7 @@ namespace GalroLio.Common
             if (!full) return;
             ComputerName = Environment.MachineName;
             OsVersion = Environment.OSVersion.VersionString;
+            UserName = Environment.UserName;
         }
 
         public static RaSystemId Current()
@@ -65,5 +67,10 @@ namespace GalroLio.Common
         }
 
         public JObject ToJObject() => JObject.FromObject(this);
+    }
+
+    public static class RaSystemIdExtensions
+    {
+        public static bool IsMacV2SystemId(this RaSystemId systemId) => systemId is RaSystemId.MacV2 or RaSystemId.MacArmV2;
     }
 }

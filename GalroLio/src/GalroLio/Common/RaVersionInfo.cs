@@ -15,6 +15,11 @@ namespace GalroLio.Common
         public string Version = string.Empty;
         public List<VersionFeatures> Features = new List<VersionFeatures>();
 
+        /// <summary>
+        /// The version of the sound protocol the peer speaks; 0: none (older peers send no sound).
+        /// </summary>
+        public int Sound;
+
         public RaVersionInfo()
         {
         }
@@ -27,11 +32,19 @@ namespace GalroLio.Common
             if (!current) return;
             Version = RaConfigStatic.ProductVersion?.ToString() ?? string.Empty;
             Features = Enum.GetValues<VersionFeatures>().ToList();
+            Sound = 1;
         }
 
         public bool Supports(VersionFeatures feature) => Features != null && Features.Contains(feature);
 
         public bool Supports2Fa(RaSystemId systemId) => Supports(VersionFeatures.TwoFactorAuthentication);
+
+        /// <summary>
+        /// The systems whose app the viewer can update from here (those with an installer of their
+        /// own: Windows and the macOS builds).
+        /// </summary>
+        public bool SupportsServerUpdate(RaSystemId systemId) =>
+            systemId is RaSystemId.Windows or RaSystemId.MacV1 or RaSystemId.MacV2 or RaSystemId.MacArm or RaSystemId.MacArmV2;
 
         /// <summary>
         /// A peer that sent its version without a feature list gets the V* features that its version
