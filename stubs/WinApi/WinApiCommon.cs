@@ -56,8 +56,8 @@ namespace GalroLio.WinApi
         [StructLayout(LayoutKind.Sequential)]
         public struct SizeApi
         {
-            public int cx;
-            public int cy;
+            public int X;
+            public int Y;
         }
 
         public static PointApi PointApiFromPoint(Point point) => new PointApi { X = point.X, Y = point.Y };
