@@ -9,14 +9,15 @@ namespace GalroLio.Wpf.Controls
     /// Shows a control inside the chrome of its DialogWindowVM (title, bottom panel with the
     /// OK, Cancel, Apply and extra buttons). In a BaseDialog it shows the dialog's UserControl;
     /// given a UserControl (an item of ModalControlsVM) it shows that one and tells its view
-    /// model it is loaded.
+    /// model it is loaded. The chrome takes the view model as its data context, so that the
+    /// control's own data context (an item of the owner's list) still feeds its UserControl binding.
     /// </summary>
     [System.Reflection.Obfuscation(Exclude = true, ApplyToMembers = true)]
     public partial class ModalControl : UserControl
     {
         public static readonly DependencyProperty UserControlProperty =
             DependencyProperty.Register(nameof(UserControl), typeof(UserControl), typeof(ModalControl),
-                new FrameworkPropertyMetadata(null, (d, e) => ((ModalControl)d).DataContext = (e.NewValue as UserControl)?.DataContext as DialogWindowVM));
+                new FrameworkPropertyMetadata(null, (d, e) => ((ModalControl)d).chrome.DataContext = (e.NewValue as UserControl)?.DataContext as DialogWindowVM));
 
         public UserControl UserControl
         {
@@ -38,7 +39,7 @@ namespace GalroLio.Wpf.Controls
                 return;
             }
 
-            (DataContext as DialogWindowVM)?.OnLoaded(UserControl, e);
+            (chrome.DataContext as DialogWindowVM)?.OnLoaded(UserControl, e);
         }
     }
 }

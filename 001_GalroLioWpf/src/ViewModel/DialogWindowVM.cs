@@ -255,8 +255,13 @@ namespace GalroLio.Wpf.ViewModel
 
         #region Life cycle
 
+        /// <summary>
+        /// Called by the host (BaseDialog, DialogWindow, ModalControl) when shown; a control shown
+        /// again can close again.
+        /// </summary>
         public virtual void OnLoaded(object sender, RoutedEventArgs e)
         {
+            _isClosed = false;
             if (OwnerWindowVM == null && sender is DependencyObject element)
             {
                 var window = element as Window ?? Window.GetWindow(element);
