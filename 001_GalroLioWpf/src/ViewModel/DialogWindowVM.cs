@@ -88,9 +88,9 @@ namespace GalroLio.Wpf.ViewModel
 
         #endregion
 
-        #region Visibility of the parts (a dialog shows the parts it needs)
+        #region Visibility of the parts (the buttons a dialog needs are shown by it)
 
-        private Visibility _bottomPanelVisibility = Visibility.Collapsed;
+        private Visibility _bottomPanelVisibility = Visibility.Visible;
         public virtual Visibility BottomPanelVisibility { get => _bottomPanelVisibility; set => Set(ref _bottomPanelVisibility, value, nameof(BottomPanelVisibility)); }
 
         private Visibility _okButtonVisibility = Visibility.Collapsed;
