@@ -37,23 +37,36 @@ namespace GalroLio.Common
             /// An update can be done when the release names where to download it.
             /// </summary>
             public bool UpdateEnabled() => !string.IsNullOrEmpty(ProductInformation?.downloadUrl);
+
+            /// <summary>
+            /// For a remote computer of that system version: the product info names no lowest
+            /// system version, so as UpdateEnabled().
+            /// </summary>
+            public bool UpdateEnabled(string systemVersion) => UpdateEnabled();
         }
 
         /// <summary>
         /// Asks the product-info service (host: its default when null) for the latest release.
         /// </summary>
-        public static UpdateDetails CheckForUpdate(string host = null)
+        public static UpdateDetails CheckForUpdate(string host = null) =>
+            CheckForStandaloneUpdate(RaConfigStatic.ProductId, RaConfigStatic.ProductAlias, RaConfigStatic.ProductVersion, host);
+
+        /// <summary>
+        /// Whether the product-info service has a release of the product (id, alias) newer than
+        /// currentVersion: this app's or, for the viewer, the remote computer's.
+        /// </summary>
+        public static UpdateDetails CheckForStandaloneUpdate(string productId, string alias, Version currentVersion, string host = null)
         {
             var info = ProductInfoClient.GetProductInfo(new ProductInfoParameters
             {
-                ProductId = RaConfigStatic.ProductId,
-                Alias = RaConfigStatic.ProductAlias,
+                ProductId = productId,
+                Alias = alias,
                 Host = host
             });
             return new UpdateDetails
             {
                 ProductInformation = info,
-                UpdateRequired = info != null && Version.TryParse(info.lastVersion, out var last) && last > RaConfigStatic.ProductVersion
+                UpdateRequired = info != null && Version.TryParse(info.lastVersion, out var last) && last > currentVersion
             };
         }
 
