@@ -14,6 +14,7 @@ namespace GalroLio.Tests;
 public class EventsRecorder : DispatchProxy
 {
     public readonly BlockingCollection<(string Name, object[] Args)> Calls = new();
+    public Func<string, object> Answer = name => null;
 
     public static EventsRecorder Create(out ICoreServerEventsHandler handler)
     {
@@ -24,7 +25,11 @@ public class EventsRecorder : DispatchProxy
     protected override object Invoke(MethodInfo method, object[] args)
     {
         Calls.Add((method.Name, args));
-        return method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null;
+        var parameters = method.GetParameters();
+        for (var i = 0; i < parameters.Length; i++)
+            if (parameters[i].IsOut && parameters[i].ParameterType.GetElementType().IsValueType)
+                args[i] = Activator.CreateInstance(parameters[i].ParameterType.GetElementType());
+        return Answer(method.Name) ?? (method.ReturnType.IsValueType && method.ReturnType != typeof(void) ? Activator.CreateInstance(method.ReturnType) : null);
     }
 
     public object[] Wait(string name)
@@ -65,6 +70,14 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             var reset = (SioServerIdentity)events.Wait(nameof(ICoreServerEventsHandler.SioServerIdentityChanged))[0];
             Assert.Equal(reset.Credentials.Password, server.GetServerIdentity().Credentials.Password);
             Assert.Empty(server.GetActiveIncomingConnections());
+
+            // The service asks the app to confirm a client; the app's answer comes back.
+            events.Answer = name => name == nameof(ICoreServerEventsHandler.ConfirmIncomingConnection) ? true : null;
+            var client = new IncomingConnection { ClientId = "client-1" };
+            client.Unattended.JoinSessionMode.IsSet = true;
+            client.Unattended.JoinSessionMode.Mode = JoinSessionMode.UserConfirmation;
+            Assert.True(RaServer.Instance.ConfirmIncomingConnection(client, out _, out _));
+            Assert.Equal("client-1", ((IncomingConnection)events.Wait(nameof(ICoreServerEventsHandler.ConfirmIncomingConnection))[0]).ClientId);
 
             // The service's engine stops: the app sees it offline.
             RaServer.Instance.CoreDisposeInternal("test end");
@@ -169,5 +182,35 @@ public class ChatTests
         {
             File.Delete(file);
         }
+    }
+}
+
+public class StartParameterTests
+{
+    [Fact]
+    public void TheAppReadsTheCommandTheServiceMakesForTheManagedSystem()
+    {
+        RaConfig.Instance.ServerConfig.GenerateNewId();
+        var args = new AccessRequestArgs { ProviderInfo = new ProviderInfo { ProviderId = "provider" } };
+        var command = StartWithSpecifiedServer.Instance.GenerateManagedShellCommand(args);
+        StartParameter(command.Substring(command.IndexOf("/server:")).Split(' '));
+        Assert.True(StartWithSpecifiedServer.Instance.ToBeUsed());
+        Assert.Equal(RaConfig.Instance.ServerConfig.Id, StartWithSpecifiedServer.Instance.ServerId);
+        Assert.True(StartWithSpecifiedServer.Instance.IsManaged);
+        Assert.False(StartWithSpecifiedServer.Instance.IsGeneralAccess);
+
+        StartParameter(new[] { Invitation.LinkBase + "ABCD-EFGH-JK23" });
+        Assert.True(StartWithInvitation.Instance.ToBeUsed());
+        Assert.True(StartWithInvitation.Instance.ResolveRequired);
+        Assert.Equal("ABCDEFGHJK23", StartWithInvitation.Instance.InvitationId);
+        StartParameter(new[] { "not an id" });
+        Assert.False(StartWithInvitation.Instance.ToBeUsed());
+    }
+
+    private static void StartParameter(string[] args)
+    {
+        StartWithSpecifiedServer.Instance.Clear();
+        StartWithInvitation.Instance.Clear();
+        StartWithParameter.InitFromCommandLine(args);
     }
 }
