@@ -399,7 +399,7 @@ namespace GalroLio.Wpf.ViewModel
 
 			// Example: with active monitors [2,3] in AllMonitorsOnMultipleWindows mode, index 2
 			// draws here and index 3 goes to a sub-window.
-			return _outgoingConnection.ServerScreenConfig.ActiveMonitors[0].Index == monitorIndex || _outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.OneMonitorPerWindow;
+			return _outgoingConnection.ServerScreenConfig.ActiveMonitors[0].Index == monitorIndex || _outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.AllMonitorsOnMultipleWindows;
 		}
 
         protected override int ActiveMonitorIndex()
@@ -425,7 +425,7 @@ namespace GalroLio.Wpf.ViewModel
                 return true;
             }
 
-            return !(_outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.OneMonitorPerWindow);
+            return !(_outgoingConnection.ServerScreenConfig.MultiMonitorMode == MultiMonitorMode.AllMonitorsOnMultipleWindows);
         }
 
         protected override System.Collections.ObjectModel.ObservableCollection<MonitorParameters> Monitors
@@ -2604,6 +2604,8 @@ namespace GalroLio.Wpf.ViewModel
         private readonly SignalMeterControlVM _connQualityVm = new SignalMeterControlVM();
         public SignalMeterControlVM ConnQualityVM { get { return _connQualityVm; } }
 
+        public bool ConnectionQualityIndicatorIsVisible => _connQualityVm.Level > 0;
+
         [System.Reflection.Obfuscation(Exclude = false)]
         public void OnConnectionQualityLevelChanged(int level)
 		{
@@ -2881,7 +2883,7 @@ namespace GalroLio.Wpf.ViewModel
 
 			if (_outgoingConnection.ServerScreenConfig.Vdd.Enabled)
 			{
-				RaConfig.Instance.ClientConfig.DisableVddOffers();
+				RaConfig.Instance.ClientConfig.DisableVddOffers = true;
 				_outgoingConnection.ServerScreenConfig.Vdd.FillClientMonitors(true);
 
 				if (!FullScreenMode)
