@@ -61,9 +61,16 @@ namespace GalroLio.Server
                 ActiveSessionId = 0;
         }
 
+        /// <summary>
+        /// Off the relay: no state and no identity until the next start.
+        /// </summary>
         public void Terminate(bool restartContext)
         {
             ActiveSessionId = 0;
+            lock (_lock)
+            {
+                _identity = null;
+            }
             SetState(SioState.Offline);
         }
 

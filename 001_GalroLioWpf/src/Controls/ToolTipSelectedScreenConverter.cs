@@ -29,9 +29,9 @@ namespace GalroLio.Wpf.Controls
                 return string.Empty;
             }
 
-            // Index is zero-based and the user sees one-based numbers, so Index 0 shows "1"; any
-            // mode other than SingleMonitor shows the "multiple" text.
-            var monitorNumber = viewModel.SelectedMonitor.MultiMonitorMode == MultiMonitorMode.SingleMonitor ? (viewModel.SelectedMonitor.Index + 1).ToString() : Properties.Resources.strMultiple;
+            // Index is zero-based and the user sees one-based numbers, so Index 0 shows "1"; the
+            // entries of several monitors (negative indexes) show the "multiple" text.
+            var monitorNumber = viewModel.SelectedMonitor.Index >= 0 ? (viewModel.SelectedMonitor.Index + 1).ToString() : Properties.Resources.strMultiple;
             return string.Format(Properties.Resources.tooltipSelectMonitorToShare, monitorNumber);
         }
 

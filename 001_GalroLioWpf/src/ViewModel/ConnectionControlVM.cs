@@ -3537,7 +3537,7 @@ namespace GalroLio.Wpf.ViewModel
         var generatedImages = new List<System.Drawing.Image>();
         foreach (var monitorInfo in SelectMonitor.Monitors) {
           if (monitorInfo.Index >= 0) {
-            var snapshot = new WinScreenSnapshot(monitorInfo.Index, BitmapQualityMode.HighQuality, BitmapSizeMode.Size100Percents, null, null);
+            var snapshot = new WinScreenSnapshot(monitorInfo.Index, BitmapQualityMode.HighQuality, BitmapSizeMode.Size100, null, null);
             snapshot.Create(null);
             System.Drawing.Image img = snapshot.GetActualImage();
             snapshot.Terminate();
@@ -3560,7 +3560,7 @@ namespace GalroLio.Wpf.ViewModel
       _coreServer.SelectedWindow = _meetingSelectedWindow;
       if (_meetingSelectedWindow != null && _meetingScreenConfig.MonitorsCount > 1) {
         _meetingScreenConfig.UpdateActiveMonitorIndexes(-1);
-        _meetingScreenConfig.MultiMonitorMode = MultiMonitorMode.Single;
+        _meetingScreenConfig.MultiMonitorMode = MultiMonitorMode.AllMonitorsOnSingleWindow;
       }
       _coreServer.SetScreenConfig(_meetingScreenConfig, false, true);
     }
