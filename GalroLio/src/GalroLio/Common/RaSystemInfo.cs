@@ -68,4 +68,9 @@ namespace GalroLio.Common
 
         public JObject ToJObject() => JObject.FromObject(this);
     }
+
+    public static class RaSystemIdExtensions
+    {
+        public static bool IsMacV2SystemId(this RaSystemId systemId) => systemId is RaSystemId.MacV2 or RaSystemId.MacArmV2;
+    }
 }
