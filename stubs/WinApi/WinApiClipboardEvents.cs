@@ -1,38 +1,47 @@
-// Stand-in for GalroLio.WinApi.WinApiClipboardEvents, the app's Win32 clipboard listener
-// (AddClipboardFormatListener and WM_CLIPBOARDUPDATE), which is not in the sources: it makes the
-// same two user32 calls.
+// Stand-in for GalroLio.WinApi.WinApiClipboardEvents and ProcessShutdownControl, the app's
+// clipboard listener (AddClipboardFormatListener, WM_CLIPBOARDUPDATE) and shutdown block reason
+// (ShutdownBlockReasonCreate/Destroy), which are not in the sources and are Windows' alone: the
+// listener knows the message but registers nowhere, and the block reason is only kept.
 using System;
-using System.Runtime.InteropServices;
 
 namespace GalroLio.WinApi
 {
     public class WinApiClipboardEvents : IDisposable
     {
-        private const int WmClipboardUpdate = 0x031D;
-        private IntPtr _handle;
+        public const int WmClipboardUpdate = 0x031D;
 
-        /// <summary>
-        /// The window gets WM_CLIPBOARDUPDATE at each change of the clipboard.
-        /// </summary>
-        public WinApiClipboardEvents(IntPtr handle)
+        public WinApiClipboardEvents(IntPtr windowHandle)
         {
-            if (AddClipboardFormatListener(handle))
-                _handle = handle;
+            WindowHandle = windowHandle;
         }
+
+        public IntPtr WindowHandle { get; private set; }
 
         public static bool IsClipboardUpdateMessage(int msg) => msg == WmClipboardUpdate;
 
         public void Dispose()
         {
-            if (_handle != IntPtr.Zero)
-                RemoveClipboardFormatListener(_handle);
-            _handle = IntPtr.Zero;
+            WindowHandle = IntPtr.Zero;
+        }
+    }
+
+    public static class ProcessShutdownControl
+    {
+        /// <summary>
+        /// The reason a window gives for holding up the end of the session; null when none.
+        /// </summary>
+        public static string BlockReason { get; private set; }
+
+        public static bool ShutdownBlockReasonCreate(IntPtr windowHandle, string reason)
+        {
+            BlockReason = reason;
+            return true;
         }
 
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool AddClipboardFormatListener(IntPtr hwnd);
-
-        [DllImport("user32.dll", SetLastError = true)]
-        private static extern bool RemoveClipboardFormatListener(IntPtr hwnd);
+        public static bool ShutdownBlockReasonDestroy(IntPtr windowHandle)
+        {
+            BlockReason = null;
+            return true;
+        }
     }
 }
