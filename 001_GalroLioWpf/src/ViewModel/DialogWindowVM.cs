@@ -88,9 +88,9 @@ namespace GalroLio.Wpf.ViewModel
 
         #endregion
 
-        #region Visibility of the parts (a dialog shows the parts it needs)
+        #region Visibility of the parts (the buttons a dialog needs are shown by it)
 
-        private Visibility _bottomPanelVisibility = Visibility.Collapsed;
+        private Visibility _bottomPanelVisibility = Visibility.Visible;
         public virtual Visibility BottomPanelVisibility { get => _bottomPanelVisibility; set => Set(ref _bottomPanelVisibility, value, nameof(BottomPanelVisibility)); }
 
         private Visibility _okButtonVisibility = Visibility.Collapsed;
@@ -255,8 +255,13 @@ namespace GalroLio.Wpf.ViewModel
 
         #region Life cycle
 
+        /// <summary>
+        /// Called by the host (BaseDialog, DialogWindow, ModalControl) when shown; a control shown
+        /// again can close again.
+        /// </summary>
         public virtual void OnLoaded(object sender, RoutedEventArgs e)
         {
+            _isClosed = false;
             if (OwnerWindowVM == null && sender is DependencyObject element)
             {
                 var window = element as Window ?? Window.GetWindow(element);
