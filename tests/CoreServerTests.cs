@@ -71,6 +71,15 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             Assert.Equal(reset.Credentials.Password, server.GetServerIdentity().Credentials.Password);
             Assert.Empty(server.GetActiveIncomingConnections());
 
+            // An invitation handed out by the service's engine, for a day.
+            server.GenerateInvitation(InvitationType.Normal, InvitationDirection.Direct,
+                new RaInvitationLifetime { LifetimeInterval = { Value = 1, Units = TimeUnits.TimeUnitsEnum.Days } });
+            var generated = events.Wait(nameof(ICoreServerEventsHandler.OnGenerateInvitationResponse));
+            Assert.True((bool)generated[0]);
+            var invitation = (Invitation)generated[1];
+            Assert.True(Invitation.IsInvitationId(invitation.Id));
+            Assert.Equal(invitation.StartDate.Value.AddDays(1), invitation.EndDate);
+
             // The service asks the app to confirm a client; the app's answer comes back.
             events.Answer = name => name == nameof(ICoreServerEventsHandler.ConfirmIncomingConnection) ? true : null;
             var client = new IncomingConnection { ClientId = "client-1" };

@@ -2,7 +2,7 @@
 // registration of the session server), which the first commit doesn't hold and no package provides.
 // It keeps the state the service (or the app, without the service) asks for and reports its changes
 // to the events handler, so that the service's srv-s channel (RaServer) and the app's main window
-// run; it serves no remote session.
+// run; it hands out invitation ids but serves no remote session.
 using System;
 using System.Collections.Generic;
 using System.Security.Cryptography;
@@ -20,6 +20,7 @@ namespace GalroLio.Server
         private ICoreServerEventsHandler _eventsHandler;
         private SioState _state = SioState.Offline;
         private SioServerIdentity _identity;
+        private readonly List<Invitation> _invitations = new List<Invitation>();
 
         public bool IsExternal => false;
         public int ActiveSessionId { get; private set; }
@@ -111,13 +112,36 @@ namespace GalroLio.Server
         public ScreenConfig GetScreenConfig() => new ScreenConfig();
         public void SetScreenConfig(ScreenConfig screenConfig, bool apply, bool save) => Log($"SetScreenConfig({apply}, {save})");
 
-        public void GenerateInvitation(InvitationType type, InvitationDirection direction, RaInvitationLifetime lifetime) =>
-            _eventsHandler?.OnGenerateInvitationResponse(false, new Invitation { Type = type }, NoEngine);
+        /// <summary>
+        /// A new id for the invitation, valid over its lifetime from its start; kept until deleted
+        /// (the relay's registration of it is the engine's).
+        /// </summary>
+        public void GenerateInvitation(InvitationType type, InvitationDirection direction, RaInvitationLifetime lifetime)
+        {
+            var isMeeting = type == InvitationType.Meeting || type == InvitationType.MeetingPerpetual;
+            var start = DateTime.Now.AddMinutes(lifetime?.StartInterval.TotalMinutes ?? 0);
+            var invitation = new Invitation(type, isMeeting ? Invitation.NewMeetingId() : Invitation.NewInvitationId())
+            {
+                StartDate = start,
+                EndDate = lifetime == null || lifetime.LifetimeInterval.Value <= 0 ? null : start.AddMinutes(lifetime.LifetimeInterval.TotalMinutes)
+            };
+            lock (_lock)
+            {
+                _invitations.Add(invitation);
+            }
+            _eventsHandler?.OnGenerateInvitationResponse(true, invitation, null);
+        }
 
         public void RevertInvitation(Invitation invitation) => Log("RevertInvitation");
         public void ResolveInvitation(string invitationId) =>
             _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
-        public void DeleteInvitation(Invitation invitation) => Log("DeleteInvitation");
+        public void DeleteInvitation(Invitation invitation)
+        {
+            lock (_lock)
+            {
+                _invitations.Remove(invitation);
+            }
+        }
         public void SendInvitationRefusal(string clientId, string refusalMessage) => Log($"SendInvitationRefusal({clientId})");
 
         public void ResetPassword() => ChangeIdentity(identity => identity.Credentials.Password = NewPassword());
