@@ -113,17 +113,19 @@ namespace GalroLio.Server
         public void SetScreenConfig(ScreenConfig screenConfig, bool apply, bool save) => Log($"SetScreenConfig({apply}, {save})");
 
         /// <summary>
-        /// A new id for the invitation, valid over its lifetime from its start; kept until deleted
-        /// (the relay's registration of it is the engine's).
+        /// A new id for the invitation, valid over its lifetime from its start (a perpetual meeting's
+        /// has no end and is a meeting); kept until deleted (the relay's registration of it is the
+        /// engine's).
         /// </summary>
         public void GenerateInvitation(InvitationType type, InvitationDirection direction, RaInvitationLifetime lifetime)
         {
-            var isMeeting = type == InvitationType.Meeting || type == InvitationType.MeetingPerpetual;
+            var perpetual = type == InvitationType.MeetingPerpetual;
+            var isMeeting = perpetual || type == InvitationType.Meeting;
             var start = DateTime.Now.AddMinutes(lifetime?.StartInterval.TotalMinutes ?? 0);
-            var invitation = new Invitation(type, isMeeting ? Invitation.NewMeetingId() : Invitation.NewInvitationId())
+            var invitation = new Invitation(perpetual ? InvitationType.Meeting : type, isMeeting ? Invitation.NewMeetingId() : Invitation.NewInvitationId())
             {
                 StartDate = start,
-                EndDate = lifetime == null || lifetime.LifetimeInterval.Value <= 0 ? null : start.AddMinutes(lifetime.LifetimeInterval.TotalMinutes)
+                EndDate = perpetual || lifetime == null || lifetime.LifetimeInterval.Value <= 0 ? null : start.AddMinutes(lifetime.LifetimeInterval.TotalMinutes)
             };
             lock (_lock)
             {
