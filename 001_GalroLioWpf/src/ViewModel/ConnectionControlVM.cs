@@ -3235,6 +3235,19 @@ namespace GalroLio.Wpf.ViewModel
     private void Debug() {
     }
 
+#if TESTING_TRANSFER_PROGRESS // out of the build: TestImage, the test control it shows, is not in the tree
+    private void TestingTransferProgressPercent() {
+      try {
+        var testImage = new TestImage();
+        var window = new Window();
+        window.Content = testImage;
+        window.Show();
+      } catch (Exception e) {
+        Console.WriteLine(e.Message);
+      }
+    }
+#endif
+
     #endregion Debug
 
     #region Invitation link
