@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using System.Drawing;
 using GalroLio.Common;
 using GalroLio.Common.Sd;
@@ -13,60 +12,6 @@ using Xunit;
 namespace GalroLio.Tests;
 
 /// <summary>
-/// A client on the session helper's channel, as the engine is: requests carry their reply command,
-/// other commands are kept as events.
-/// </summary>
-internal class SdClient : RaNetClientLocalBase
-{
-    public readonly BlockingCollection<BinaryCommand> Events = new();
-    private readonly SyncBinaryRequests _sync;
-
-    public SdClient() : base(new RaChannelConnectionIdentity(RaChannelConnectionType.Local), "TestEngine")
-    {
-        _sync = new SyncBinaryRequests(ClsName, (c, d, r) => SendNetCommand(c, d));
-    }
-
-    /// <summary>
-    /// Sends the command with its reply command first, then the fields that add writes.
-    /// </summary>
-    public ByteArrayExtractor Request(string command, Action<ByteArrayBuilder> add = null)
-    {
-        var id = SyncBinaryRequest.GetNewId();
-        var builder = new ByteArrayBuilder();
-        builder.AppendString(id, typeof(byte));
-        add?.Invoke(builder);
-        return new ByteArrayExtractor(_sync.ExecuteRequest(command, id, builder.Data(), 5000));
-    }
-
-    /// <summary>
-    /// Without fields the command goes without data.
-    /// </summary>
-    public void Send(string command, Action<ByteArrayBuilder> add = null)
-    {
-        var builder = new ByteArrayBuilder();
-        add?.Invoke(builder);
-        SendNetCommand(command, add == null ? null : builder.Data());
-    }
-
-    public BinaryCommand WaitEvent(string command)
-    {
-        while (Events.TryTake(out var e, 10000))
-            if (e.Command == command)
-                return e;
-        throw new TimeoutException(command);
-    }
-
-    protected override void OnNetCommand(object sender, NetCommandEventArgs e)
-    {
-        var c = e.NetCommand.BinaryCommand;
-        if (SyncBinaryRequest.ParseId(c.Command))
-            _sync.OnResponse(c.Command, c.Data);
-        else
-            Events.Add(c);
-    }
-}
-
-/// <summary>
 /// The helper started as its Main starts it (EntryPointImplementation), found through SdFiles, with
 /// a client connected.
 /// </summary>
@@ -74,7 +19,7 @@ internal sealed class SdHelper : IDisposable
 {
     public readonly Task<int> Run;
     public readonly SdFiles.MacData Data;
-    public readonly SdClient Client = new();
+    public readonly ChannelClient Client = new(RaChannelConnectionType.Local);
 
     public SdHelper()
     {
@@ -86,7 +31,7 @@ internal sealed class SdHelper : IDisposable
         Assert.True(Service.WaitUntil(() => (data = Mine()) != null || Run.IsCompleted), "the helper didn't publish itself");
         Data = data;
         Assert.True(Service.WaitUntil(() => System.Globalization.CultureInfo.DefaultThreadCurrentUICulture != null), "warm-up");
-        Assert.True(Client.NetConnect(Path.Combine(RaFolders.SdPath(), Data.UnixFileName)));
+        Assert.True(Client.Connect(Path.Combine(RaFolders.SdPath(), Data.UnixFileName)));
     }
 
     public static SdFiles.MacData Mine() => SdFiles.Instance.GetSessionsData().FirstOrDefault(item => item.ProcessId == Environment.ProcessId);

@@ -12,26 +12,42 @@ using Xunit;
 namespace GalroLio.Tests;
 
 /// <summary>
-/// The app's side of srv-s: it sends requests with a reply id and keeps the events it gets.
+/// A client on a local channel: the app's side of srv-s by default, or the engine's side of a
+/// session helper's channel. Requests carry their reply command first; other commands are kept as
+/// events.
 /// </summary>
-internal class SrvSClient : RaNetClientLocalBase
+internal class ChannelClient : RaNetClientLocalBase
 {
     public readonly BlockingCollection<BinaryCommand> Events = new();
     private readonly SyncBinaryRequests _sync;
 
-    public SrvSClient() : base(new RaChannelConnectionIdentity(RaChannelConnectionType.ServiceInternal), "TestApp")
+    public ChannelClient(RaChannelConnectionType type = RaChannelConnectionType.ServiceInternal) : base(new RaChannelConnectionIdentity(type), "TestApp")
     {
         _sync = new SyncBinaryRequests(ClsName, (c, d, r) => SendNetCommand(c, d));
     }
 
-    public bool Connect() => NetConnect(Path.Combine(RaFolders.ServicePath(), "srv-s"));
+    public bool Connect(string fileName = null) => NetConnect(fileName ?? Path.Combine(RaFolders.ServicePath(), "srv-s"));
 
-    public ByteArrayExtractor Request(string command)
+    /// <summary>
+    /// Sends the command with its reply command first, then the fields that add writes.
+    /// </summary>
+    public ByteArrayExtractor Request(string command, Action<ByteArrayBuilder> add = null)
     {
         var id = SyncBinaryRequest.GetNewId();
         var builder = new ByteArrayBuilder();
         builder.AppendString(id, typeof(byte));
+        add?.Invoke(builder);
         return new ByteArrayExtractor(_sync.ExecuteRequest(command, id, builder.Data(), 5000));
+    }
+
+    /// <summary>
+    /// Without fields the command goes without data.
+    /// </summary>
+    public void Send(string command, Action<ByteArrayBuilder> add = null)
+    {
+        var builder = new ByteArrayBuilder();
+        add?.Invoke(builder);
+        SendNetCommand(command, add == null ? null : builder.Data());
     }
 
     public BinaryCommand WaitEvent(string command)
@@ -108,14 +124,14 @@ public class ServiceStartStopTests
         var service = Service.Start();
         Assert.True(RaServiceClient.ServiceIsRunning());
         Assert.True(RaServiceClient.Instance.Idle());
-        var app = new SrvSClient();
+        var app = new ChannelClient();
         Assert.True(app.Connect());
         Assert.True(Service.WaitUntil(() => RaServer.Instance.NetInUse));
 
         Service.Stop(service);
 
         Assert.True(Service.WaitUntil(() => !app.NetConnected && !RaServiceClient.Instance.NetConnected));
-        Assert.False(new SrvSClient().Connect());
+        Assert.False(new ChannelClient().Connect());
         Assert.False(RaServiceClient.Instance.Idle());
     }
 }
@@ -157,7 +173,7 @@ public class ServiceJobTests : IClassFixture<RunningService>
     [Fact]
     public void SrvSAnswersStateAndIdentityAndPassesTheEnginesEventsOn()
     {
-        var app = new SrvSClient();
+        var app = new ChannelClient();
         Assert.True(app.Connect());
         try
         {
@@ -247,7 +263,7 @@ public class ServiceJobTests : IClassFixture<RunningService>
         dropped.Close();
         Assert.True(Service.WaitUntil(() => !RaServer.Instance.NetInUse));
 
-        var app = new SrvSClient();
+        var app = new ChannelClient();
         Assert.True(app.Connect());
         Assert.Equal((int)SioState.Offline, app.Request(RaCommands.Srv.GetServerState).GetInt());
         app.NetDisconnect();

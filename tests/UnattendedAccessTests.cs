@@ -217,7 +217,7 @@ public class UnattendedAccessTests
         // The service starts on its defaults (unattended access off), not on what the tests before left.
         RaConfig.Dispose();
         var service = Service.Start();
-        var app = new SrvSClient();
+        var app = new ChannelClient();
         try
         {
             // The key that the service holds once a client has exchanged keys with it.
