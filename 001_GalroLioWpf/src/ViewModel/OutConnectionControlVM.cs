@@ -128,6 +128,9 @@ namespace GalroLio.Wpf.ViewModel
                 OkButtonCommand.Execute(null);
         }
 
+        /// <summary>
+        /// Nothing: this dialog's form offers no meeting to join (the main window's form does).
+        /// </summary>
         public void ConnectToMeeting(string meetingId)
         {
         }
