@@ -22,19 +22,8 @@ namespace GalroLio.CommonHelpers
         };
 
         /// <summary>
-        /// 1536 bytes as "1.5 KB": bytes, KB, MB, GB, TB in steps of 1024.
+        /// 1536 bytes as "1.5 KB" (the feedback report's form, CorpServices.Utils.FormatBytes).
         /// </summary>
-        public static string FormatDataSize(this ulong bytes)
-        {
-            string[] units = { "bytes", "KB", "MB", "GB", "TB" };
-            double size = bytes;
-            var unit = 0;
-            while (size >= 1024 && unit < units.Length - 1)
-            {
-                size /= 1024;
-                unit++;
-            }
-            return unit == 0 ? $"{bytes} {units[0]}" : $"{size:0.#} {units[unit]}";
-        }
+        public static string FormatDataSize(this ulong bytes) => GalroLio.CorpServices.Utils.FormatBytes(bytes);
     }
 }
