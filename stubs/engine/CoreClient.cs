@@ -76,14 +76,14 @@ namespace GalroLio.Client
                 Thread.Sleep(50);
             if (_terminated)
                 return;
-            SetState(SioState.Connecting, null);
+            SetState(SioState.Connecting);
             _connection.ServerIdentity.SystemInfo = new RaSystemInfo(true);
             _connection.ServerIdentity.VersionInfo = new RaVersionInfo(true);
             _connection.ClientId = Guid.NewGuid().ToString("N");
             _connection.ControlState = ClientControlState.FullControl;
             _connection.ControlEnabled = true;
             if (!_terminated)
-                SetState(SioState.Connected, null);
+                SetState(SioState.Connected);
         }
 
         public void Terminate()
@@ -94,17 +94,15 @@ namespace GalroLio.Client
             CancelFileTransfer(null, null);
             _connection.ControlState = ClientControlState.Disconnected;
             _connection.ControlEnabled = false;
-            SetState(SioState.Disconnecting, null);
-            SetState(SioState.Disconnected, null);
+            SetState(SioState.Disconnecting);
+            SetState(SioState.Disconnected);
         }
 
-        private void SetState(SioState state, string disconnectReason)
+        private void SetState(SioState state)
         {
             _connection.PreviousState = _connection.State;
             _connection.State = state;
-            if (disconnectReason != null)
-                _connection.DisconnectReason = disconnectReason;
-            Logger.Notice($"CoreClient: {_connection.PreviousState} -> {state} {disconnectReason}");
+            Logger.Notice($"CoreClient: {_connection.PreviousState} -> {state}");
             _display?.RefreshConnectionState();
             _eventsHandler?.OnConnectionStateChanged(state);
         }
