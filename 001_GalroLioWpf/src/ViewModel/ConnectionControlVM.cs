@@ -478,6 +478,7 @@ namespace GalroLio.Wpf.ViewModel
     public ICommand ShowProxyOptionsCommand { get; protected set; }
     public ICommand MsAuthorizeCommand { get; protected set; }
     public ICommand ConnectWithInvitationLinkCommand { get; protected set; }
+    public ICommand ShowAddressBookCommand { get; protected set; }
     public ICommand JoinMeetingCommand { get; protected set; }
     public ICommand DisconnectAllIncomingConnectionsCommand { get; protected set; }
     public ICommand CloseMeetingCommand { get; protected set; }
@@ -1410,7 +1411,11 @@ namespace GalroLio.Wpf.ViewModel
         }, Key.Q, ModifierKeys.Control);
 
         MenuChatCommand = new CustomCommand(parameters => {
-          ShowChatWindow();
+          InvokeShowOrCloseChat(new ShowChatRequestEventArgs());
+        });
+
+        MenuGenerateInvitationCommand = new CustomCommand(parameters => {
+          ModalControls.Show(new ModalControlItem {UserControl = _invitationsService.GetControlGenerateInvitation(InvitationType.Normal)});
         });
 
         MenuOptionsCommand = new CustomCommand(parameters => {
@@ -1458,6 +1463,18 @@ namespace GalroLio.Wpf.ViewModel
 
         JoinMeetingCommand = new CustomCommand(parameter => {
           ConnectWithInvitationLink(true);
+        });
+
+        // On OK the id chosen in the address book becomes the id to connect to.
+        ShowAddressBookCommand = new CustomCommand(parameter => {
+          var addressBookControl = new AddressBookControl();
+          var addressBookVm = (AddressBookControlVM) addressBookControl.DataContext;
+          addressBookVm.Closed += (sender, args) => {
+            if (addressBookVm.DialogResult == true && !string.IsNullOrEmpty(addressBookVm.InitialId)) {
+              _outConnectionControlVm.RemoteServerId = addressBookVm.InitialId;
+            }
+          };
+          ModalControls.Show(new ModalControlItem {UserControl = addressBookControl});
         });
 
         DisconnectAllIncomingConnectionsCommand = new CustomCommand(parameter => {
