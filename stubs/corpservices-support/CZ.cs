@@ -1,3 +1,6 @@
+// Stand-in for the support library's string encryption (obfuscated namespace C) that 005's licence
+// activation calls to encrypt the trial confirmation's parameters (AbstractLicenseActivation.CallConfirmUrl).
+// That library is not in the tree; here it is plain AES-CBC from .NET.
 using System;
 using System.Linq;
 using System.Security.Cryptography;

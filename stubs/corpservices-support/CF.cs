@@ -1,3 +1,7 @@
+// Stand-in for the support library's machine facts and web call (obfuscated namespace C) that 005's
+// licence activation calls (AbstractLicenseActivation: the OS name, the disk ids and processor sockets
+// of an activation request, the trial's confirmation address). That library is not in the tree; here
+// the facts come from .NET and Linux (/dev/disk/by-id, /proc/cpuinfo) and the call is a plain HTTP GET.
 using System;
 using System.Collections.Generic;
 using System.IO;
