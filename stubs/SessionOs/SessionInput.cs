@@ -1,7 +1,7 @@
 // Stand-in for the input API of the session (Windows: keyboard layouts through LoadKeyboardLayout/
 // ActivateKeyboardLayout, the shell's drag-and-drop notifications; macOS: TextInputSources and the
-// pasteboard), which this machine lacks. The keyboard layout is kept for this process (what
-// CurrentLayout reads); no local drags are reported.
+// pasteboard), which this machine lacks. The keyboard layout asked for is only logged; no local drags
+// are reported.
 using GalroLio.Log;
 
 namespace GalroLio.Common
@@ -14,11 +14,8 @@ namespace GalroLio.Common
 
         private class IncomingKeyboardEvents : IIncomingKeyboardEvents
         {
-            public static string CurrentLayout { get; private set; }
-
             public void SwitchKeyboard(string layout)
             {
-                CurrentLayout = layout;
                 AppLog.Instance.Notice("RA_OS", $"SwitchKeyboard({layout})");
             }
 

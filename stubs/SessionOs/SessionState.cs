@@ -3,7 +3,7 @@
 // CGSessionCopyCurrentDictionary; keeping the display awake: SetThreadExecutionState, IOPMAssertion).
 // Here: the lock hint of this process's login session from
 // systemd-logind (loginctl), false where there is none; a session is remote when it came over SSH;
-// there is no screen saver to stop and no display to keep awake (the request is only kept).
+// there is no screen saver to stop and no display to keep awake.
 using System;
 using System.Diagnostics;
 using System.ComponentModel;
@@ -40,11 +40,13 @@ namespace GalroLio.CommonHelpers
             {
             }
 
-            public bool PowerSavePrevented { get; private set; }
+            public void PreventPowerSave()
+            {
+            }
 
-            public void PreventPowerSave() => PowerSavePrevented = true;
-
-            public void RestorePowerSave() => PowerSavePrevented = false;
+            public void RestorePowerSave()
+            {
+            }
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for GalroLio.WinApi.WinApiClipboardEvents and ProcessShutdownControl, the app's
 // clipboard listener (AddClipboardFormatListener, WM_CLIPBOARDUPDATE) and shutdown block reason
 // (ShutdownBlockReasonCreate/Destroy), which are not in the sources and are Windows' alone: the
-// listener knows the message but registers nowhere, and the block reason is only kept.
+// listener knows the message but registers nowhere, and the block reason is set nowhere.
 using System;
 
 namespace GalroLio.WinApi
@@ -27,20 +27,13 @@ namespace GalroLio.WinApi
 
     public static class ProcessShutdownControl
     {
-        /// <summary>
-        /// The reason a window gives for holding up the end of the session; null when none.
-        /// </summary>
-        public static string BlockReason { get; private set; }
-
         public static bool ShutdownBlockReasonCreate(IntPtr windowHandle, string reason)
         {
-            BlockReason = reason;
             return true;
         }
 
         public static bool ShutdownBlockReasonDestroy(IntPtr windowHandle)
         {
-            BlockReason = null;
             return true;
         }
     }

@@ -91,7 +91,7 @@ namespace GalroLio.WinApi
     {
         /// <summary>
         /// Takes Close (Alt+F4) off a window's system menu while the remote side gets the keys, and
-        /// puts it back. Stand-in: it keeps the state; the system menu is Windows' alone.
+        /// puts it back. Stand-in: it does nothing; the system menu is Windows' alone.
         /// </summary>
         public class SysCloseShortcut
         {
@@ -101,11 +101,13 @@ namespace GalroLio.WinApi
             }
 
             public System.IntPtr Handle { get; }
-            public bool Removed { get; private set; }
+            public void Remove()
+            {
+            }
 
-            public void Remove() => Removed = true;
-
-            public void Restore() => Removed = false;
+            public void Restore()
+            {
+            }
         }
     }
 }

@@ -62,7 +62,6 @@ namespace GalroLio.Wpf.ViewModel
         public static class MsgBoxButtons
         {
             public const MessageBoxButton Ok = MessageBoxButton.OK;
-            public const MessageBoxButton OkCancel = MessageBoxButton.OKCancel;
             public const MessageBoxButton YesNo = MessageBoxButton.YesNo;
         }
 
