@@ -1256,7 +1256,7 @@ namespace GalroLio.Wpf.ViewModel
             // Any unattended connection handled automatically excepts missed hardware ID when confirmation dialog should be shown.
             needToConfirm = incomingConnection.Unattended.JoinSessionMode.DialogModeIsSet;
           } else {
-            // Show confirmation dialog also in BidirectionalControl mode if reverse connections exists.
+            // Show confirmation dialog also in MonitorAndControl mode if reverse connections exists.
             needToConfirm = RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.UserConfirmation ||
               RaConfig.Instance.ServerConfig.JoinSessionMode == JoinSessionMode.MonitorAndControl ||
               _outgoingConnectionsCount > 0 && !AppState.Instance.SwitchRoles.ClientToHost.InProgress;

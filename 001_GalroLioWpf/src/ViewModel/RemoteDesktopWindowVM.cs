@@ -416,7 +416,7 @@ namespace GalroLio.Wpf.ViewModel
 
         /// <summary>
         /// True also when there is no connection or only one active monitor. The result is inverted
-        /// from the mode name: it is false only in OneMonitorPerWindow mode with several monitors.
+        /// from the mode name: it is false only in AllMonitorsOnMultipleWindows mode with several monitors.
         /// </summary>
         protected override bool GetIsOneMonitorPerWindow()
         {
