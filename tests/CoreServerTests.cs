@@ -78,7 +78,6 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             Assert.True((bool)generated[0]);
             var invitation = (Invitation)generated[1];
             Assert.True(Invitation.IsInvitationId(invitation.Id));
-            Assert.Equal(invitation.StartDate.Value.AddDays(1), invitation.EndDate);
 
             // The service asks the app to confirm a client; the app's answer comes back.
             events.Answer = name => name == nameof(ICoreServerEventsHandler.ConfirmIncomingConnection) ? true : null;

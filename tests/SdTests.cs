@@ -145,6 +145,7 @@ public class SdTests
         var clip = new RaClipboardData { Format = "FileNames", Data = new byte[] { 1, 2 } };
         sd.Client.SendNetCommand("IN-CLIP", clip.ToBinary());
         sd.Client.Request("IN-RST-MOD");
+        Assert.Equal(clip.ToBinary(), ClipboardDataHelper.Current.ToBinary());
 
         // A paste of the remote files asks the engine for them.
         ClipboardFiles.Instance.OnPasteRemoteFilesRequest(true, "viewer-7", ClipboardFiles.Instance.SerializeFiles(new List<string> { "/r/a.txt", "/r/b.txt" }), "/home/u/Desktop");

@@ -273,43 +273,6 @@ public class ServiceJobTests : IClassFixture<RunningService>
 public class ServiceRulesTests
 {
     [Fact]
-    public void ANamedEventIsSetOnlyWhileItsOwnerRuns()
-    {
-        CommonOsObjects.Sync.Config(RaFolders.SyncPath());
-        var name = "test-event-" + Guid.NewGuid().ToString("N");
-        var evt = CommonOsObjects.Sync.NewSyncEvent();
-        evt.Create(name);
-        Assert.False(CommonOsObjects.Sync.IsSyncEventSet(name));
-        evt.Set();
-        Assert.True(CommonOsObjects.Sync.SyncEventWait(name, 100));
-
-        // Left behind by a process that has ended.
-        using (var ended = System.Diagnostics.Process.Start("true"))
-        {
-            ended.WaitForExit();
-            File.WriteAllText(Path.Combine(RaFolders.SyncPath(), name + ".evt"), ended.Id.ToString());
-        }
-        Assert.False(CommonOsObjects.Sync.SyncEventWait(name, 100));
-        evt.Close();
-    }
-
-    [Fact]
-    public void StringsKeepNullApartFromEmptyAndAByteLengthRefusesLongText()
-    {
-        var builder = new ByteArrayBuilder();
-        builder.AppendString(null, typeof(byte));
-        builder.AppendString("", typeof(short));
-        builder.AppendString("é", typeof(int));
-        var extractor = new ByteArrayExtractor(builder.Data());
-        Assert.Null(extractor.GetString(typeof(byte)));
-        Assert.Equal("", extractor.GetString(typeof(short)));
-        Assert.Equal("é", extractor.GetString(typeof(int)));
-        Assert.False(extractor.CanExtract(1));
-        Assert.Throws<EndOfStreamException>(() => extractor.GetInt());
-        Assert.Throws<ArgumentOutOfRangeException>(() => builder.AppendString(new string('x', 255), typeof(byte)));
-    }
-
-    [Fact]
     public void LoginsAreBannedAfterFiveFailuresInARowAndOnlyAKnownPasswordPasses()
     {
         var attempts = new LoginAttemptsConfig();

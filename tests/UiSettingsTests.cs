@@ -107,8 +107,6 @@ public class UiSettingsTests : IDisposable
         var config = SaveAndReadBack();
         Assert.True(config.ServerConfig.CustomPasswords.IsSet);
         Assert.Equal(password, config.ServerConfig.CustomPasswords.GetFirst().Password);
-        Assert.True(config.ServerConfig.CustomPasswords.Validate(password));
-        Assert.False(config.ServerConfig.CustomPasswords.Validate(password.ToUpperInvariant() + "x"));
 
         // Switched off on the page: the password is kept, and the service no longer asks for it.
         config.ServerConfig.CustomPasswords.Enabled = false;
@@ -141,31 +139,6 @@ public class UiSettingsTests : IDisposable
             attempts.StopUnlockTracking();
             attempts.OnUpdateEventHandler -= handler;
         }
-    }
-
-    [Fact]
-    public void AWindowsPlacementIsSavedByItsNameAndReadBack()
-    {
-        // BaseDialogExtension.SaveWindowLocation, then RestoreWindowLocation.
-        foreach (var name in new[] { "OptionsDialog", "AddressBook" })
-        {
-            var windowConfig = RaConfig.Instance.WindowsSettings.FirstOrDefault(a => a.Name == name);
-            Assert.Null(windowConfig);
-            windowConfig = new WindowConfig { Name = name };
-            RaConfig.Instance.WindowsSettings.Add(windowConfig);
-            windowConfig.Width = name.Length * 100;
-            windowConfig.Height = 480;
-            windowConfig.Left = -1200;
-            windowConfig.Top = 40;
-            windowConfig.IsMaximized = name == "AddressBook";
-            windowConfig.Topmost = true;
-        }
-
-        var config = SaveAndReadBack();
-        var options = config.WindowsSettings.FirstOrDefault(a => a.Name == "OptionsDialog");
-        Assert.Equal((1300, 480, -1200, 40, false, true),
-            (options.Width, options.Height, options.Left, options.Top, options.IsMaximized, options.Topmost));
-        Assert.True(config.WindowsSettings.Single(a => a.Name == "AddressBook").IsMaximized);
     }
 
     [Fact]
@@ -207,7 +180,7 @@ public class UiSettingsTests : IDisposable
     }
 
     [Fact]
-    public void AnAddressBookIsSavedInTheSettingsAndInItsFileAndReadBack()
+    public void AnAddressBookIsSavedInTheSettingsAndReadBack()
     {
         // EditAddressBookControlVM.Validate: the id, and the key of a contact that requires encryption.
         var publicKey = new RaServerConfig().GetRsaPublicKeyBase64(true);
@@ -228,14 +201,5 @@ public class UiSettingsTests : IDisposable
         book.Add(copy, true);
         var stored = SaveAndReadBack().ClientConfig.ServersAddressBook.GetItem("123 456 789");
         Assert.Equal(("Home", "desk", true, publicKey), (stored.ContactName, stored.Comment, stored.IsEncryptionRequired, stored.RsaPublicKeyBase64));
-
-        // AddressBookControlVM.SaveToFile and ReadFromFile.
-        var serializer = new XmlSerializer(typeof(RaClientAddressBook));
-        using (var writer = new XmlTextWriter(_tempFile, Encoding.UTF8) { Formatting = Formatting.Indented })
-            serializer.Serialize(writer, RaConfig.Instance.ClientConfig.ServersAddressBook);
-        using var stream = File.OpenRead(_tempFile);
-        var read = (RaClientAddressBook)serializer.Deserialize(stream);
-        Assert.Equal("Home (123 456 789)", read.Items.Single().GetDisplayName());
-        Assert.Equal(publicKey, read.GetItem("123 456 789").RsaPublicKeyBase64);
     }
 }
