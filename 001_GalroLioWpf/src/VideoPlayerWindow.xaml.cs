@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using GalroLio.Wpf.ViewModel;
 
@@ -17,5 +18,9 @@ namespace GalroLio.Wpf
             viewModel.PredefinedVideoFileName = videoFileName ?? string.Empty;
             DisplaySessionWindow.Wire(this, viewModel);
         }
+
+        private void Slider_OnDragStarted(object sender, DragStartedEventArgs e) => ((VideoPlayerWindowVM)DataContext).SliderDragInProgress = true;
+
+        private void Slider_OnDragCompleted(object sender, DragCompletedEventArgs e) => ((VideoPlayerWindowVM)DataContext).SliderDragInProgress = false;
     }
 }
