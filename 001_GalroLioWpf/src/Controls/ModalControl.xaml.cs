@@ -19,9 +19,12 @@ namespace GalroLio.Wpf.Controls
             DependencyProperty.Register(nameof(UserControl), typeof(UserControl), typeof(ModalControl),
                 new FrameworkPropertyMetadata(null, (d, e) => ((ModalControl)d).chrome.DataContext = (e.NewValue as UserControl)?.DataContext as DialogWindowVM));
 
+        /// <summary>
+        /// In a BaseDialog, the dialog's control even before this one loads.
+        /// </summary>
         public UserControl UserControl
         {
-            get => (UserControl)GetValue(UserControlProperty);
+            get => (UserControl)GetValue(UserControlProperty) ?? (Parent as BaseDialog)?.UserControl;
             set => SetValue(UserControlProperty, value);
         }
 
@@ -32,7 +35,7 @@ namespace GalroLio.Wpf.Controls
 
         private void ModalControl_OnLoaded(object sender, RoutedEventArgs e)
         {
-            if (UserControl == null)
+            if (GetValue(UserControlProperty) == null)
             {
                 if (Window.GetWindow(this) is BaseDialog dialog)
                     SetBinding(UserControlProperty, new Binding(nameof(BaseDialog.UserControl)) { Source = dialog });

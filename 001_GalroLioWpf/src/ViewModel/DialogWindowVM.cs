@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -192,9 +193,14 @@ namespace GalroLio.Wpf.ViewModel
 
         private Window _ownerWindow;
         /// <summary>
-        /// The window that shows this view model (set when it loads).
+        /// The window that shows this view model (set when it loads). A dialog that is its own
+        /// OwnerWindowVM has its BaseDialog from the dialog's creation, before it loads.
         /// </summary>
-        public virtual Window OwnerWindow { get => _ownerWindow; set => Set(ref _ownerWindow, value, nameof(OwnerWindow)); }
+        public virtual Window OwnerWindow
+        {
+            get => _ownerWindow ?? (OwnerWindowVM == this ? Application.Current?.Windows.OfType<BaseDialog>().FirstOrDefault(d => d.DialogWindowVM == this) : null);
+            set => Set(ref _ownerWindow, value, nameof(OwnerWindow));
+        }
 
         /// <summary>
         /// The view model whose ModalControls shows this one; null when it has its own window.
@@ -262,7 +268,7 @@ namespace GalroLio.Wpf.ViewModel
         public virtual void OnLoaded(object sender, RoutedEventArgs e)
         {
             _isClosed = false;
-            if (OwnerWindowVM == null && sender is DependencyObject element)
+            if ((OwnerWindowVM == null || OwnerWindowVM == this) && sender is DependencyObject element)
             {
                 var window = element as Window ?? Window.GetWindow(element);
                 if (window != null && OwnerWindow != window)
