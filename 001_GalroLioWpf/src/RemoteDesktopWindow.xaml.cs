@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using GalroLio.Wpf.ViewModel;
 
@@ -20,5 +21,9 @@ namespace GalroLio.Wpf
         private void Image_OnMouseEnter(object sender, MouseEventArgs e) => ((RemoteDesktopWindowVMBase)DataContext).OnImageMouseEnter(sender);
 
         private void Image_OnMouseLeave(object sender, MouseEventArgs e) => ((RemoteDesktopWindowVMBase)DataContext).OnImageMouseLeave(sender);
+
+        private void CustomPassword_OnPasswordChanged(object sender, RoutedEventArgs e) => ((RemoteDesktopWindowVM)DataContext).CustomPassword = ((PasswordBox)sender).Password;
+
+        private void SessionPassword_OnPasswordChanged(object sender, RoutedEventArgs e) => ((RemoteDesktopWindowVM)DataContext).UserPasswordForUnattendedAccess = ((PasswordBox)sender).Password;
     }
 }
