@@ -25,5 +25,12 @@ namespace GalroLio.Wpf
         private void CustomPassword_OnPasswordChanged(object sender, RoutedEventArgs e) => ((RemoteDesktopWindowVM)DataContext).CustomPassword = ((PasswordBox)sender).Password;
 
         private void SessionPassword_OnPasswordChanged(object sender, RoutedEventArgs e) => ((RemoteDesktopWindowVM)DataContext).UserPasswordForUnattendedAccess = ((PasswordBox)sender).Password;
+
+        // The view model clears the password it took; the box follows when its screen closes.
+        private void SessionPassword_OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(bool)e.NewValue)
+                ((PasswordBox)sender).Clear();
+        }
     }
 }
