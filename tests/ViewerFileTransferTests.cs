@@ -27,10 +27,11 @@ public class ViewerFileTransferTests : IDisposable
         return (EventsRecorder)(object)handler;
     }
 
-    private static TransferFileItem Ended(EventsRecorder files)
+    // The events carry the live item: a finished transfer's later events may still be queued, so the direction is checked too.
+    private static TransferFileItem Ended(EventsRecorder files, bool isIncoming)
     {
         TransferFileItem item;
-        while ((item = (TransferFileItem)files.Wait(nameof(IFileTransferEventsHandler.OnFileItemEvent))[0]).Task.InProgress) { }
+        while ((item = (TransferFileItem)files.Wait(nameof(IFileTransferEventsHandler.OnFileItemEvent))[0]).IsIncoming != isIncoming || item.Task.InProgress) { }
         return item;
     }
 
@@ -63,14 +64,13 @@ public class ViewerFileTransferTests : IDisposable
         Assert.Equal(["new", "a.txt"], ((List<FileSystemItem>)listing[4]).Select(i => i.Name));
 
         client.SendFileTransferSendRequest(new FileSystemItemsRequest { Items = [Path.Combine(_remote, "a.txt")], DstDirectory = _local });
-        var download = Ended(files);
-        Assert.True(download.IsIncoming);
+        var download = Ended(files, true);
         Assert.Equal(FileTransferEnums.ItemState.Completed, download.State);
         Assert.Equal("remote file", File.ReadAllText(Path.Combine(_local, "a.txt")));
 
         transfer.SendByRequest(new FileSystemItemsRequest { Items = [_local], DstDirectory = Path.Combine(_remote, "new") }, out var error);
         Assert.Null(error);
-        var upload = Ended(files);
+        var upload = Ended(files, false);
         Assert.Equal(FileTransferEnums.ItemState.Completed, upload.State);
         Assert.Equal("remote file", File.ReadAllText(Path.Combine(_remote, "new", Path.GetFileName(_local), "a.txt")));
 
