@@ -53,7 +53,7 @@ public class CoreServerClientTests : IClassFixture<RunningService>
         server.SetEventsHandler(handler);
         try
         {
-            Assert.Equal(SioState.Offline, server.GetServerState());
+            Assert.Equal(SioState.Disconnected, server.GetServerState());
 
             // A configuration change as the app makes it: a new id, saved; the engine starts under it.
             server.ChangeId();
@@ -63,7 +63,8 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             Assert.Equal(RaConfig.Instance.ServerConfig.Id, identity.Credentials.Id);
             Assert.NotEmpty(identity.RsaPublicKeyBase64);
             Assert.Equal(SioState.Connecting, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
-            Assert.Equal(SioState.Connecting, server.GetServerState());
+            Assert.Equal(SioState.Connected, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
+            Assert.Equal(SioState.Connected, server.GetServerState());
             Assert.Equal(identity.Credentials.Password, server.GetServerIdentity().Credentials.Password);
 
             server.ResetPassword();
@@ -88,9 +89,9 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             Assert.True(RaServer.Instance.ConfirmIncomingConnection(client, out _, out _));
             Assert.Equal("client-1", ((IncomingConnection)events.Wait(nameof(ICoreServerEventsHandler.ConfirmIncomingConnection))[0]).ClientId);
 
-            // The service's engine stops: the app sees it offline.
+            // The service's engine stops: the app sees it off the relay.
             RaServer.Instance.CoreDisposeInternal("test end");
-            Assert.Equal(SioState.Offline, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
+            Assert.Equal(SioState.Disconnected, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
         }
         finally
         {
@@ -105,7 +106,7 @@ public class InvitationTests
     [Fact]
     public void AnInvitationLinkGivesItsIdAndAMeetingIdIsFormattedAndValidated()
     {
-        var invitation = new Invitation(InvitationType.Normal, Invitation.NewInvitationId());
+        var invitation = new Invitation(InvitationType.Normal, "KLMNPQRSTU45");
         var id = Invitation.ExtractIdFromLink(" " + invitation.Link.ToLowerInvariant() + " ");
         Assert.Equal(invitation.Id, id);
         Assert.True(Invitation.IsInvitationId(id));

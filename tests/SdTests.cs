@@ -21,12 +21,12 @@ internal sealed class SdHelper : IDisposable
     public readonly SdFiles.MacData Data;
     public readonly ChannelClient Client = new(RaChannelConnectionType.Local);
 
-    public SdHelper()
+    public SdHelper(bool secure = false)
     {
         // The start warms the settings and the culture up in the background (LanguageHelper last);
         // waiting for it keeps it from making new settings after the stop has disposed them.
         System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = null;
-        Run = Task.Factory.StartNew(() => EntryPointImplementation.EntryPoint(new[] { "run", "false" }), TaskCreationOptions.LongRunning);
+        Run = Task.Factory.StartNew(() => EntryPointImplementation.EntryPoint(new[] { "run", secure.ToString() }), TaskCreationOptions.LongRunning);
         SdFiles.MacData data = null;
         Assert.True(Service.WaitUntil(() => (data = Mine()) != null || Run.IsCompleted), "the helper didn't publish itself");
         Data = data;

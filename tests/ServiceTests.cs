@@ -178,7 +178,7 @@ public class ServiceJobTests : IClassFixture<RunningService>
         try
         {
             var state = app.Request(RaCommands.Srv.GetServerState);
-            Assert.Equal((int)SioState.Offline, state.GetInt());
+            Assert.Equal((int)SioState.Disconnected, state.GetInt());
             Assert.Null(app.Request(RaCommands.Srv.GetServerIdentity).GetString(typeof(int)));
 
             var start = new ByteArrayBuilder();
@@ -187,7 +187,8 @@ public class ServiceJobTests : IClassFixture<RunningService>
 
             var identityEvent = new ByteArrayExtractor(app.WaitEvent("OUT-SRV-ID-CHG").Data).GetString(typeof(int));
             Assert.Equal((int)SioState.Connecting, new ByteArrayExtractor(app.WaitEvent("OUT-SRV-STATE-CHG").Data).GetInt());
-            Assert.Equal((int)SioState.Connecting, app.Request(RaCommands.Srv.GetServerState).GetInt());
+            Assert.Equal((int)SioState.Connected, new ByteArrayExtractor(app.WaitEvent("OUT-SRV-STATE-CHG").Data).GetInt());
+            Assert.Equal((int)SioState.Connected, app.Request(RaCommands.Srv.GetServerState).GetInt());
             Assert.Equal(identityEvent, app.Request(RaCommands.Srv.GetServerIdentity).GetString(typeof(int)));
         }
         finally
@@ -265,7 +266,7 @@ public class ServiceJobTests : IClassFixture<RunningService>
 
         var app = new ChannelClient();
         Assert.True(app.Connect());
-        Assert.Equal((int)SioState.Offline, app.Request(RaCommands.Srv.GetServerState).GetInt());
+        Assert.Equal((int)SioState.Disconnected, app.Request(RaCommands.Srv.GetServerState).GetInt());
         app.NetDisconnect();
     }
 }

@@ -3,9 +3,12 @@ using System.Net.Http;
 using System.Security.Cryptography;
 using System.Text;
 using GalroLio.Common;
+using GalroLio.Common.Sd;
 using GalroLio.CommonHelpers;
 using GalroLio.DirectConnection;
+using GalroLio.Log;
 using JaldaNo;
+using JaldaNo.Server;
 using Newtonsoft.Json.Linq;
 using Quobject.SocketIoClientDotNet.Client;
 using Xunit;
@@ -256,6 +259,53 @@ public class UnattendedAccessTests
         {
             app.NetDisconnect();
             Service.Stop(service);
+        }
+    }
+
+    [Fact]
+    public void AnUnattendedStartIsAnsweredOnceTheEngineRegistersAndItsSessionHelperStartsAndOutlivesALockQuery()
+    {
+        // The login screen's helper (run true): nobody is logged on here.
+        using var sd = new SdHelper(true);
+        var stop = StartWithRelay();
+        // Neither a key nor a code: the request is confirmed at once.
+        RaConfig.Instance.ServerConfig.IsEncryptionRequired = false;
+        RaConfig.Instance.ServerConfig.TwoFa.Enabled = false;
+        AppLog.Instance.Flush();
+        var log = AppLog.Instance.FileFullName;
+        var logged = File.ReadAllBytes(log).Length;
+        using var client = new RelayClient();
+        try
+        {
+            Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(Array.Empty<byte>()));
+            var request = new ByteArrayBuilder();
+            request.AppendString(client.ClientId, typeof(byte));
+            request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
+            request.AppendString(string.Empty, typeof(short));
+            request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
+            request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
+            client.Send("SCUAREQ", request.Data());
+            Assert.True(new ByteArrayExtractor(client.Next("SCUARESP", 10000)).GetBool());
+
+            // The engine registers, the start is answered, and the engine starts the session in the helper.
+            var start = new ByteArrayExtractor(client.Next("SCUASTART", 20000));
+            Assert.Equal((true, RaUaErrorCode.None), (start.GetBool(), (RaUaErrorCode)start.GetInt()));
+            Assert.True(Service.WaitUntil(() =>
+            {
+                AppLog.Instance.Flush();
+                return Encoding.UTF8.GetString(File.ReadAllBytes(log)[logged..]).Contains("SdDataProcessor.Start");
+            }), "the helper's session started");
+
+            // The service's channel is the helper's last client: a lock query over it leaves the helper running.
+            sd.Client.NetDisconnect();
+            Assert.True(SdFiles.Instance.IsProcessSessionLocked(sd.Data.ProcessId, out _));
+            Assert.False(sd.Run.Wait(1000));
+        }
+        finally
+        {
+            RaServer.Instance.CoreDisposeInternal("test end");
+            stop();
+            sd.Client.Connect(Path.Combine(RaFolders.SdPath(), sd.Data.UnixFileName));
         }
     }
 

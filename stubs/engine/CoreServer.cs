@@ -2,11 +2,20 @@
 // registration of the session server), which the first commit doesn't hold and no package provides.
 // It keeps the state the service (or the app, without the service) asks for and reports its changes
 // to the events handler, so that the service's srv-s channel (RaServer) and the app's main window
-// run; it hands out invitation ids but serves no remote session.
+// run. Started, it goes on from its own thread to Connected, the state that the service awaits once
+// the engine is registered on the relay (it holds no relay connection of its own: Disconnected before
+// its start and after its end), and drives the session helper (Sd) of the session it starts with the
+// engine's commands over the helper's channel that SdFiles keeps: the screen config (IN-DISP-CFG-REQ,
+// IN-S-CFG), IN-S-START, and IN-S-STOP when the session ends. It hands out invitation and meeting ids
+// but serves no remote session.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
+using System.Threading;
 using GalroLio.Common;
+using GalroLio.Common.Sd;
+using GalroLio.CommonHelpers;
 using GalroLio.Log;
 
 namespace GalroLio.Server
@@ -18,9 +27,9 @@ namespace GalroLio.Server
 
         private readonly object _lock = new object();
         private ICoreServerEventsHandler _eventsHandler;
-        private SioState _state = SioState.Offline;
+        private SioState _state = SioState.Disconnected;
         private SioServerIdentity _identity;
-        private readonly List<Invitation> _invitations = new List<Invitation>();
+        private int _sessionHelperProcessId;
 
         public bool IsExternal => false;
         public int ActiveSessionId { get; private set; }
@@ -31,7 +40,7 @@ namespace GalroLio.Server
 
         /// <summary>
         /// Starts for the session: the server identity is the configured id with a new password, and
-        /// the state goes to Connecting (the relay registration is the engine's).
+        /// the state goes to Connecting, then from the registering thread on.
         /// </summary>
         public bool Start(int sessionId)
         {
@@ -47,7 +56,62 @@ namespace GalroLio.Server
             }
             _eventsHandler?.SioServerIdentityChanged(identity);
             SetState(SioState.Connecting);
+            new Thread(() => Register(identity, sessionId)) { IsBackground = true, Name = "CoreServer.Register" }.Start();
             return true;
+        }
+
+        /// <summary>
+        /// Registered (unless stopped or started again meanwhile), the session's helper starts the
+        /// session: the helper's display config as the session's screen config, then the start.
+        /// </summary>
+        private void Register(SioServerIdentity identity, int sessionId)
+        {
+            lock (_lock)
+            {
+                if (_identity != identity)
+                    return;
+            }
+            SetState(SioState.Connected);
+
+            var helper = SdFiles.Instance.GetSessionsData().FirstOrDefault(item => item.SessionId == sessionId);
+            var displayConfig = helper == null ? null : SdFiles.Instance.Request(helper.ProcessId, "IN-DISP-CFG-REQ");
+            if (displayConfig == null)
+            {
+                AppLog.Instance.Notice(LogSource, $"CoreServer.Register: no session helper answers in session {sessionId}");
+                return;
+            }
+            var config = new ByteArrayBuilder();
+            config.AppendString(new SdSessionParameters { SelectedWindow = SelectedWindow }.ToString(), typeof(short));
+            config.AppendBool(false); // not a restart of the session
+            config.AppendBool(false); // no reset
+            config.AppendString(new ByteArrayExtractor(displayConfig).GetString(typeof(int)), typeof(int));
+            if (SdFiles.Instance.Send(helper.ProcessId, "IN-S-CFG", config.Data()) && SdFiles.Instance.Send(helper.ProcessId, "IN-S-START"))
+            {
+                lock (_lock)
+                {
+                    _sessionHelperProcessId = helper.ProcessId;
+                }
+                AppLog.Instance.Notice(LogSource, $"CoreServer.Register: session {sessionId} started in its helper {helper.ProcessId}");
+            }
+        }
+
+        /// <summary>
+        /// The session ends in its helper (restartContext: it starts again).
+        /// </summary>
+        private void StopSession(bool restartContext)
+        {
+            int processId;
+            lock (_lock)
+            {
+                processId = _sessionHelperProcessId;
+                _sessionHelperProcessId = 0;
+            }
+            if (processId == 0)
+                return;
+            var data = new ByteArrayBuilder();
+            data.AppendBool(restartContext);
+            data.AppendBool(false); // the monitors' resolutions were not changed
+            SdFiles.Instance.Send(processId, "IN-S-STOP", data.Data());
         }
 
         public bool Attach(int sessionId)
@@ -58,21 +122,24 @@ namespace GalroLio.Server
 
         public void StopSessionProcessing(int sessionId)
         {
-            if (ActiveSessionId == sessionId)
-                ActiveSessionId = 0;
+            if (ActiveSessionId != sessionId)
+                return;
+            StopSession(false);
+            ActiveSessionId = 0;
         }
 
         /// <summary>
-        /// Off the relay: no state and no identity until the next start.
+        /// Off the relay: the session ends, no identity until the next start.
         /// </summary>
         public void Terminate(bool restartContext)
         {
+            StopSession(restartContext);
             ActiveSessionId = 0;
             lock (_lock)
             {
                 _identity = null;
             }
-            SetState(SioState.Offline);
+            SetState(SioState.Disconnected);
         }
 
         public SioState GetServerState() => GetServerState(out _, out _);
@@ -114,36 +181,25 @@ namespace GalroLio.Server
 
         /// <summary>
         /// A new id for the invitation, valid over its lifetime from its start (a perpetual meeting's
-        /// has no end and is a meeting); kept until deleted (the relay's registration of it is the
-        /// engine's).
+        /// has no end and is a meeting); the relay's registration of it is the engine's.
         /// </summary>
         public void GenerateInvitation(InvitationType type, InvitationDirection direction, RaInvitationLifetime lifetime)
         {
             var perpetual = type == InvitationType.MeetingPerpetual;
             var isMeeting = perpetual || type == InvitationType.Meeting;
             var start = DateTime.Now.AddMinutes(lifetime?.StartInterval.TotalMinutes ?? 0);
-            var invitation = new Invitation(perpetual ? InvitationType.Meeting : type, isMeeting ? Invitation.NewMeetingId() : Invitation.NewInvitationId())
+            var invitation = new Invitation(perpetual ? InvitationType.Meeting : type, isMeeting ? NewMeetingId() : NewInvitationId())
             {
                 StartDate = start,
                 EndDate = perpetual || lifetime == null || lifetime.LifetimeInterval.Value <= 0 ? null : start.AddMinutes(lifetime.LifetimeInterval.TotalMinutes)
             };
-            lock (_lock)
-            {
-                _invitations.Add(invitation);
-            }
             _eventsHandler?.OnGenerateInvitationResponse(true, invitation, null);
         }
 
         public void RevertInvitation(Invitation invitation) => Log("RevertInvitation");
         public void ResolveInvitation(string invitationId) =>
             _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
-        public void DeleteInvitation(Invitation invitation)
-        {
-            lock (_lock)
-            {
-                _invitations.Remove(invitation);
-            }
-        }
+        public void DeleteInvitation(Invitation invitation) => Log("DeleteInvitation");
         public void SendInvitationRefusal(string clientId, string refusalMessage) => Log($"SendInvitationRefusal({clientId})");
 
         public void ResetPassword() => ChangeIdentity(identity => identity.Credentials.Password = NewPassword());
@@ -194,6 +250,13 @@ namespace GalroLio.Server
             }
             _eventsHandler?.SioServerStateChanged(state, null, null);
         }
+
+        private static string NewInvitationId() =>
+            new string(Enumerable.Range(0, Invitation.InvitationIdLength)
+                .Select(_ => Invitation.InvitationIdChars[RandomNumberGenerator.GetInt32(Invitation.InvitationIdChars.Length)]).ToArray());
+
+        private static string NewMeetingId() =>
+            RandomNumberGenerator.GetInt32(100_000, 1_000_000).ToString() + RandomNumberGenerator.GetInt32(1000, 10000).ToString();
 
         private static string NewPassword() => RandomNumberGenerator.GetInt32(100000, 1000000).ToString();
 

@@ -989,7 +989,8 @@ namespace JaldaNo.Server
             var evt = extractor.GetString(typeof(byte));
             var builder = new ByteArrayBuilder();
 
-            builder.AppendString(RaRsaEncryptions.Instance.PublicKeyBase64(), typeof(short));
+            builder.AppendString(RaConfig.Instance.ServerConfig
+                .GetRsaPublicKeyBase64(false), typeof(short));
 
             // The reply carries no request object, so it goes to the app's stored source id and
             // not to the requester.

@@ -23,9 +23,9 @@ namespace GalroLio.Common
     public class Invitation : ToAndFromString<Invitation>
     {
         public const string LinkBase = "https://www.vendor.example/invitation/";
-        private const int InvitationIdLength = 12;
+        internal const int InvitationIdLength = 12;
         private const int MeetingIdLength = 10;
-        private const string InvitationIdChars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
+        internal const string InvitationIdChars = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 
         public string Id;
         public InvitationType Type;
@@ -60,17 +60,6 @@ namespace GalroLio.Common
         public override bool Equals(object obj) => obj is Invitation other && other.Type == Type && other.Id == Id;
 
         public override int GetHashCode() => HashCode.Combine(Type, Id);
-
-        /// <summary>
-        /// A new invitation id (the engine's part, also used by the in-process stand-in).
-        /// </summary>
-        public static string NewInvitationId() =>
-            new string(Enumerable.Range(0, InvitationIdLength)
-                .Select(_ => InvitationIdChars[System.Security.Cryptography.RandomNumberGenerator.GetInt32(InvitationIdChars.Length)]).ToArray());
-
-        public static string NewMeetingId() =>
-            System.Security.Cryptography.RandomNumberGenerator.GetInt32(100_000, 1_000_000).ToString() +
-            System.Security.Cryptography.RandomNumberGenerator.GetInt32(1000, 10000).ToString();
 
         /// <summary>
         /// The id from a link or a typed id: what follows the last '/' or '=', without spaces and

@@ -48,7 +48,7 @@ namespace GalroLio.Common
                     config.RsaPrivateKey = _loadedKey;
                 else
                 {
-                    config.GetRsaPublicKeyBase64(false);
+                    config.GetRsaPublicKeyBase64(true);
                     Load(config.RsaPrivateKey);
                 }
                 RaConfig.Instance.Save();

@@ -60,16 +60,16 @@ namespace GalroLio.Common
         }
 
         /// <summary>
-        /// The public key (SubjectPublicKeyInfo, Base64); a key pair is made when there is none or a
-        /// new one is asked for.
+        /// The public key (SubjectPublicKeyInfo, Base64) of the key in use, the one that the settings
+        /// keep and RaRsaEncryptions decrypts with; newKey makes a new key pair in its place (the
+        /// caller saves the settings).
         /// </summary>
         public string GetRsaPublicKeyBase64(bool newKey)
         {
+            if (!newKey)
+                return RaRsaEncryptions.Instance.PublicKeyBase64();
             using var rsa = RSA.Create(2048);
-            if (newKey || string.IsNullOrEmpty(RsaPrivateKey))
-                RsaPrivateKey = Convert.ToBase64String(rsa.ExportRSAPrivateKey());
-            else
-                rsa.ImportRSAPrivateKey(Convert.FromBase64String(RsaPrivateKey), out _);
+            RsaPrivateKey = Convert.ToBase64String(rsa.ExportRSAPrivateKey());
             return Convert.ToBase64String(rsa.ExportSubjectPublicKeyInfo());
         }
     }

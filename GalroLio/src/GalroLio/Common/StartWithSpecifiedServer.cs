@@ -75,7 +75,7 @@ namespace GalroLio.Common
                           ? $"open -a \"{RaConfigStatic.ProductDisplayName}\" --args"
                           : $"\"{Path.Combine(AppContext.BaseDirectory, RaConfigStatic.ConsoleExecutableName)}\"";
             var access = Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(args ?? new AccessRequestArgs())));
-            return $"{app} /server:{RaConfig.Instance.ServerConfig.Id} /rsakey:{RaRsaEncryptions.Instance.PublicKeyBase64()} /access:{access}";
+            return $"{app} /server:{RaConfig.Instance.ServerConfig.Id} /rsakey:{RaConfig.Instance.ServerConfig.GetRsaPublicKeyBase64(false)} /access:{access}";
         }
     }
 }

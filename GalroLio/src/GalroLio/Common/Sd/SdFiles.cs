@@ -24,6 +24,8 @@ namespace GalroLio.Common.Sd
 
         public static SdFiles Instance { get; } = new SdFiles();
 
+        private readonly Dictionary<string, SdChannelClient> _channels = new Dictionary<string, SdChannelClient>();
+
         private SdFiles() : base(Path.Combine(RaFolders.SdPath(), "files"))
         {
         }
@@ -83,26 +85,55 @@ namespace GalroLio.Common.Sd
         public bool IsProcessSessionLocked(int processId, out bool locked)
         {
             locked = false;
-            var data = GetSessionsData().FirstOrDefault(item => item.ProcessId == processId);
-            if (data == null)
+            var reply = Request(processId, "IN-S-UNLCK-REQ");
+            if (reply == null)
                 return false;
-
-            var client = new SdChannelClient();
             try
             {
-                if (!client.NetConnect(Path.Combine(RaFolders.SdPath(), data.UnixFileName)))
-                    return false;
-                var reply = client.Requests.ExecuteRequest("IN-S-UNLCK-REQ", 5000);
                 locked = !new ByteArrayExtractor(reply).GetBool();
                 return true;
             }
-            catch (Exception e) when (e is SyncBinaryRequestException || e is EndOfStreamException)
+            catch (EndOfStreamException)
             {
                 return false;
             }
-            finally
+        }
+
+        /// <summary>
+        /// Sends a command to the helper process over its channel; false when it can't be reached.
+        /// </summary>
+        public bool Send(int processId, string command, byte[] data = null) => Channel(processId)?.SendNetCommand(command, data) == true;
+
+        /// <summary>
+        /// A request whose only data is its reply command; the reply's data, or null when it isn't
+        /// answered.
+        /// </summary>
+        public byte[] Request(int processId, string command)
+        {
+            try
             {
-                client.NetDisconnect();
+                return Channel(processId)?.Requests.ExecuteRequest(command, 5000);
+            }
+            catch (SyncBinaryRequestException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
+        /// One connection to each helper, opened on first use and kept while the helper runs: a
+        /// helper ends when its last client leaves. Null when the helper can't be reached.
+        /// </summary>
+        private SdChannelClient Channel(int processId)
+        {
+            var data = GetSessionsData().FirstOrDefault(item => item.ProcessId == processId);
+            if (data == null)
+                return null;
+            lock (_channels)
+            {
+                if (!_channels.TryGetValue(data.UnixFileName, out var client))
+                    _channels[data.UnixFileName] = client = new SdChannelClient();
+                return client.NetConnect(Path.Combine(RaFolders.SdPath(), data.UnixFileName)) ? client : null;
             }
         }
 
