@@ -26,6 +26,7 @@ namespace GalroLio.Common
         private FileSystemWatcher _watcher;
         private bool _loaded;
         private RaConfigChangesControl _changesControl;
+        private string _written;
 
         public RaServerConfig ServerConfig { get; set; } = new RaServerConfig();
         public AppConfig AppConfig { get; set; } = new AppConfig();
@@ -247,19 +248,28 @@ namespace GalroLio.Common
             ObjectCreationHandling = ObjectCreationHandling.Replace
         };
 
-        private void Load()
+        /// <summary>
+        /// Reads the file; false (nothing read) when it holds what this process wrote last.
+        /// </summary>
+        private bool Load()
         {
             try
             {
                 var file = FileFullName();
                 if (File.Exists(file))
-                    JsonConvert.PopulateObject(File.ReadAllText(file), this, ReplaceSettings);
+                {
+                    var text = File.ReadAllText(file);
+                    if (text == _written)
+                        return false;
+                    JsonConvert.PopulateObject(text, this, ReplaceSettings);
+                }
             }
             catch (Exception e)
             {
                 AppLog.Instance.Error("RA_CONFIG", "RaConfig.Load", e);
             }
             RaLoggerConfig.Apply();
+            return true;
         }
 
         private void Write()
@@ -267,7 +277,7 @@ namespace GalroLio.Common
             var file = FileFullName();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             var temp = file + ".tmp";
-            File.WriteAllText(temp, JsonConvert.SerializeObject(this, Formatting.Indented));
+            File.WriteAllText(temp, _written = JsonConvert.SerializeObject(this, Formatting.Indented));
             File.Move(temp, file, true);
         }
 
@@ -299,17 +309,16 @@ namespace GalroLio.Common
         }
 
         /// <summary>
-        /// Another process saved the file: it is read again; a save of this process reads back the
-        /// same values and raises nothing.
+        /// Another process saved the file: it is read again. A save of this process is not read back,
+        /// as that would replace the objects this process holds and undo its edits since.
         /// </summary>
         private void OnFileChanged()
         {
             RaConfigChanges changes;
             lock (_fileLock)
             {
-                if (_watcher == null)
+                if (_watcher == null || !Load())
                     return;
-                Load();
                 changes = TakeChanges();
             }
             RaiseChanged(changes);
