@@ -21,7 +21,19 @@ namespace GalroLio.Common
             Id = id;
         }
 
-        public bool IdEquals(string id) => string.Equals(Id, id, StringComparison.CurrentCultureIgnoreCase);
+        public bool IdEquals(string id) =>
+            string.Equals(RaServerConfig.NormalizeId(Id), RaServerConfig.NormalizeId(id), StringComparison.CurrentCultureIgnoreCase);
+
+        /// <summary>
+        /// Returns whether the computer name changed.
+        /// </summary>
+        public bool UpdateComputerName(string computerName)
+        {
+            if (ComputerName == computerName)
+                return false;
+            ComputerName = computerName;
+            return true;
+        }
     }
 
     /// <summary>
@@ -78,11 +90,12 @@ namespace GalroLio.Common
         public RaClientAddressBookItem GetItem(string id) => Items.FirstOrDefault(item => item.IdEquals(id));
 
         /// <summary>
-        /// Adds the item; one with its id is replaced when replace is set, else kept. Returns whether
-        /// the book changed.
+        /// Adds the item, its id in plain form; one with its id is replaced when replace is set, else
+        /// kept. Returns whether the book changed.
         /// </summary>
         public bool Add(RaClientAddressBookItem item, bool replace)
         {
+            item.Id = RaServerConfig.NormalizeId(item.Id);
             var index = Items.FindIndex(existing => existing.IdEquals(item.Id));
             if (index < 0)
                 Items.Add(item);
@@ -96,14 +109,7 @@ namespace GalroLio.Common
         /// <summary>
         /// Returns whether the contact's computer name changed.
         /// </summary>
-        public bool UpdateComputerName(string id, string computerName)
-        {
-            var item = GetItem(id);
-            if (item == null || item.ComputerName == computerName)
-                return false;
-            item.ComputerName = computerName;
-            return true;
-        }
+        public bool UpdateComputerName(string id, string computerName) => GetItem(id)?.UpdateComputerName(computerName) == true;
     }
 
     /// <summary>
@@ -131,13 +137,6 @@ namespace GalroLio.Common
             return existing == null;
         }
 
-        public bool UpdateComputerName(string id, string computerName)
-        {
-            var item = GetItem(id);
-            if (item == null || item.ComputerName == computerName)
-                return false;
-            item.ComputerName = computerName;
-            return true;
-        }
+        public bool UpdateComputerName(string id, string computerName) => GetItem(id)?.UpdateComputerName(computerName) == true;
     }
 }
