@@ -106,11 +106,11 @@ namespace GalroLio.Common
             IsMeetingId(link) ? null : "The meeting ID is not valid.";
 
         /// <summary>
-        /// "1234567890" as "123-456-7890"; any other text as it is.
+        /// "1234567890" (or "123-4567 890") as "123-456-7890"; any other text as it is.
         /// </summary>
         public static string FormatMeetingId(string meetingId) =>
-            IsMeetingId(meetingId)
-                ? meetingId.Substring(0, 3) + "-" + meetingId.Substring(3, 3) + "-" + meetingId.Substring(6)
+            IsMeetingId(meetingId) && ExtractIdFromLink(meetingId) is var id
+                ? id.Substring(0, 3) + "-" + id.Substring(3, 3) + "-" + id.Substring(6)
                 : meetingId;
     }
 
