@@ -64,7 +64,7 @@ namespace GalroLio.FileTransfer
             else if (File.Exists(path))
                 File.Delete(path);
             else
-                throw new FileNotFoundException(null, path);
+                throw new FileNotFoundException($"'{path}' was not found.", path);
         }
 
         public Stream OpenFile(string path, FileMode mode, FileAccess access) => new FileStream(path, mode, access, FileShare.Read);
