@@ -61,7 +61,7 @@ namespace GalroLio.Common
         {
             var config = RaConfig.Instance;
             _unattendedAccessEnabled = config.ServerConfig.UnattendedAccessEnabled;
-            _serverConnect = config.AppConfig.ServerConnectConfig.ToString();
+            _serverConnect = config.AppConfig.ServerConnectConfig + "|" + config.ServerConfig.Id; // the relay and the id it registers
             _rsaKey = config.ServerConfig.RsaPrivateKey;
             _managedSystemConnectCondition = config.ManagedSystemConnectCondition;
             _managedConnect = config.AppConfig.ManagedConfig.ConnectConfig + "|" + config.ManagedSystemConfig.ProviderId;
@@ -83,7 +83,7 @@ namespace GalroLio.Common
             return new RaConfigChanges
             {
                 UnattendedAccessEnabledChanged = _unattendedAccessEnabled != config.ServerConfig.UnattendedAccessEnabled,
-                ServerReconnectionRequired = _serverConnect != config.AppConfig.ServerConnectConfig.ToString(),
+                ServerReconnectionRequired = _serverConnect != config.AppConfig.ServerConnectConfig + "|" + config.ServerConfig.Id,
                 RsaKeyUpdated = _rsaKey != config.ServerConfig.RsaPrivateKey,
                 ManagedSystemConnectionConditionChanged = _managedSystemConnectCondition != config.ManagedSystemConnectCondition,
                 ManagedSystemReconnectionRequired = _managedConnect != config.AppConfig.ManagedConfig.ConnectConfig + "|" + config.ManagedSystemConfig.ProviderId,
