@@ -238,4 +238,32 @@ public class UiSettingsTests : IDisposable
         Assert.Equal("Home (123 456 789)", read.Items.Single().GetDisplayName());
         Assert.Equal(publicKey, read.GetItem("123 456 789").RsaPublicKeyBase64);
     }
+
+    [Fact]
+    public void BackupCodesGeneratedAfterASaveAreKeptByTheNextSave()
+    {
+        // Setup2FaAltCodesControlVM holds the codes' settings across the options page's saves.
+        var codes = RaConfig.Instance.ServerConfig.TwoFa.AlternativeCodes;
+        RaConfig.Instance.Save();
+        Thread.Sleep(1000); // the settings file's watcher sees the save
+        codes.Generate();
+        Assert.Equal(codes.Codes.Select(c => c.Code), SaveAndReadBack().ServerConfig.TwoFa.AlternativeCodes.Codes.Select(c => c.Code));
+    }
+
+    [Fact]
+    public void ABackupCodeAdmitsOnceAndIsKeptAsUsed()
+    {
+        var twoFa = RaConfig.Instance.ServerConfig.TwoFa;
+        twoFa.SecretCode = "JBSWY3DPEHPK3PXP";
+        twoFa.AlternativeCodes.Generate();
+        var code = twoFa.AlternativeCodes.Codes[3].Code;
+        SaveAndReadBack();
+
+        // SioService.OnUnattendedAccessLogin2Fa's check, then again after the settings are read anew.
+        Assert.True(RaGoogleAuthenticator.Validate(code, out var error), error);
+        RaConfig.Dispose();
+        RaConfig.Instance.Idle();
+        Assert.True(RaConfig.Instance.ServerConfig.TwoFa.AlternativeCodes.Codes[3].IsUsed);
+        Assert.False(RaGoogleAuthenticator.Validate(code, out error));
+    }
 }
