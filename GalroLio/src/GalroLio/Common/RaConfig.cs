@@ -26,7 +26,7 @@ namespace GalroLio.Common
         private FileSystemWatcher _watcher;
         private bool _loaded;
         private RaConfigChangesControl _changesControl;
-        private string _written;
+        private string _text; // the file's text as this process last wrote or read it
 
         public RaServerConfig ServerConfig { get; set; } = new RaServerConfig();
         public AppConfig AppConfig { get; set; } = new AppConfig();
@@ -249,7 +249,7 @@ namespace GalroLio.Common
         };
 
         /// <summary>
-        /// Reads the file; false (nothing read) when it holds what this process wrote last.
+        /// Reads the file; false (nothing read) when it holds the text this process last wrote or read.
         /// </summary>
         private bool Load()
         {
@@ -259,9 +259,9 @@ namespace GalroLio.Common
                 if (File.Exists(file))
                 {
                     var text = File.ReadAllText(file);
-                    if (text == _written)
+                    if (text == _text)
                         return false;
-                    JsonConvert.PopulateObject(text, this, ReplaceSettings);
+                    JsonConvert.PopulateObject(_text = text, this, ReplaceSettings);
                 }
             }
             catch (Exception e)
@@ -277,7 +277,7 @@ namespace GalroLio.Common
             var file = FileFullName();
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             var temp = file + ".tmp";
-            File.WriteAllText(temp, _written = JsonConvert.SerializeObject(this, Formatting.Indented));
+            File.WriteAllText(temp, _text = JsonConvert.SerializeObject(this, Formatting.Indented));
             File.Move(temp, file, true);
         }
 
