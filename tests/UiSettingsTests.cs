@@ -1,6 +1,3 @@
-using System.Text;
-using System.Xml;
-using System.Xml.Serialization;
 using GalroLio.Common;
 using OtpNet;
 using Xunit;
