@@ -6,6 +6,7 @@ using GalroLio.Server;
 using JaldaNo.Server;
 using GalroLio.WinApi;
 using System;
+using System.Runtime.CompilerServices;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
@@ -167,6 +168,9 @@ namespace JaldaNo
             }
         }
 
+        // One start or teardown at a time: changes are handled on pool tasks, and two at once would each
+        // make a connection, one of them left reconnecting with no owner.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void InitSio(bool forceReconnect)
         {
             try
@@ -208,6 +212,7 @@ namespace JaldaNo
         /// The disconnect goes out while the connection is still alive. The handler is then
         /// detached so teardown raises no events here.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void TerminateSio(bool shutdownContext = false)
         {
             try
