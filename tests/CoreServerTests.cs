@@ -59,11 +59,11 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             server.ChangeId();
             RaConfig.Instance.Save();
             Assert.True(server.Start(CommonOsObjects.App.CurrentSessionId));
+            Assert.Equal(SioState.Connecting, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
+            Assert.Equal(SioState.Connected, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
             var identity = (SioServerIdentity)events.Wait(nameof(ICoreServerEventsHandler.SioServerIdentityChanged))[0];
             Assert.Equal(RaConfig.Instance.ServerConfig.Id, identity.Credentials.Id);
             Assert.NotEmpty(identity.RsaPublicKeyBase64);
-            Assert.Equal(SioState.Connecting, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
-            Assert.Equal(SioState.Connected, events.Wait(nameof(ICoreServerEventsHandler.SioServerStateChanged))[0]);
             Assert.Equal(SioState.Connected, server.GetServerState());
             Assert.Equal(identity.Credentials.Password, server.GetServerIdentity().Credentials.Password);
 

@@ -185,9 +185,9 @@ public class ServiceJobTests : IClassFixture<RunningService>
             start.AppendInt(CommonOsObjects.App.CurrentSessionId);
             Assert.True(app.SendNetCommand(RaCommands.Srv.Start, start.Data()));
 
-            var identityEvent = new ByteArrayExtractor(app.WaitEvent("OUT-SRV-ID-CHG").Data).GetString(typeof(int));
             Assert.Equal((int)SioState.Connecting, new ByteArrayExtractor(app.WaitEvent("OUT-SRV-STATE-CHG").Data).GetInt());
             Assert.Equal((int)SioState.Connected, new ByteArrayExtractor(app.WaitEvent("OUT-SRV-STATE-CHG").Data).GetInt());
+            var identityEvent = new ByteArrayExtractor(app.WaitEvent("OUT-SRV-ID-CHG").Data).GetString(typeof(int));
             Assert.Equal((int)SioState.Connected, app.Request(RaCommands.Srv.GetServerState).GetInt());
             Assert.Equal(identityEvent, app.Request(RaCommands.Srv.GetServerIdentity).GetString(typeof(int)));
         }

@@ -3,11 +3,12 @@
 // It keeps the state the service (or the app, without the service) asks for and reports its changes
 // to the events handler, so that the service's srv-s channel (RaServer) and the app's main window
 // run. Started, it goes on from its own thread to Connected, the state that the service awaits once
-// the engine is registered on the relay (it holds no relay connection of its own: Disconnected before
-// its start and after its end), and drives the session helper (Sd) of the session it starts with the
-// engine's commands over the helper's channel that SdFiles keeps: the screen config (IN-DISP-CFG-REQ,
-// IN-S-CFG), IN-S-START, and IN-S-STOP when the session ends. It hands out invitation and meeting ids
-// but serves no remote session.
+// the engine is registered on the relay, and then reports the identity it is registered under, which
+// the app shows (it holds no relay connection of its own: Disconnected before its start and after
+// its end), and drives the session helper (Sd) of the session it starts with the engine's commands
+// over the helper's channel that SdFiles keeps: the screen config (IN-DISP-CFG-REQ, IN-S-CFG),
+// IN-S-START, and IN-S-STOP when the session ends. It hands out invitation and meeting ids but serves
+// no remote session.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,15 +55,15 @@ namespace GalroLio.Server
             {
                 _identity = identity;
             }
-            _eventsHandler?.SioServerIdentityChanged(identity);
             SetState(SioState.Connecting);
             new Thread(() => Register(identity, sessionId)) { IsBackground = true, Name = "CoreServer.Register" }.Start();
             return true;
         }
 
         /// <summary>
-        /// Registered (unless stopped or started again meanwhile), the session's helper starts the
-        /// session: the helper's display config as the session's screen config, then the start.
+        /// Registered (unless stopped or started again meanwhile), the identity it is registered under is
+        /// reported (the app shows it), and the session's helper starts the session: the helper's
+        /// display config as the session's screen config, then the start.
         /// </summary>
         private void Register(SioServerIdentity identity, int sessionId)
         {
@@ -72,6 +73,7 @@ namespace GalroLio.Server
                     return;
             }
             SetState(SioState.Connected);
+            _eventsHandler?.SioServerIdentityChanged(identity);
 
             var helper = SdFiles.Instance.GetSessionsData().FirstOrDefault(item => item.SessionId == sessionId);
             var displayConfig = helper == null ? null : SdFiles.Instance.Request(helper.ProcessId, "IN-DISP-CFG-REQ");
