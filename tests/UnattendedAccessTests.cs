@@ -125,6 +125,20 @@ public class UnattendedAccessTests
         return result;
     }
 
+    /// <summary>
+    /// A client's unattended access request (SCUAREQ) as the viewer makes it.
+    /// </summary>
+    private static byte[] AccessRequest(string clientId)
+    {
+        var request = new ByteArrayBuilder();
+        request.AppendString(clientId, typeof(byte));
+        request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
+        request.AppendString(string.Empty, typeof(short));
+        request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
+        request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
+        return request.Data();
+    }
+
     private static Action StartWithRelay()
     {
         var restore = SaveSettings();
@@ -163,13 +177,7 @@ public class UnattendedAccessTests
             var sessionKey = RandomNumberGenerator.GetBytes(32);
             Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(rsa.Encrypt(sessionKey, RSAEncryptionPadding.OaepSHA256)));
 
-            var request = new ByteArrayBuilder();
-            request.AppendString(client.ClientId, typeof(byte));
-            request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
-            request.AppendString(string.Empty, typeof(short));
-            request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
-            request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
-            client.Send("SCUAREQ", Encrypt(sessionKey, request.Data()));
+            client.Send("SCUAREQ", Encrypt(sessionKey, AccessRequest(client.ClientId)));
 
             // 2FA is on: the service asks for the code; a wrong one is refused, the current one confirms
             // at once (no password is set, nobody is logged on here).
@@ -278,13 +286,7 @@ public class UnattendedAccessTests
         try
         {
             Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(Array.Empty<byte>()));
-            var request = new ByteArrayBuilder();
-            request.AppendString(client.ClientId, typeof(byte));
-            request.AppendString(new RaSystemInfo(true).ToString(), typeof(short));
-            request.AppendString(string.Empty, typeof(short));
-            request.AppendString(new RaVersionInfo(true).ToString(), typeof(short));
-            request.AppendString(new MibeLorUserIdentity { HardwareId = "client-hid" }.ToString(), typeof(short));
-            client.Send("SCUAREQ", request.Data());
+            client.Send("SCUAREQ", AccessRequest(client.ClientId));
             Assert.True(new ByteArrayExtractor(client.Next("SCUARESP", 10000)).GetBool());
 
             // The engine registers, the start is answered, and the engine starts the session in the helper.
