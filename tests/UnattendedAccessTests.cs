@@ -281,7 +281,7 @@ public class UnattendedAccessTests
         RaConfig.Instance.ServerConfig.TwoFa.Enabled = false;
         AppLog.Instance.Flush();
         var log = AppLog.Instance.FileFullName;
-        var logged = File.ReadAllBytes(log).Length;
+        var logged = File.Exists(log) ? File.ReadAllBytes(log).Length : 0;
         using var client = new RelayClient();
         try
         {

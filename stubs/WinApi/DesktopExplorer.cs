@@ -1,7 +1,7 @@
 // Stand-in for the app's Windows desktop and Explorer calls (the desktop's icon list view: icon
 // rectangles, positions, selection, auto-arrange, refresh; Explorer windows: the window under a point, the
-// folder a window shows, selecting items in it), which the first commit doesn't hold and which are Windows'
-// shell. This machine has no desktop icons or Explorer windows: nothing is placed or selected, no window is
+// folder a window shows, selecting items in it): they are Windows' shell API, which this Linux machine
+// doesn't have. This machine has no desktop icons or Explorer windows: nothing is placed or selected, no window is
 // found under a point, none shows a folder.
 using System;
 using System.Collections.Generic;

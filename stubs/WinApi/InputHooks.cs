@@ -1,6 +1,6 @@
 // Stand-in for the viewer's Windows input hooks (a window subclass for the mouse, the low-level mouse hook
-// WH_MOUSE_LL and the keyboard hook WH_KEYBOARD_LL that catch the user's input for the remote side), which
-// the first commit doesn't hold and which are Windows' own. Here nothing is hooked: no input events are
+// WH_MOUSE_LL and the keyboard hook WH_KEYBOARD_LL that catch the user's input for the remote side): they
+// are Windows API calls, which this Linux machine doesn't have. Here nothing is hooked: no input events are
 // raised; converting a point gives it as an absolute mouse move, unscaled.
 using System;
 using GalroLio.Common;

@@ -1,5 +1,5 @@
 // Stand-in for AwsGeoStatistics, the app's client of a remote service that collects where
-// connections come from, which the first commit doesn't hold and this machine can't reach. The app
+// connections come from: that service is a server on the internet, which this machine can't reach. The app
 // only stops it when it closes; it sends nothing.
 namespace GalroLio.Common
 {

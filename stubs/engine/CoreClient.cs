@@ -1,6 +1,6 @@
 // Stand-in for the viewer's remote-desktop engine (relay transport to the server, screen decoding, input
-// injection, file transfer, chat and clipboard channels), which the first commit doesn't hold and no package
-// provides. Its transport is a loopback to this machine: once the display is ready (IDisplay.Ready, the
+// injection, file transfer, chat and clipboard channels): it is the product's native engine, which no package
+// provides and which can't run here (no relay session or remote screen to reach). Its transport is a loopback to this machine: once the display is ready (IDisplay.Ready, the
 // viewer's window shown) its own thread reports Connecting, then Connected with this machine as the server
 // and full control, and sends no picture (the viewer shows its empty screen); Terminate reports
 // Disconnecting, then Disconnected, and it retries only when asked to (RetryConnection). The file transfer

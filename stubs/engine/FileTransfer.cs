@@ -1,5 +1,5 @@
-// Stand-in for the engine's file transfer (it moves files between the sides of a session), which the
-// first commit doesn't hold. With no engine there are no transfers to end; files to print are received
+// Stand-in for the engine's file transfer (it moves files between the sides of a session): it is part of
+// the product's native engine, which can't run here. With no engine there are no transfers to end; files to print are received
 // into a folder under the temp folder.
 using System.IO;
 

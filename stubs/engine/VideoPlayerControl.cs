@@ -1,5 +1,6 @@
 // Stand-in for the engine's session record decoder (it reads a .ras record's frames, sound and timing and
-// draws them into the player), which the first commit doesn't hold and no package provides. It opens the
+// draws them into the player): it is part of the product's native engine, which no package provides and
+// which can't run here. It opens the
 // record file and reports its length and position to the player; with no decoder it reads no frames, so the
 // length is 0 s, playing reaches the end at once, and it shows no picture.
 using System;

@@ -344,6 +344,7 @@ namespace GalroLio.Wpf.Dialogs
 			}
 
 			SetEasingFunctionExpanding(openAnimation, false);
+			Storyboard.SetTarget(openAnimation, this);
 
 			openAnimation.Begin();
 		}
@@ -357,6 +358,7 @@ namespace GalroLio.Wpf.Dialogs
 			}
 
 			SetEasingFunctionExpanding(closeAnimation, true);
+			Storyboard.SetTarget(closeAnimation, this);
 
 			// This second Close passes the Closing handler, because _startAnimationClosing is
 			// already set.

@@ -16,7 +16,7 @@ namespace GalroLio.Wpf.ViewModel
             Title = Resources.mnuShowConnectionInfo;
             ComputerName = connection.DisplayComputerName();
             ServerId = connection.ServerIdentity.Credentials.Id;
-            Version = connection.ServerIdentity.VersionInfo?.Version;
+            Version = connection.ServerIdentity.VersionInfo?.Application;
             State = connection.State.ToString();
             WebRtcConnectionStatistics = webRtcConnectionStatistics;
         }

@@ -2365,7 +2365,7 @@ namespace GalroLio.Wpf.ViewModel
                     return;
                 }
 
-                if (string.IsNullOrEmpty(_outgoingConnection.ServerIdentity.VersionInfo.Version))
+                if (string.IsNullOrEmpty(_outgoingConnection.ServerIdentity.VersionInfo.Application))
                 {
                     return;
                 }
@@ -2437,9 +2437,9 @@ namespace GalroLio.Wpf.ViewModel
                 {
                     // Throws on a version string that is not numeric. The catch below then only
                     // logs, and the flag stays set.
-                    var thisVersion = new Version(_outgoingConnection.ServerIdentity.VersionInfo.Version);
+                    var thisVersion = new Version(_outgoingConnection.ServerIdentity.VersionInfo.Application);
                     var checkResult = AppInstaller.CheckForStandaloneUpdate(RaConfigStatic.ProductId, productAlias, thisVersion);
-                    if (checkResult.UpdateRequired && checkResult.UpdateEnabled(_outgoingConnection.ServerIdentity.SystemInfo.OsVersion))
+                    if (checkResult.UpdateRequired && checkResult.UpdateEnabled(_outgoingConnection.ServerIdentity.SystemInfo.SystemVersion))
                     {
                         RemoteUpdateRequired = true;
 

@@ -230,7 +230,11 @@ namespace JaldaNo
                 // existed.
                 ConnectionsState.Instance.Unattended.ConfirmedClients.Clear();
 
-                DisposeSyncObjects();
+                // Under the transition's lock, so a start that is ending sees the events either whole or gone.
+                lock (_transitionProcessControlLocker)
+                {
+                    DisposeSyncObjects();
+                }
             }
             catch (Exception ex)
             {
@@ -581,7 +585,7 @@ namespace JaldaNo
 
         private void SendAppStartResult(bool result, RaUaErrorCode errorCode, bool transitionProcessCompleted)
         {
-            _sioService.SendUnattendedAccessStartResult(result, errorCode);
+            _sioService?.SendUnattendedAccessStartResult(result, errorCode);
             if (transitionProcessCompleted)
             {
                 OnAppStartCompleted(result);
@@ -590,7 +594,7 @@ namespace JaldaNo
 
         private void SendAppStartResult(string clientId, bool result, RaUaErrorCode errorCode, bool transitionProcessCompleted)
         {
-            _sioService.SendUnattendedAccessStartResult(clientId, result, errorCode);
+            _sioService?.SendUnattendedAccessStartResult(clientId, result, errorCode);
             if (transitionProcessCompleted)
             {
                 OnAppStartCompleted(result);

@@ -37,7 +37,7 @@ namespace GalroLio.Common
     {
         public RaSystemId SystemId;
         public string ComputerName = string.Empty;
-        public string OsVersion = string.Empty;
+        public string SystemVersion = string.Empty;
         public string UserName = string.Empty;
 
         public RaSystemInfo()
@@ -52,7 +52,7 @@ namespace GalroLio.Common
             SystemId = Current();
             if (!full) return;
             ComputerName = Environment.MachineName;
-            OsVersion = Environment.OSVersion.VersionString;
+            SystemVersion = Environment.OSVersion.VersionString;
             UserName = Environment.UserName;
         }
 

@@ -12,7 +12,7 @@ namespace GalroLio.Common
     [Serializable]
     public class RaVersionInfo : ToAndFromString<RaVersionInfo>
     {
-        public string Version = string.Empty;
+        public string Application = string.Empty;
         public List<VersionFeatures> Features = new List<VersionFeatures>();
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace GalroLio.Common
         public RaVersionInfo(bool current)
         {
             if (!current) return;
-            Version = RaConfigStatic.ProductVersion?.ToString() ?? string.Empty;
+            Application = RaConfigStatic.ProductVersion?.ToString() ?? string.Empty;
             Features = Enum.GetValues<VersionFeatures>().ToList();
             Sound = 1;
         }
@@ -55,7 +55,7 @@ namespace GalroLio.Common
         public static RaVersionInfo FromStringWithFeaturesResolve(string text, RaSystemId systemId)
         {
             var info = FromString(text);
-            if (info == null || info.Features?.Count > 0 || !System.Version.TryParse(info.Version, out var version)) return info;
+            if (info == null || info.Features?.Count > 0 || !System.Version.TryParse(info.Application, out var version)) return info;
             info.Features = Enum.GetValues<VersionFeatures>()
                                 .Where(f => f.ToString().StartsWith("V") && version >= System.Version.Parse(f.ToString().Substring(1).Replace('_', '.')))
                                 .ToList();
