@@ -80,6 +80,17 @@ public class CoreServerClientTests : IClassFixture<RunningService>
             var invitation = (Invitation)generated[1];
             Assert.True(Invitation.IsInvitationId(invitation.Id));
 
+            // Kept in the settings as the app keeps it, it resolves (typed as shown) to this machine; an unknown id doesn't.
+            RaConfig.Instance.ServerConfig.LastInvitationsList.Add(invitation);
+            RaConfig.Instance.Save();
+            server.ResolveInvitation(invitation.Id.Insert(8, "-").Insert(4, "-").ToLowerInvariant());
+            var resolved = events.Wait(nameof(ICoreServerEventsHandler.OnResolveInvitationResponse));
+            Assert.Equal(new object[] { true, InvitationDirection.Direct, InvitationType.Normal, RaConfig.Instance.ServerConfig.Id },
+                resolved.Take(4).ToArray());
+            Assert.Equal(invitation.EndDate, (DateTime?)resolved[6]);
+            server.ResolveInvitation("ZZZZ-ZZZZ-ZZZZ");
+            Assert.False((bool)events.Wait(nameof(ICoreServerEventsHandler.OnResolveInvitationResponse))[0]);
+
             // The service asks the app to confirm a client; the app's answer comes back.
             events.Answer = name => name == nameof(ICoreServerEventsHandler.ConfirmIncomingConnection) ? true : null;
             var client = new IncomingConnection { ClientId = "client-1" };

@@ -10,6 +10,7 @@
 // IN-S-START, and IN-S-STOP when the session ends. It hands out invitation and meeting ids but serves
 // no remote session.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
@@ -31,6 +32,8 @@ namespace GalroLio.Server
         private SioState _state = SioState.Disconnected;
         private SioServerIdentity _identity;
         private int _sessionHelperProcessId;
+        private ScreenConfig _screenConfig = new ScreenConfig();
+        private readonly ConcurrentDictionary<string, InvitationDirection> _invitationDirections = new ConcurrentDictionary<string, InvitationDirection>();
 
         public bool IsExternal => false;
         public int ActiveSessionId { get; private set; }
@@ -178,8 +181,8 @@ namespace GalroLio.Server
         public void SendChatText(string text) => Log("SendChatText");
         public void SendChatTypeNotification(bool typing) => Log($"SendChatTypeNotification({typing})");
 
-        public ScreenConfig GetScreenConfig() => new ScreenConfig();
-        public void SetScreenConfig(ScreenConfig screenConfig, bool apply, bool save) => Log($"SetScreenConfig({apply}, {save})");
+        public ScreenConfig GetScreenConfig() => _screenConfig;
+        public void SetScreenConfig(ScreenConfig screenConfig, bool apply, bool save) => _screenConfig = screenConfig;
 
         /// <summary>
         /// A new id for the invitation, valid over its lifetime from its start (a perpetual meeting's
@@ -195,12 +198,28 @@ namespace GalroLio.Server
                 StartDate = start,
                 EndDate = perpetual || lifetime == null || lifetime.LifetimeInterval.Value <= 0 ? null : start.AddMinutes(lifetime.LifetimeInterval.TotalMinutes)
             };
+            _invitationDirections[invitation.Id] = direction;
             _eventsHandler?.OnGenerateInvitationResponse(true, invitation, null);
         }
 
         public void RevertInvitation(Invitation invitation) => Log("RevertInvitation");
-        public void ResolveInvitation(string invitationId) =>
-            _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
+
+        /// <summary>
+        /// An id that this machine handed out (kept in its settings) resolves to this machine, which the
+        /// client stand-in connects to, with the direction it was generated with here (the settings keep
+        /// none); any other id is not resolved (that needs the relay).
+        /// </summary>
+        public void ResolveInvitation(string invitationId)
+        {
+            var id = Invitation.ExtractIdFromLink(invitationId);
+            var item = RaConfig.Instance.ServerConfig.LastInvitationsList.Items.FirstOrDefault(i => i.Id == id);
+            if (item == null)
+                _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
+            else
+                _eventsHandler?.OnResolveInvitationResponse(true, _invitationDirections.GetValueOrDefault(id), item.Type, RaConfig.Instance.ServerConfig.Id,
+                    new RaSystemInfo(true), item.StartDate, item.EndDate, SioErrorCode.UNKNOWN, null);
+        }
+
         public void DeleteInvitation(Invitation invitation) => Log("DeleteInvitation");
         public void SendInvitationRefusal(string clientId, string refusalMessage) => Log($"SendInvitationRefusal({clientId})");
 
