@@ -1,14 +1,15 @@
 // Stand-in for the remote-desktop engine (screen capture, codecs, input, WebRTC transport, relay
-// registration of the session server), which the first commit doesn't hold and no package provides.
-// It keeps the state the service (or the app, without the service) asks for and reports its changes
-// to the events handler, so that the service's srv-s channel (RaServer) and the app's main window
-// run. Started, it goes on from its own thread to Connected, the state that the service awaits once
-// the engine is registered on the relay, and then reports the identity it is registered under, which
-// the app shows (it holds no relay connection of its own: Disconnected before its start and after
-// its end), and drives the session helper (Sd) of the session it starts with the engine's commands
-// over the helper's channel that SdFiles keeps: the screen config (IN-DISP-CFG-REQ, IN-S-CFG),
-// IN-S-START, and IN-S-STOP when the session ends. It hands out invitation and meeting ids but serves
-// no remote session.
+// registration of the session server): it is the product's native engine, which no package provides and
+// which can't run here (no remote viewer or relay session to serve). It keeps the state the service (or
+// the app, without the service) asks for and reports its changes to the events handler, so that the
+// service's srv-s channel (RaServer) and the app's main window run. Started, it goes on from its own
+// thread to Connected, the state that the service awaits once the engine is registered on the relay,
+// and then reports the identity it is registered under, which the app shows (it holds no relay
+// connection of its own: Disconnected before its start and after its end), and drives the session
+// helper (Sd) of the session it starts with the engine's commands over the helper's channel that
+// SdFiles keeps: the screen config (IN-DISP-CFG-REQ, IN-S-CFG), IN-S-START, and IN-S-STOP when the
+// session ends. It hands out invitation and meeting ids, resolves those that this machine's settings
+// keep to this machine, and serves no remote session.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
