@@ -271,6 +271,28 @@ public class UnattendedAccessTests
     }
 
     [Fact]
+    public void AServiceStoppedWhileAStartWaitsForTheUsersSessionRunsOn()
+    {
+        RaLoggerConfig.InitAppLog(false);
+        var stop = StartWithRelay();
+        RaConfig.Instance.ServerConfig.IsEncryptionRequired = false;
+        RaConfig.Instance.ServerConfig.TwoFa.Enabled = false;
+        using var client = new RelayClient();
+        Assert.Equal((true, RaUaErrorCode.Success), client.KeyExchange(Array.Empty<byte>()));
+        client.Send("SCUAREQ", AccessRequest(client.ClientId));
+        Assert.True(new ByteArrayExtractor(client.Next("SCUARESP", 10000)).GetBool());
+
+        // No helper runs here, so the start waits for the login screen's session; the service stops meanwhile.
+        stop();
+        // The start then ends without a session, and its result has nowhere to go: the process lives on.
+        Assert.True(Service.WaitUntil(() =>
+        {
+            AppLog.Instance.Flush();
+            return File.Exists(AppLog.Instance.FileFullName) && File.ReadAllText(AppLog.Instance.FileFullName).Contains($"StartApplication({client.ClientId}): SessionNotFound");
+        }, 30000));
+    }
+
+    [Fact]
     public void AnUnattendedStartIsAnsweredOnceTheEngineRegistersAndItsSessionHelperStartsAndOutlivesALockQuery()
     {
         // The login screen's helper (run true): nobody is logged on here.
