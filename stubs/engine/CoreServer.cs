@@ -213,7 +213,7 @@ namespace GalroLio.Server
         public void ResolveInvitation(string invitationId)
         {
             var id = Invitation.ExtractIdFromLink(invitationId);
-            var item = RaConfig.Instance.ServerConfig.LastInvitationsList.Items.FirstOrDefault(i => i.Id == id);
+            var item = RaConfig.Instance.ServerConfig.LastInvitationsList.GetItem(new Invitation(InvitationType.Normal, id));
             if (item == null)
                 _eventsHandler?.OnResolveInvitationResponse(false, InvitationDirection.NotApplicable, InvitationType.Normal, null, null, null, null, SioErrorCode.UNKNOWN, NoEngine);
             else
