@@ -386,6 +386,8 @@ namespace GalroLio.Wpf
         /// </summary>
         private void BaseDialog_OnClosed(object sender, EventArgs e)
         {
+            _dispatcherTimer?.Stop();
+
             if (DialogWindowVM == null)
                 return;
 
