@@ -120,18 +120,20 @@ namespace GalroLio.Wpf
             // therefore returns to those bounds.
             if (needMaximagize)
             {
-                Task.Run(() => 
+                if (window.IsLoaded)
                 {
-                    TorbeRo.Shared.WpfHelper.InvokeMethod(() =>
+                    window.WindowState = WindowState.Maximized;
+                }
+                else
+                {
+                    RoutedEventHandler onLoaded = null;
+                    onLoaded = (s, e) =>
                     {
-                        while (!window.IsLoaded)
-                        {
-                            Task.Delay(50).Wait();
-                        }
-
+                        window.Loaded -= onLoaded;
                         window.WindowState = WindowState.Maximized;
-                    });
-                });
+                    };
+                    window.Loaded += onLoaded;
+                }
             }
 
         }
