@@ -437,7 +437,7 @@ namespace GalroLio.Wpf.Controls.FileTransfer
                             // After 100 ms a real mouse click is sent at the same screen point, so
                             // the grid performs the normal click that was suppressed on mouse
                             // down.
-                            _clickSimulationTimer = new Timer(ClickSimulationTimerCallback, PointToScreen(e.GetPosition(null)), 100, Timeout.Infinite);
+                            _clickSimulationTimer = new Timer(ClickSimulationTimerCallback, PointToScreen(e.GetPosition(this)), 100, Timeout.Infinite);
                             e.Handled = true;
                         }
                     }
