@@ -231,7 +231,7 @@ namespace GalroLio.Wpf.Controls
                         Logger.Error(procName + ": empty response");
                         return;
                     }
-                    extendedWebBrowser.DocumentText = data;
+                    Dispatcher.Invoke(() => extendedWebBrowser.DocumentText = data);
                 }
                 catch (Exception ex)
                 {
@@ -251,10 +251,14 @@ namespace GalroLio.Wpf.Controls
                 const string procName = "PromoWinformControl.GetPromoLineTextByPositionV2Async";
                 try
                 {
-                    // Wraps backwards past the first position. For example, -1 becomes 2.
+                    // Wraps past either end: -1 becomes 2, and 3 becomes 0.
                     if (promoNum < 0)
                     {
                         promoNum = _maxCountSelectors - 1;
+                    }
+                    else if (promoNum >= _maxCountSelectors)
+                    {
+                        promoNum = 0;
                     }
 
                     GetPromoLineTextByPositionV2Request request = new GetPromoLineTextByPositionV2Request(RaConfigStatic.ProductAlias, promoNum);
@@ -270,7 +274,7 @@ namespace GalroLio.Wpf.Controls
                         Logger.Error(procName + ": empty response");
                         return;
                     }
-                    extendedWebBrowser.DocumentText = data;
+                    Dispatcher.Invoke(() => extendedWebBrowser.DocumentText = data);
                 }
                 catch (Exception ex)
                 {
