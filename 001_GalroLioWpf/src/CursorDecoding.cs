@@ -170,6 +170,7 @@ namespace GalroLio.Wpf
                         // 64x64 gives factor 2.667 and 24x24, and 32x48 gives factor 2 and 16x24.
                         // Widths are truncated by the int cast.
                         var factor = bitmapTmp.Height / 24.0;
+                        hotSpot = new Point((int)(hotSpot.X / factor), (int)(hotSpot.Y / factor));
                         Size newSize = new((int)(bitmapTmp.Width / factor), (int)(bitmapTmp.Height / factor));
                         bitmap = new Bitmap(newSize.Width, newSize.Height);
                         using Graphics g = Graphics.FromImage(bitmap);
@@ -270,6 +271,10 @@ namespace GalroLio.Wpf
             return null;
         }
 
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DestroyCursor(IntPtr hCursor);
+
         public void Dispose()
         {
             Dispose(true);
@@ -290,6 +295,7 @@ namespace GalroLio.Wpf
             {
                 foreach (var safeFileHandle in _cursorHandlers)
                 {
+                    DestroyCursor(safeFileHandle.DangerousGetHandle());
                     safeFileHandle.Dispose();
                 }
 
