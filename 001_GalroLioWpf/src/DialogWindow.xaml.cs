@@ -208,6 +208,8 @@ namespace GalroLio.Wpf
         // Set first so promo handlers fired during closing return early.
         IsCloseRequested = true;
         DialogWindowVM.Closing(sender, e);
+        if (!e.Cancel)
+          _dispatcherTimer?.Stop();
 
         this.SaveWindowLocation(DialogWindowVM);
       }
