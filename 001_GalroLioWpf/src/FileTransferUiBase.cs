@@ -380,7 +380,7 @@ namespace GalroLio.Wpf
                         desktopOperation.SetIconPosition(processedName, pointApiToDrop);
 
                         // update drop item x offset due to actual icon width
-                        pointApiToDrop.X = desktopOperation.GetIconRect(processedName).Right;
+                        pointToDropWithIcons.X = desktopOperation.GetIconRect(processedName).Right;
                     }
                 }
             }
@@ -397,7 +397,7 @@ namespace GalroLio.Wpf
                 // selects the folder instead of files inside it.
                 var pathToSelect = string.IsNullOrEmpty(taskItem.SubdirectoryName)
                                        ? taskItem.FullName
-                                       : Path.Combine(taskItem.DstDirectoryName, taskItem.SubdirectoryName);
+                                       : Path.Combine(taskItem.DstDirectoryName, taskItem.SubdirectoryName.TrimStart(Path.DirectorySeparatorChar).Split(Path.DirectorySeparatorChar)[0]);
 
                 if (!pathsToSelect.Contains(pathToSelect))
                 {
