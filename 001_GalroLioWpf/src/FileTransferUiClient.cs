@@ -171,10 +171,15 @@ namespace GalroLio.Wpf
                     TransferFileItem transferFileItem = null;
                     // The lock covers only the dequeue, so events can keep queueing while the UI
                     // work runs.
-                    lock (this._itemsQueueLocker)
+                    lock (this._itemsProcessingThreadLocker)
                     {
-                        if (this._itemsQueue.Count > 0)
-                            transferFileItem = this._itemsQueue.Dequeue();
+                        lock (this._itemsQueueLocker)
+                        {
+                            if (this._itemsQueue.Count > 0)
+                                transferFileItem = this._itemsQueue.Dequeue();
+                        }
+                        if (transferFileItem == null)
+                            this._itemsProcessingThread = null;
                     }
                     if (transferFileItem == null)
                         break;
