@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -20,7 +21,7 @@ namespace GalroLio.Wpf
         private const string ClsName = "OutgoingConnectionStarters";
         
         private readonly IOutConnectionStartersEventsHandler                     _eventsHandler;
-        private readonly Dictionary<Guid, OutgoingConnectionStarter> _starters = new Dictionary<Guid, OutgoingConnectionStarter>();
+        private readonly ConcurrentDictionary<Guid, OutgoingConnectionStarter> _starters = new ConcurrentDictionary<Guid, OutgoingConnectionStarter>();
         
         /// <summary>
         /// Kept so that sessions started later receive the current credentials.
@@ -43,7 +44,7 @@ namespace GalroLio.Wpf
                     OutgoingConnectionStarter starter = new OutgoingConnectionStarter(outgoingConnection, this);
                     // Added before Start, so a session that fails or closes right away can still
                     // be removed by Id.
-                    _starters.Add(starter.Id, starter);
+                    _starters.TryAdd(starter.Id, starter);
                     
                     // Must come before Start, so the core client is created with credentials
                     // already loaded.
@@ -73,7 +74,7 @@ namespace GalroLio.Wpf
         {
             // Removes the entry before notifying, so menus and lists built from these
             // notifications no longer include this session.
-            _starters.Remove(terminateEventArgs.Id);
+            _starters.TryRemove(terminateEventArgs.Id, out _);
             
             OnStartersCollectionChanged();
             
