@@ -214,8 +214,8 @@ namespace GalroLio.Wpf.Shared.WPF {
         private bool StartAutoHideMode( bool hide = false ) {
             if ( IsPinnedPanel ) { return false; }
             if ( hide && IsFocused ) { return false; }
-            if ( hide && IsCollapsed ) { return false; }
-            if ( !hide && !IsCollapsed ) { return false; }
+            if ( !_isExpanding && hide && IsCollapsed ) { return false; }
+            if ( !_isExpanding && !hide && !IsCollapsed ) { return false; }
             PlacementMode mode = _placementModePanel;
             if ( mode == PlacementMode.Center ) { return false; }
             double fromWidth;
@@ -232,9 +232,9 @@ namespace GalroLio.Wpf.Shared.WPF {
                 if ( _taskOpen != null && !_taskOpen.IsCompleted ) { return false; }
                 if ( hide ) {
                     _isBeginOpenAfterComplete = false;
-                    _isBeginCloseAfterComplete = true;
-                } else if ( IsCollapsed ) {
-                    _isBeginOpenAfterComplete = true;
+                    _isBeginCloseAfterComplete = IsCollapsed;
+                } else {
+                    _isBeginOpenAfterComplete = !IsCollapsed;
                     _isBeginCloseAfterComplete = false;
                 }
                 return false;
@@ -288,8 +288,8 @@ namespace GalroLio.Wpf.Shared.WPF {
 
                         // Left docking animates only the X offset, not the width: the storyboard's
                         // children are replaced, so the width animation is never run. The control
-                        // slides left by ActualWidth minus the edge size, e.g. 300 - 20 = 280,
-                        // leaving a 20 pixel strip visible.
+                        // slides right by ActualWidth minus the edge size, e.g. 300 - 20 = 280,
+                        // leaving its 20 pixel left strip, the edge that expands it, in the window.
                         double leftToExpand = 0;
                         if ( mode == PlacementMode.Left ) {
                             double currentX = _controlExpand.RenderTransform.Value.OffsetX;
