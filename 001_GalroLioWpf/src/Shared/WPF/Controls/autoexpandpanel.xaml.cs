@@ -785,7 +785,7 @@ public partial class AutoExpandPanel : Window, INotifyPropertyChanged
                 PlacementModePopup = PlacementMode.Left;
                 return;
             }
-            if (point.X < range)
+            if (point.X < screenMonitor.ScreenRect.Left + range)
             {
                 if (!_dockWindow.IsVerticalWin)
                 {
@@ -807,7 +807,7 @@ public partial class AutoExpandPanel : Window, INotifyPropertyChanged
                 PlacementModePopup = PlacementMode.Top;
                 return;
             }
-            if (point.Y < range / 2)
+            if (point.Y < screenMonitor.ScreenRect.Top + range / 2)
             {
                 if (_dockWindow.IsVerticalWin)
                 {
