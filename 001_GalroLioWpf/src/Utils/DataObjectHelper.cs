@@ -58,6 +58,7 @@ namespace GalroLio.Wpf.Utils
         [ComImport, InterfaceType(ComInterfaceType.InterfaceIsIUnknown), Guid("43826d1e-e718-42ee-bc55-a1e261c37bfe")]
         private interface IShellItem
         {
+            [PreserveSig]
             int BindToHandler(IBindCtx bindContext,
                 [MarshalAs(UnmanagedType.LPStruct)] Guid bhId,
                 [MarshalAs(UnmanagedType.LPStruct)] Guid destinationObjectClsId,
