@@ -16,11 +16,11 @@ namespace GalroLio.Wpf.ViewModel.Attributes
         protected override ValidationResult IsValid(object value, ValidationContext validationContext)
         {
             int number;
-            // A null or non-numeric string passes. A parsed number fails when it is below zero or
+            // A null or non-numeric string passes. A parsed number fails when it is below RangeMin or
             // above RangeMax, so "7" with RangeMax 5 fails.
             if (int.TryParse((string)value, out number))
             {
-                if (number < 0 || number > RangeMax)
+                if (number < RangeMin || number > RangeMax)
                 {
                     return new ValidationResult(ErrorMessageString); ;
                 }
