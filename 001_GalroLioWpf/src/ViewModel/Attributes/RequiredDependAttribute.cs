@@ -41,7 +41,7 @@ namespace GalroLio.Wpf.ViewModel.Attributes
 
                 // Compared as lower-cased text, so a target of true matches "True". Only on a
                 // match does the required check apply.
-                if (DependPropertyValue.ToString().ToLower().Equals(TargetValue.ToString().ToLower()))
+                if (DependPropertyValue != null && DependPropertyValue.ToString().ToLower().Equals(TargetValue.ToString().ToLower()))
                 {
                     // strings are Equals need to verify
                     ValidationResult valid = base.IsValid(value, validationContext);
