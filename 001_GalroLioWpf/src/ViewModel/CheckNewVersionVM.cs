@@ -28,6 +28,7 @@ namespace GalroLio.Wpf.ViewModel
                 // User action cancels the pending auto-complete, so the timer cannot act after the
                 // user has chosen.
                 TerminateAutoCompleteTimer();
+                AutoCompleteParams = AutoCompleteParams.NotSet;
                 _downloadCancellationTokenSource?.Cancel();
                 // The dialog is closed through its owner VM when there is one. Otherwise the
                 // window is closed directly.
@@ -257,13 +258,13 @@ namespace GalroLio.Wpf.ViewModel
             _autoCompleteInProgress = true;
             // If a newer version is available, the timeout installs it. Otherwise the dialog
             // closes as if the user pressed Cancel.
-            if (IsNewVersionAvailable)
+            if (IsNewVersionAvailable && IsUpdateEnabled)
             {
                 OkButtonCommand.Execute(null);
             }
             else
             {
-                CancelButtonCommand.Execute(null);
+                WpfHelper.InvokeMethod(() => CancelButtonCommand.Execute(null), false);
             }
         }
 
