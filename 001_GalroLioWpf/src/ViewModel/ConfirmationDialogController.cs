@@ -144,8 +144,8 @@ namespace GalroLio.Wpf.ViewModel
 
         public void Abort(string clientId, string dialogId)
         {
-            // Only the first match is aborted.
-            _controllers.FirstOrDefault(item => item.ClientId == clientId && item.DialogId == dialogId)?.Abort();
+            // Only the most recent match is aborted; earlier ones were aborted when it was added.
+            _controllers.LastOrDefault(item => item.ClientId == clientId && item.DialogId == dialogId)?.Abort();
         }
 
         private readonly List<ConfirmationDialogController> _controllers = new List<ConfirmationDialogController>();
