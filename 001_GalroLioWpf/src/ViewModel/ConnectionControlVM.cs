@@ -3097,7 +3097,7 @@ namespace GalroLio.Wpf.ViewModel
             }
           }
         };
-        var modal = OwnerWindow.DataContext as IModalControls;
+        var modal = ownerWindow.DataContext as IModalControls;
         if (modal != null) {
           modal.ModalControls.Show(new ModalControlItem {UserControl = control});
         } else {
