@@ -230,12 +230,12 @@ namespace GalroLio.Wpf.ViewModel
         }
 
         /// <summary>
-        /// Writes the field directly, so no ClientControlState change is raised; it needs a
+        /// Goes through the property, so a ClientControlState change is raised; it needs a
         /// connection, which the parameterless constructor never sets.
         /// </summary>
         private void SetControlState()
         {
-            _controlState = _raConnection.ControlState;
+            ClientControlState = _raConnection.ControlState;
         }
 
         public bool CanSpeak
