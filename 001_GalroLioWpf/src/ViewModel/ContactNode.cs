@@ -108,14 +108,14 @@ namespace GalroLio.Wpf.ViewModel
             { return false; }
 
             // The match is a case-insensitive substring test on Id, then ContactName, then
-            // ComputerName. A null field throws here.
+            // ComputerName. A null ContactName or ComputerName is skipped.
             if (ServerInfo.Id.Contains(searchStr, StringComparison.CurrentCultureIgnoreCase))
             { return true; }
 
-            if (ServerInfo.ContactName.Contains(searchStr, StringComparison.CurrentCultureIgnoreCase))
+            if (ServerInfo.ContactName != null && ServerInfo.ContactName.Contains(searchStr, StringComparison.CurrentCultureIgnoreCase))
             { return true; }
 
-            if (ServerInfo.ComputerName.Contains(searchStr, StringComparison.CurrentCultureIgnoreCase))
+            if (ServerInfo.ComputerName != null && ServerInfo.ComputerName.Contains(searchStr, StringComparison.CurrentCultureIgnoreCase))
             { return true; }
 
             return false;
