@@ -309,10 +309,13 @@ namespace GalroLio.Wpf.ViewModel
         {
             try
             {
-                FullScreenMode = true;
                 // RestoreBounds is captured before the state change so a maximized window gets
                 // back its normal size when full screen ends.
-                _memoFormBounds = OwnerWindow.RestoreBounds;
+                if (!FullScreenMode)
+                {
+                    _memoFormBounds = OwnerWindow.RestoreBounds;
+                }
+                FullScreenMode = true;
 
                 // A maximized window does not take explicit Left/Top/Width/Height, so it is made
                 // Normal first.
@@ -697,8 +700,10 @@ namespace GalroLio.Wpf.ViewModel
                     var animation = (sb.Children[0]) as DoubleAnimation;
                     Storyboard.SetTarget(animation, toolboxPanel);
 
-                    sb.Completed += ((obj, arg) =>
+                    EventHandler onCompleted = null;
+                    onCompleted = ((obj, arg) =>
                     {
+                        sb.Completed -= onCompleted;
                         IsPinToolboxEnabled = true;
                         // If the user pinned the toolbox while it was closing, it is slid open
                         // again.
@@ -707,6 +712,7 @@ namespace GalroLio.Wpf.ViewModel
                             BeginAnimationToolBox(true);
                         }
                     });
+                    sb.Completed += onCompleted;
 
                     IsPinToolboxEnabled = false;
                     sb.Begin();
