@@ -57,7 +57,7 @@ namespace GalroLio.Wpf.ViewModel.EditObjects
             var isEncryptionRequired = GetMember(IdIsEncryptionRequired);
             if (isEncryptionRequired == null || (bool)isEncryptionRequired) // if older server doesn't have this element in config, must validate
             {
-                ValidateRsaPublicKeyBase64();
+                result = ValidateRsaPublicKeyBase64() && result;
             }
 
             return result;
