@@ -307,9 +307,10 @@ namespace GalroLio.Wpf.ViewModel.FileTransfer
             // A one-shot timer (Timeout.Infinite period) sends the request 500 ms later on another
             // thread. This method therefore always returns error null with the wait cursor shown.
             // The timer disposes itself on its single tick.
-            _processRequestTimer = new Timer(state =>
+            Timer timer = null;
+            timer = new Timer(state =>
             {
-                _processRequestTimer.Dispose();
+                timer.Dispose();
                 _eventsHandler.ProcessFileTransferRequest(isDownload, request, out var requestError);
                 if (string.IsNullOrEmpty(requestError))
                 {
@@ -327,6 +328,7 @@ namespace GalroLio.Wpf.ViewModel.FileTransfer
                     });
                 });
             }, null, 500, Timeout.Infinite);
+            _processRequestTimer = timer;
         }
 
         public void ListDirectory(bool isRemote, ListDirectoryRequest request)
