@@ -145,7 +145,7 @@ namespace GalroLio.Wpf.ViewModel
         {
             get { return _startDateTime; }
             // Syncs the time-of-day field and refreshes the countdown text.
-            set { _startDateTime = value; OnPropertyChanged("StartDateTime"); SetStartTimeSpan = _startDateTime; UpdateStartIn(); }
+            set { _startDateTime = value; OnPropertyChanged("StartDateTime"); SetStartTimeSpan = _startDateTime; UpdateStartIn(); TimerStartInUpdate(); }
         }
 
         /// <summary>
