@@ -242,6 +242,7 @@ namespace GalroLio.Wpf.ViewModel.Options
                 return;
 
 
+            bool skipCommandLineAccessChanged = _skip_commandLineAccessEnabled_changed;
             System.Threading.Tasks.Task.Delay(50).ContinueWith(ant =>
             {
                 WpfHelper.InvokeMethod(() =>
@@ -258,7 +259,7 @@ namespace GalroLio.Wpf.ViewModel.Options
                     {
                         // Records a command-line change as the value to restore when unattended
                         // access is turned back on.
-                        if (!_skip_commandLineAccessEnabled_changed)
+                        if (!skipCommandLineAccessChanged)
                         {
                             object obj;
                             EditObject.TryGetMember("CommandLineAccessEnabled", out obj);
