@@ -162,15 +162,15 @@ public abstract class RemoteDesktopWindowVMBase: DisplaySessionWindowVMBase {
             // open; otherwise it is centred on the chosen monitor so it does not land on top of
             // the first one.
             if (thisWindow.GetType() == typeof(RemoteDesktopWindow)) {
-                needCenter = !AnotherWindowsExist(thisWindow);
+                needCenter = AnotherWindowsExist(thisWindow);
             } else {
                 needCenter = true;
             }
 
             if (needCenter) {
-                thisWindow.RestoreWindowLocation(this);
-            } else {
                 WindowPosition.CenterScreen(thisWindow, DefaultMonitorHandle);
+            } else {
+                thisWindow.RestoreWindowLocation(this);
             }
         } catch (Exception e) {
             Logger.Error(_clsName + ".RestoreWindowConfigOnStart", e);
