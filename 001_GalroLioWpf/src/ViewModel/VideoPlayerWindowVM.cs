@@ -644,6 +644,7 @@ namespace GalroLio.Wpf.ViewModel
 
         public void Move(bool isForward)
         {
+            if (_timeCode == null) return;
             var timecode = new TimeCode(GetMsToMoveTo(isForward));
             // Same rule as SetPlaybackMilliseconds: when paused, only the position changes.
             if (!PlaybackInProgress)
