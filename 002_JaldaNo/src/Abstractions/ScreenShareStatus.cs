@@ -75,5 +75,5 @@ public class ScreenShareStatus
     }
 
     private bool IsSharedTitle(string processName)
-        => processName.StartsWith(RaConfigStatic.MacUiProcessName);
+        => processName != null && processName.StartsWith(RaConfigStatic.MacUiProcessName);
 }
