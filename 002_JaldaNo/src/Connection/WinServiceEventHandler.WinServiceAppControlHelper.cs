@@ -70,13 +70,14 @@ namespace Connection
     }
 
     /// <summary>
-    /// Only sets the flag here; OnPowerModeChanged is never subscribed in this class.
+    /// Sets the flag and subscribes OnPowerModeChanged once.
     /// </summary>
     public void Stop()
     {
       if(eventsRead)
         return;
       eventsRead = true;
+      SystemEvents.PowerModeChanged += OnPowerModeChanged;
     }
 
     private void OnPowerModeChanged(object sender, PowerModeChangedEventArgs e)
@@ -102,6 +103,7 @@ namespace Connection
 
     public void Continue()
     {
+      SystemEvents.PowerModeChanged -= OnPowerModeChanged;
     }
   }
 }
