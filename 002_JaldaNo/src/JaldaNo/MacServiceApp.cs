@@ -12,6 +12,8 @@ namespace JaldaNo
     private const string ClsName = nameof(MacServiceApp);
     private readonly ServiceAppControl _serviceAppControl = new ServiceAppControl();
     private FileSystemWatcher _installFolderWatcher;
+    // Holds the signal handler so the native callback target stays reachable for the process lifetime.
+    private Signal.Handler _signalHandler;
 
     /// <summary>
     /// Blocks in the CoreFoundation run loop until SIGINT or SIGTERM stops it.
@@ -50,6 +52,7 @@ namespace JaldaNo
         }
       };
 
+      _signalHandler = handler;
       Signal.signal(Signal.Value.SIGINT, handler);
       Signal.signal(Signal.Value.SIGTERM, handler);
       StartUninstallControl();
