@@ -563,7 +563,11 @@ namespace JaldaNo
                 // Only on success is the new HID saved under the provider ID and the stored tokens
                 // cleared.
                 CorpOsObjects.Storage.SaveBackupHidExt(RaConfig.Instance.ManagedSystemConfig.ProviderId, HardwareId.GetValue(), true);
-                _tokensManager!.Clear();
+                var tokensManager = _tokensManager;
+                if (tokensManager != null)
+                    tokensManager.Clear();
+                else
+                    File.Delete(MsTokensManager.FileName());
             }
 
             // Raised even when regeneration failed, off the caller's thread.
@@ -626,6 +630,8 @@ namespace JaldaNo
 
         public async Task OnClientAuthLostAsync()
         {
+            // The wait ends without a report when the running web request is cancelled.
+            CancellationToken cancelToken = _webServicesCancellationControl?.Token ?? CancellationToken.None;
             bool needAuthLostNotification = false;
             // The auth-lost report always follows a successful client start. There is no timeout,
             // and the thread is blocked by a synchronous Wait every 200 ms.
@@ -638,6 +644,10 @@ namespace JaldaNo
 
                 if (!needAuthLostNotification)
                 {
+                    if (cancelToken.IsCancellationRequested)
+                    {
+                        return;
+                    }
                     CommonOsObjects.Kernel.DelayTask(200).Wait();
                 }
             }
