@@ -11,6 +11,8 @@ namespace JaldaNo
         /// </summary>
         private static ManualResetEvent? _operationCompletedEvent;    // static !!!
 
+        private static readonly object _eventLock = new object();
+
         private class OperationResult
         {
             public bool Result = false;
@@ -30,29 +32,44 @@ namespace JaldaNo
             CancelOperation();      // Should exit ASAP
 
             // Wait for previous operation completion???
-            while (_operationCompletedEvent != null)
+            ManualResetEvent completedEvent;
+            while (true)
             {
+                lock (_eventLock)
+                {
+                    if (_operationCompletedEvent == null)
+                    {
+                        completedEvent = new ManualResetEvent(false);
+                        _operationCompletedEvent = completedEvent;
+                        break;
+                    }
+                }
                 CommonOsObjects.Kernel.ThreadSleep(50);
             }
 
-            _operationCompletedEvent = new ManualResetEvent(false);
-            _updateAccountResult = new OperationResult { };
+            var opResult = new OperationResult { };
+            _updateAccountResult = opResult;
             // Not awaited; results arrive only through the callback.
             RaManagedSystem.Instance.UpdateAccountAsync(userName, password,
                                                         (result, error) =>
                                                             {
-                                                                _updateAccountResult.Result = result;
-                                                                _updateAccountResult.Error = error;
+                                                                opResult.Result = result;
+                                                                opResult.Error = error;
 
-                                                                _operationCompletedEvent.Set();
+                                                                try
+                                                                {
+                                                                    completedEvent.Set();
+                                                                }
+                                                                catch
+                                                                { }
                                                             }, false);
-            _operationCompletedEvent.WaitOne();
+            completedEvent.WaitOne();
 
             // Nulling the event releases callers waiting in the loop above.
             FreeOperationEvent();
 
-            updateAccountError = _updateAccountResult.Error;
-            return _updateAccountResult.Result;
+            updateAccountError = opResult.Error;
+            return opResult.Result;
         }
 
         public void CancelOperation()
