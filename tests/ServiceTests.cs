@@ -198,6 +198,39 @@ public class ServiceJobTests : IClassFixture<RunningService>
         }
     }
 
+    private class FailingAppStart : IServerUaEventsHandler
+    {
+        public int Starts;
+
+        public void EnsureApplicationStart(bool onSecureDesktop, int dstSessionId)
+        {
+            Interlocked.Increment(ref Starts);
+            throw new InvalidOperationException("the app did not start");
+        }
+
+        public void RestartApplication(bool onSecureDesktop, int dstSessionId) => EnsureApplicationStart(onSecureDesktop, dstSessionId);
+        public void OnIncomingConnectionDeclined() { }
+        public void ProcessDisconnectModeMacOs() { }
+    }
+
+    [Fact]
+    public void AnAppStartThatFailsLeavesTheNextStartRequestServed()
+    {
+        var handler = new FailingAppStart();
+        var saved = RaServer.Instance.UaEventsHandler;
+        RaServer.Instance.UaEventsHandler = handler;
+        try
+        {
+            RaServer.Instance.OnEnsureAppRequest(1);
+            Assert.True(Service.WaitUntil(() => handler.Starts == 1));
+            Assert.True(Service.WaitUntil(() => { RaServer.Instance.OnRestartAppRequest(1); return handler.Starts >= 2; }));
+        }
+        finally
+        {
+            RaServer.Instance.UaEventsHandler = saved;
+        }
+    }
+
     [Fact]
     public void ASettingsChangeReachesUnattendedAccess()
     {

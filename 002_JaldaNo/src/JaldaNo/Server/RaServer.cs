@@ -28,6 +28,7 @@ namespace JaldaNo.Server
         }
 
         private readonly Object _heartBeatLocker = new Object();
+        private readonly Object _appStartLocker = new Object();
         private readonly SyncBinaryRequests _sync;
         public IServerUaEventsHandler UaEventsHandler;
 
@@ -235,24 +236,33 @@ namespace JaldaNo.Server
             // Requests that arrive while a start or restart is running are dropped. The detach
             // check also reads this flag, so it will not dispose the core while the app is being
             // restarted.
-            if (_appStartInProgress)
+            lock (_appStartLocker)
             {
-                return;
+                if (_appStartInProgress)
+                {
+                    return;
+                }
+
+                _appStartInProgress = true;
             }
 
             Task.Run(() =>
             {
-                _appStartInProgress = true;
-                if (mode == StartAppMode.Restart)
+                try
                 {
-                    UaEventsHandler?.RestartApplication(false, dstSessionId);
+                    if (mode == StartAppMode.Restart)
+                    {
+                        UaEventsHandler?.RestartApplication(false, dstSessionId);
+                    }
+                    else
+                    {
+                        UaEventsHandler?.EnsureApplicationStart(false, dstSessionId);
+                    }
                 }
-                else
+                finally
                 {
-                    UaEventsHandler?.EnsureApplicationStart(false, dstSessionId);
+                    _appStartInProgress = false;
                 }
-
-                _appStartInProgress = false;
             });
         }
 
