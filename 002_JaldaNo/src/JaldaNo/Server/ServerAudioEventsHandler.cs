@@ -19,10 +19,15 @@ namespace JaldaNo.Server
 
         public void AddSoundItem(ISoundItem soundItem)
         {
+            var previous = _soundItem;
+            DetachSoundItem();
+            if (previous != null && previous != soundItem)
+                previous.Disconnect();
+
             _soundItem = soundItem;
 
-            // The subscriptions are never removed here, so a replaced or removed item can still
-            // raise data and disconnect commands.
+            // Any previous item is detached above, so only the current item raises data and
+            // disconnect commands.
             _soundItem.IncomingSoundDataEventHandler += SoundItem_IncomingDataEventHandler;
             _soundItem.SoundDisconnectEventHandler += SoundItem_SoundDisconnectEventHandler;
 
@@ -33,10 +38,24 @@ namespace JaldaNo.Server
 
         public void RemoveSoundItem(string soundKey)
         {
-            // This drops the reference without calling Disconnect on the item.
-            _soundItem = null;
+            // Only the item of this key is detached, disconnected and dropped.
+            if (_soundItem?.Key == soundKey)
+            {
+                DetachSoundItem();
+                _soundItem.Disconnect();
+                _soundItem = null;
+            }
 
             SendSoundItemCommand("OUT-SND-RM", soundKey);
+        }
+
+        private void DetachSoundItem()
+        {
+            if (_soundItem == null)
+                return;
+
+            _soundItem.IncomingSoundDataEventHandler -= SoundItem_IncomingDataEventHandler;
+            _soundItem.SoundDisconnectEventHandler -= SoundItem_SoundDisconnectEventHandler;
         }
 
         private void SendSoundItemCommand(string command, string soundKey)
