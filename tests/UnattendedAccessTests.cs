@@ -373,6 +373,11 @@ public class UnattendedAccessTests
         try
         {
             Assert.Equal("Invalid request ID", (string)ExecuteCommand("GetAsyncResult", new JObject { ["RequestId"] = "unknown" })["ErrorMessage"]);
+            // A setup link that the download can't take ends the install with an error.
+            var install = ExecuteCommand("InstallApp", new JObject { ["LinkToSetup"] = "ftp://127.0.0.1/setup.sh", ["IsAsync"] = true, ["Timeout"] = 3000 });
+            if (install["RequestId"] != null)
+                install = ExecuteCommand("GetAsyncResult", new JObject { ["RequestId"] = install["RequestId"], ["TimeoutMilliseconds"] = 3000 });
+            Assert.Equal("Internal error", (string)install["ErrorMessage"]);
             // A sign-in cancels the settings download that the registration started; that one starts first.
             Thread.Sleep(500);
             Assert.Equal("Method execution failed", (string)ExecuteCommand("EditAccount", Credentials("wrong"))["ErrorMessage"]);

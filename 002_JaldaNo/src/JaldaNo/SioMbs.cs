@@ -34,7 +34,7 @@ namespace JaldaNo
 
         /// <summary>
         /// Keyed by the request id handed back to the backend. It is read and changed from several
-        /// tasks and threads without a lock, and an entry is removed only once a timeout callback
+        /// tasks and threads under a lock on itself, and an entry is removed only once a timeout callback
         /// finds its command completed.
         /// </summary>
         private readonly Dictionary<string, MbsAsyncCommandState> _asyncCommandsState = new Dictionary<string, MbsAsyncCommandState>();
@@ -652,7 +652,7 @@ namespace JaldaNo
             var state = new MbsAsyncCommandState();
             // The entry must exist before either continuation below runs, because both of them
             // look up this request id.
-            _asyncCommandsState.Add(asyncResult.RequestId, state);
+            lock (_asyncCommandsState) { _asyncCommandsState.Add(asyncResult.RequestId, state); }
 
             // The first reply to the backend is either this timeout or, if the command completes
             // first, the cancelled delay. The continuation runs in both cases and sends either
@@ -669,25 +669,31 @@ namespace JaldaNo
                           stateText => state.StateText = stateText;
                         return await asyncInstallCommand();
                     })
-                .ContinueWith(t => state.Complete(MbsExecuteCommandResult.FromAppInstallerResult(t.Result)));
+                .ContinueWith(t => state.Complete(t.Status == TaskStatus.RanToCompletion
+                    ? MbsExecuteCommandResult.FromAppInstallerResult(t.Result)
+                    : MbsExecuteCommandResult.InternalFailure()));
         }
 
         private void GetAsyncResult(JObject jData, string parameters)
         {
             var asyncParameters = JsonConvert.DeserializeObject<GetAsyncResultParameters>(parameters);
             var requestId = asyncParameters.RequestId;
-            MbsAsyncCommandState state;
+            MbsAsyncCommandState state = null;
             // An empty id and an unknown or already removed id give the same InvalidRequestId
             // reply.
-            if (string.IsNullOrEmpty(requestId) || !_asyncCommandsState.TryGetValue(requestId, out state))
+            if (!string.IsNullOrEmpty(requestId))
+            {
+                lock (_asyncCommandsState) { _asyncCommandsState.TryGetValue(requestId, out state); }
+            }
+            if (state == null)
             {
                 SendInvokeResult(jData, MbsExecuteCommandResult.InvalidRequestId());
                 return;
             }
 
-            if (_asyncCommandsState[requestId].Completed)
+            if (state.Completed)
             {
-                SendInvokeResult(jData, _asyncCommandsState[requestId].Result);
+                SendInvokeResult(jData, state.Result);
                 return;
             }
 
@@ -730,7 +736,7 @@ namespace JaldaNo
             // The first callback that sees the command completed disposes the token source and
             // removes the entry. Polls that arrive after that get InvalidRequestId.
             state.CtsTimeout.Dispose();
-            _asyncCommandsState.Remove(asyncResult.RequestId);
+            lock (_asyncCommandsState) { _asyncCommandsState.Remove(asyncResult.RequestId); }
         }
 
         private void EditAccount(JObject invokeRequest, string parameters)
