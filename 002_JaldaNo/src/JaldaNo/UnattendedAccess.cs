@@ -554,24 +554,42 @@ namespace JaldaNo
                     return regServerResult;
                 }).ContinueWith(regServerTask =>
                 {
-                    // Off Windows, a failed registration means the helper task is never started
-                    // and not waited on.
-                    if (!OperatingSystem.IsWindows())
+                    bool regServerResult = false;
+                    try
                     {
-                        if (regServerTask.Result)
+                        if (regServerTask.IsFaulted)
                         {
-                            startAppTask.Start();
+                            Logger.Error($"{methodId}: core start", regServerTask.Exception);
+                            SendAppStartResult(clientId, false, RaUaErrorCode.InternalError, false);
+                        }
+                        else
+                        {
+                            regServerResult = regServerTask.Result;
+                        }
+
+                        // Off Windows, a failed registration means the helper task is never started
+                        // and not waited on.
+                        if (!OperatingSystem.IsWindows())
+                        {
+                            if (regServerResult)
+                            {
+                                startAppTask.Start();
+                                startAppTask.Wait();
+                            }
+                        }
+                        else
+                        {
                             startAppTask.Wait();
                         }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        startAppTask.Wait();
+                        Logger.Error($"{methodId}: app start", ex);
                     }
 
                     // The transition result is the registration result, not whether a helper
                     // process was started.
-                    OnAppStartCompleted(regServerTask.Result);
+                    OnAppStartCompleted(regServerResult);
                 });
 
             }
