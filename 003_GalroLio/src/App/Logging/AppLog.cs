@@ -87,7 +87,7 @@ public class AppLogger
     /// <summary>Number of rolled log files kept.</summary>
     private int retainCount;
     /// <summary>Private FileSize limitation of logfile.</summary>
-    private int maxFileSize;
+    private int maxFileSize = 1048576 * 5;
     /// <summary>Private logging level</summary>
     private LoggingLevel level = LoggingLevel.Info;
     /// <summary>Singleton reference</summary>
