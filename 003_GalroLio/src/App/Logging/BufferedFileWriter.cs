@@ -86,10 +86,10 @@ public abstract class BufferedFileWriter
         if (queue.IsEmpty && pendingLines.Count == 0)
             return;
         bool locked = false;
+        List<string> lines = new(pendingLines);
+        pendingLines.Clear();
         try
         {
-            List<string> lines = new(pendingLines);
-            pendingLines.Clear();
             // Bounded by the count at the start, so lines arriving during the drain wait for the
             // next pass.
             for (var k = queue.Count; k > 0; k--)
@@ -108,6 +108,7 @@ public abstract class BufferedFileWriter
                 // APPEND
                 var isNew = !File.Exists(filePath);
                 File.AppendAllLines(filePath, lines);
+                lines = null;
                 // The callback runs only when this write created the file.
                 if (isNew)
                     onFileCreate?.Invoke(filePath);
@@ -122,6 +123,8 @@ public abstract class BufferedFileWriter
         }
         catch (Exception ex)
         {
+            if (lines != null)
+                pendingLines = lines;
             ErrorHandler?.Invoke(nameof(WriteToFile), ex);
         }
         // Released outside the try so a failed write still frees the lock for other processes.
