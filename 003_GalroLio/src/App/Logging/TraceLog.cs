@@ -87,6 +87,7 @@ public class TraceLog
         var t = $"{(DateTime.Now.Ticks - startTicks)}:{message}";
         lock (this)
         {
+            Open();
             var current = log;
             // Writes nothing until a file has been opened.
             if (current == null) return; // may not be initialized yet!
