@@ -31,6 +31,7 @@ namespace GalroLio.Log
 		private System.Threading.Timer _writeTimer = null;
 		private DateTime _lastRollingCheckTime = DateTime.MinValue;
 		private List<string> _leftLines = new List<string>();
+		private readonly object _writeSync = new object();
 
 		public delegate void OnFileCreateDelegate(string file);
 
@@ -55,7 +56,7 @@ namespace GalroLio.Log
 
 		public void Flush()
 		{
-			WriteToFile(true);
+			lock (_writeSync) WriteToFile(true);
 		}
 
 		public void Stop()
@@ -68,7 +69,7 @@ namespace GalroLio.Log
 			{ }
 			_writeTimer = null;
 
-			WriteToFile(true);
+			lock (_writeSync) WriteToFile(true);
 		}
 
 		public void AddEntry(string text)
@@ -78,7 +79,7 @@ namespace GalroLio.Log
 
 		private void WriteTimerCallback(object state)
 		{
-			WriteToFile();
+			lock (_writeSync) WriteToFile();
 		}
 
 		private void WriteToFile(bool finContext = false)
