@@ -2,6 +2,7 @@
 
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Runtime.Versioning;
 using System.Windows;
 using System.Windows.Interop;
@@ -19,8 +20,17 @@ namespace TorbeRo.Shared {
 		/// bound to WPF image controls.
 		/// </summary>
 		public static ImageSource BitmapToImageSource(this Bitmap bitmap) {
-			return (Imaging.CreateBitmapSourceFromHBitmap(bitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+			IntPtr hBitmap = bitmap.GetHbitmap();
+			try {
+				return (Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions()));
+			} finally {
+				DeleteObject(hBitmap);
+			}
 		}
+
+		[DllImport("gdi32.dll")]
+		[return: MarshalAs(UnmanagedType.Bool)]
+		private static extern bool DeleteObject(IntPtr hObject);
 
 		/// <summary>
 		/// Null for a null bitmap.
