@@ -10,7 +10,8 @@ namespace App.SystemEvents {
         private static readonly DateTime ReferenceDate = new DateTime(2001, 1, 1);
 
         public static IntPtr ToCfDate(DateTime d) {
-            var seconds = d.Subtract(ReferenceDate).TotalSeconds;
+            var utc = d.Kind == DateTimeKind.Local ? d.ToUniversalTime() : d;
+            var seconds = utc.Subtract(ReferenceDate).TotalSeconds;
             return CoreFoundationApi.DateCreate(CfObject.DefaultAllocator, seconds);
         }
     }
