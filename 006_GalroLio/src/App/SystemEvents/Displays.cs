@@ -88,7 +88,9 @@ namespace App.SystemEvents
                     ErrorLogger.Error($"{tag}.1", e);
                 }
                 finally {
-                    NativeGuard.ReleaseIfValid(someDisplayModes);
+                    if (!supported) {
+                        NativeGuard.ReleaseIfValid(someDisplayModes);
+                    }
                 }
 
                 if (!supported) {
@@ -106,6 +108,9 @@ namespace App.SystemEvents
                 catch (Exception e) {
                     ErrorLogger.Error($"{tag}.2", e);
                     return false;
+                }
+                finally {
+                    NativeGuard.ReleaseIfValid(someDisplayModes);
                 }
                 return true;
             }
@@ -281,6 +286,7 @@ namespace App.SystemEvents
 
             try {
                 someDisplayModes = GetAllDisplayModes(displayId);
+                NativeGuard.AssertValid(someDisplayModes, "CGDisplayCopyAllDisplayModes returned zero");
 
                 var count = CfArrayNative.GetCount(someDisplayModes);
 
