@@ -8,7 +8,7 @@ namespace App.SystemEvents
     {
         private static readonly TerminalCommand Bash = new TerminalCommand("/bin/bash");
         
-        private static Regex NumberPattern = new Regex("[0-9]+");
+        private static Regex NumberPattern = new Regex("^\\s*\\S+\\s+([0-9]+)", RegexOptions.Multiline);
         
         /// <summary>
         /// Returns the owner of /dev/console, minus the newline the command prints.
@@ -35,10 +35,10 @@ namespace App.SystemEvents
                 true, true
             ));
 
-            // The first run of digits in the ps output is taken as the PID. The result is -1 when
+            // The second column of the first ps output line is taken as the PID. The result is -1 when
             // nothing matches or there is no console user.
             if (match.Success) {
-                return int.Parse(match.Value);
+                return int.Parse(match.Groups[1].Value);
             }
 
             return -1;
