@@ -19,9 +19,9 @@ namespace App.SystemEvents {
                 if (maxSize > 0L && maxSize != -1L) {
                     // The buffer is sized for the worst case, so trailing NULs are trimmed after
                     // decoding.
-                    var buffer = new byte[maxSize];
+                    var buffer = new byte[maxSize + 1];
 
-                    if (CfStringNative.GetCString(cfString, buffer, (long)maxSize, EventMask.Mask134217984)) {
+                    if (CfStringNative.GetCString(cfString, buffer, (long)maxSize + 1, EventMask.Mask134217984)) {
                         result = Encoding.UTF8.GetString(buffer).TrimEnd('\0');
                     }
                 }
