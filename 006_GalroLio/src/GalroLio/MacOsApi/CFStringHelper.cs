@@ -24,8 +24,8 @@ namespace GalroLio.MacOsApi
                 // -1 is kCFNotFound, which means the required size overflowed.
                 if ((bufflen > 0L) && (bufflen != -1L))
                 {
-                    var bBuffer = new byte[bufflen];
-                    var ok = CFString.CFStringGetCString( cfString, bBuffer, bufflen, CFStringEncoding.UTF8 );
+                    var bBuffer = new byte[bufflen + 1];
+                    var ok = CFString.CFStringGetCString( cfString, bBuffer, bufflen + 1, CFStringEncoding.UTF8 );
                     if (ok)
                     {
                         result = Encoding.UTF8.GetString( bBuffer ).TrimEnd( '\0' );
