@@ -13,7 +13,7 @@ namespace GalroLio.MacOsApi
         private static readonly TerminalCommand _terminalCommand = new TerminalCommand( "/bin/bash" );
 
 #pragma warning disable SYSLIB1045
-        private static Regex _regexNum = new Regex( @"[0-9]+" );
+        private static Regex _regexNum = new Regex( @"(?<=^\S+\s+)[0-9]+", RegexOptions.Multiline );
         private static readonly Regex _regexUserName = new Regex( @"^[A-Za-z0-9._-]+$" );
 #pragma warning restore SYSLIB1045
 
@@ -52,8 +52,8 @@ namespace GalroLio.MacOsApi
 
             var output = _terminalCommand.Run( " -c \"ps aux | grep loginwindow | grep '" + userName + "'\"", true, true );
 
-            // The first number in the ps aux line is the PID column, because the user name column
-            // comes before it.
+            // The PID column is the first number after the user name column at the start of the
+            // ps aux line.
             var match = _regexNum.Match( output );
             if (match.Success)
             {
