@@ -13,6 +13,7 @@ public class CFDictionary
 
     // PROTOTYPE: Boolean CFDictionaryContainsKey ( CFDictionaryRef theDict, const void *key);
     [DllImport("/System/Library/Frameworks/CoreFoundation.framework/CoreFoundation", EntryPoint = "CFDictionaryContainsKey")]
+    [return: MarshalAs(UnmanagedType.I1)]
     public static extern bool CFDictionaryContainsKey(nint dictRef, nint key);
 
     // PROTOTYPE: const void* CFDictionaryGetValue( CFDictionaryRef theDict, const void *key);
