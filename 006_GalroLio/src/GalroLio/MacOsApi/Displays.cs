@@ -125,6 +125,7 @@ namespace GalroLio.MacOsApi
             try
             {
                 allDisplayModes = GetAllDisplayModes( displayId );
+                ObjHelper.CheckReference( allDisplayModes, "GetAllDisplayModes returned zero" );
 
                 var count = CFArray.CFArrayGetCount( allDisplayModes );
                 for (var i = 0; i < count; i++)
@@ -158,14 +159,14 @@ namespace GalroLio.MacOsApi
 
         /// <summary>
         /// Asks for every display mode, including low-resolution duplicates, through the
-        /// kCGDisplayResolution option. Returns zero on failure, and the caller must release the
+        /// kCGDisplayShowDuplicateLowResolutionModes option. Returns zero on failure, and the caller must release the
         /// result.
         /// </summary>
         private static IntPtr GetAllDisplayModes(uint displayId)
         {
             var clsName = $"{ClsName}.GetAllDisplayModes";
 
-            var allDisplayModePropertyKey = CFStringHelper.CreateCfStringAscii( "kCGDisplayResolution" );
+            var allDisplayModePropertyKey = CFStringHelper.CreateCfStringAscii( "kCGDisplayShowDuplicateLowResolutionModes" );
             var allDisplayModePropertyValue = ConnectHelperObjC.GetCFBooleanRef( true );
 
             var cfKeys = new[] { allDisplayModePropertyKey };
