@@ -95,11 +95,11 @@ public class Keyboard : ObjCBase
             // The filter dictionary matches only the ID property; the false argument restricts
             // matches to enabled sources.
             var inputSourcesPtr = TextInputSources.TISCreateInputSourceList(dictPtr, false);
-            if (inputSourcesPtr != IntPtr.Zero) //it's ok if returned null for unknown id
+            if (inputSourcesPtr != IntPtr.Zero && CFArray.CFArrayGetCount(inputSourcesPtr) > 0) //it's ok if returned null for unknown id
             {
                 // Only the first match is selected.
                 var firstSourcePtr = CFArray.CFArrayGetValueAtIndex(inputSourcesPtr, 0);
-                ObjHelper.CheckReference(inputSourcesPtr, "CFArrayGetValueAtIndex returned zero");
+                ObjHelper.CheckReference(firstSourcePtr, "CFArrayGetValueAtIndex returned zero");
 
                 var status = TextInputSources.TISSelectInputSource(firstSourcePtr);
                 result = status == 0;
