@@ -24,9 +24,9 @@ public class NamedSemaphore
         // Any existing semaphore with this name is unlinked first, so a stale count from an
         // earlier process is discarded. Other holders keep the old object.
         Unlink(true);
-        // Initial count is 1, so the first Wait succeeds immediately. The permission argument 666
-        // is decimal, not octal.
-        _semaphoreId = PosixSemaphore.chSemaphoreCreate(_name, /*O_CREAT*/0x0200, 666,
+        // Initial count is 1, so the first Wait succeeds immediately. The permission argument is
+        // octal 0666 (read-write for all), written in hex.
+        _semaphoreId = PosixSemaphore.chSemaphoreCreate(_name, /*O_CREAT*/0x0200, /*0666*/0x1B6,
             1);
         ObjHelper.CheckCondition(_semaphoreId != -1,
             $"sem_open({_name}) error {Marshal.GetLastPInvokeError()}: {Marshal.GetLastPInvokeErrorMessage()}");
