@@ -409,14 +409,14 @@ namespace GalroLio.MacOsApi
                     cfStringTypePtr = CFStringHelper.CreateCfStringAscii("public.file-url");
 
                     IntPtr cfStringFilePathPtr = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(
-                        _generalPasteboard, GetSelector("stringForType:"), cfStringTypePtr);
+                        itemPtr, GetSelector("stringForType:"), cfStringTypePtr);
 
                     IntPtr clsRef = AppKit.ObjectiveCRt.objc_getClass("NSURL");
                     ObjHelper.CheckReference(clsRef, "NSURL returned zero");
 
                     IntPtr urlPtr = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(
-                       clsRef, GetSelector("fileURLWithPath:"), cfStringFilePathPtr);
-                    ObjHelper.CheckReference(urlPtr, "fileURLWithPath returned zero");
+                       clsRef, GetSelector("URLWithString:"), cfStringFilePathPtr);
+                    ObjHelper.CheckReference(urlPtr, "URLWithString returned zero");
 
                     // standardizedURL removes "." and ".." components, for example "/a/b/../c"
                     // becomes "/a/c".
@@ -425,7 +425,7 @@ namespace GalroLio.MacOsApi
                     ObjHelper.CheckReference(stdUrlPtr, "standardizedURL returned zero");
 
                     IntPtr pathPtr = ObjectiveCRt.objc_msgSend_retIntPtr(stdUrlPtr, GetSelector("path"));
-                    ObjHelper.CheckReference(stdUrlPtr, "path returned zero");
+                    ObjHelper.CheckReference(pathPtr, "path returned zero");
 
                     returnString = CFStringHelper.GetStringFromCfString(pathPtr);
                     if (!string.IsNullOrEmpty(returnString) &&
@@ -453,7 +453,7 @@ namespace GalroLio.MacOsApi
             string? returnString = null;
 
             IntPtr cfStringPtr = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr(
-                _generalPasteboard, GetSelector("stringForType:"), typePtr);
+                itemPtr, GetSelector("stringForType:"), typePtr);
             if (cfStringPtr != IntPtr.Zero)
             {
                 returnString = CFStringHelper.GetStringFromCfString(cfStringPtr);
