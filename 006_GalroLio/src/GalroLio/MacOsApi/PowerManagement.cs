@@ -53,13 +53,26 @@ namespace GalroLio.MacOsApi
 
                 ExHelper.HandleDebug(procName, $"success, {BitConverter.ToInt32(assertionIdRefPtr.Buffer, 0)}");
 
-                _assertions.Add(new Assertion()
+                lock (_locker)
                 {
-                    Id = assertionIdRefPtr,
-                    Type = type,
-                    Reason = reason,
-                    UsagesCount = 1
-                });
+                    Assertion? existing = _assertions.FirstOrDefault(item =>
+                        item.Type == type && item.Reason.Equals(reason, StringComparison.CurrentCultureIgnoreCase));
+                    if (existing != null)
+                    {
+                        existing.UsagesCount++;
+                        IOPMAssertion.IOPMAssertionRelease(BitConverter.ToInt32(assertionIdRefPtr.Buffer, 0));
+                        assertionIdRefPtr.Dispose();
+                        return existing.Id.Ptr;
+                    }
+
+                    _assertions.Add(new Assertion()
+                    {
+                        Id = assertionIdRefPtr,
+                        Type = type,
+                        Reason = reason,
+                        UsagesCount = 1
+                    });
+                }
 
                 return assertionIdRefPtr.Ptr;
             }
