@@ -87,7 +87,7 @@ namespace GalroLio.MacOsApi
                             && (CGDisplay.CGDisplayModeGetHeight( curDisplayModeRef ) == size.Height))
                         {
                             // The mode reference is owned by the array, which is released below
-                            // before the mode is used.
+                            // after the mode is used.
                             modeRefToSet = curDisplayModeRef;
                             modeFound = true;
                             break;
@@ -100,7 +100,10 @@ namespace GalroLio.MacOsApi
                 }
                 finally
                 {
-                    ObjHelper.Release( allDisplayModes );
+                    if (!modeFound)
+                    {
+                        ObjHelper.Release( allDisplayModes );
+                    }
                 }
 
                 if (!modeFound)
@@ -124,6 +127,10 @@ namespace GalroLio.MacOsApi
                 {
                     ExHelper.HandleError( tag + ".2", ex );
                     return false;
+                }
+                finally
+                {
+                    ObjHelper.Release( allDisplayModes );
                 }
             }
 
