@@ -88,6 +88,20 @@ public class LogTests : IDisposable
     }
 
     [Fact]
+    public void AppLogKeepsLinesWhoseWriteFailedForTheNextWrite()
+    {
+        string file = Path.Combine(_dir, "held.log");
+        Directory.CreateDirectory(file);
+        AppLog.Instance.Init(file, null);
+        AppLog.Instance.LoggingLevel = LoggingLevel.Info;
+        AppLog.Instance.Info("SRC", "kept line");
+        Thread.Sleep(400);
+        Directory.Delete(file);
+        AppLog.Instance.Stop();
+        Assert.Contains("kept line", File.ReadAllText(file));
+    }
+
+    [Fact]
     public void SimpleLogWritesEntriesAndExceptions()
     {
         string file = Path.Combine(_dir, "simple.log");

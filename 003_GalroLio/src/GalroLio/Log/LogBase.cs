@@ -98,11 +98,11 @@ namespace GalroLio.Log
 			}
 
 			bool hasLocked = false;
+			// Lines kept from a failed lock attempt go first, so order is preserved.
+			List<string> dequeueLines = new List<string>(_leftLines);
+			_leftLines.Clear();
 			try
 			{
-				// Lines kept from a failed lock attempt go first, so order is preserved.
-				List<string> dequeueLines = new List<string>(_leftLines);
-				_leftLines.Clear();
 				// Count is read once, so lines added during the drain wait for the next tick.
 				int count = _logQueue.Count;
 				for (int i = 0; i < count; ++ i)
@@ -131,6 +131,7 @@ namespace GalroLio.Log
 					// after a roll deleted it.
 					bool isNewFile = !File.Exists(_fileFullName);
 					File.AppendAllLines(_fileFullName, dequeueLines);
+					dequeueLines = null;
 					if (isNewFile)
 					{
 						_onFileCreate?.Invoke(_fileFullName);
@@ -154,7 +155,12 @@ namespace GalroLio.Log
 			}
 			catch (Exception exInternal)
 			{
-				// Failures are reported through OnException. The lock is still released below.
+				// Failures are reported through OnException, and lines not yet written are kept for
+				// the next write. The lock is still released below.
+				if (dequeueLines != null)
+				{
+					_leftLines = dequeueLines;
+				}
 				OnException?.Invoke(nameof(WriteToFile), exInternal);
 			}
 
