@@ -15,7 +15,7 @@ namespace GalroLio.Log
 
 		private string _fileFullName = null;
 		private int _fileBackupsCount = 0;
-		private int _fileMaxLength = 0;
+		private int _fileMaxLength = 1048576 * 5;
 		public LogBase.OnFileCreateDelegate OnFileCreate = null;
 
 		public string FileFullName
@@ -66,8 +66,7 @@ namespace GalroLio.Log
 			{
 				_loggingLevel = value;
 				// The roll threshold follows the level: 10 × 1048576 = 10485760 bytes at Debug,
-				// 5242880 otherwise. Until this setter runs, _fileMaxLength stays 0, which
-				// disables rolling.
+				// 5242880 otherwise, as at the default level before this setter runs.
 				_fileMaxLength = 1048576 * (_loggingLevel == LoggingLevel.Debug ? 10 : 5);
 				if (_log != null)
 				{
