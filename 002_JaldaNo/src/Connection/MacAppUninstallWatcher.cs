@@ -21,12 +21,16 @@ public class MacAppUninstallWatcher : IRunnable
 
     private FileSystemWatcher watcher;
 
+    // Holds the signal handler so the native callback target stays reachable while the run loop blocks.
+    private SignalNotifier.SignalCallback signalCallback;
+
     public void Execute()
     {
         var handle = EventRegistry.a();
         serviceControl.OnStart(Array.Empty<string>());
         // SIGINT and SIGTERM share one handler, which stops the watcher and then the service.
         SignalNotifier.SignalCallback onSignal = OnSignal;
+        signalCallback = onSignal;
         SignalNotifier.A(SignalNotifier.Value.SIGINT, onSignal);
         SignalNotifier.A(SignalNotifier.Value.SIGTERM, onSignal);
         StartWatcher();
