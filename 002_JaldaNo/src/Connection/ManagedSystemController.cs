@@ -507,7 +507,7 @@ namespace Connection
             {
                 // Save generated hid as old hid
                 GalroLio.CorpServices.CorpOsObjects.Storage.SaveBackupHidExt(RaConfig.Instance.ManagedSystemConfig.ProviderId, HardwareId.GetValue(), true);
-                notificationClient.c();
+                notificationClient?.c();
             }
 
             Task.Run(new Action(RaiseHidChanged));
@@ -573,8 +573,9 @@ namespace Connection
         public async Task SendClientAuthLostAsync()
         {
             // Auth-lost telemetry is held back, polling every 200 ms, until client start has been
-            // sent. This keeps the two reports in that order. If client start never succeeds, this
-            // wait never ends.
+            // sent. This keeps the two reports in that order. If client start never succeeds, the
+            // wait ends without a report once the running session is cancelled.
+            CancellationToken cancelToken = sessionCts?.Token ?? CancellationToken.None;
             while (true)
             {
                 System.Threading.Monitor.Enter(clientStartLock);
@@ -585,6 +586,10 @@ namespace Connection
                 finally
                 {
                     System.Threading.Monitor.Exit(clientStartLock);
+                }
+                if (cancelToken.IsCancellationRequested)
+                {
+                    return;
                 }
                 C.ActivityMonitor.e().a(200).Wait();
             }
