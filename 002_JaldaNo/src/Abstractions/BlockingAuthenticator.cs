@@ -7,6 +7,7 @@ namespace Abstractions
     {
         /// <summary>Shared operation witness</summary>
         private static ManualResetEvent pendingOperation;
+        private static readonly object pendingLock = new object();
         /// <summary>Gets the witness</summary>
         private AuthResult result;
 
@@ -17,23 +18,42 @@ namespace Abstractions
             SignalCompletion();
 
             // Wait until previous operation completes
-            while (pendingOperation != null)
+            ManualResetEvent pending;
+            while (true)
             {
+                lock (pendingLock)
+                {
+                    if (pendingOperation == null)
+                    {
+                        pending = new ManualResetEvent(false);
+                        pendingOperation = pending;
+                        break;
+                    }
+                }
                 C.ActivityMonitor.e().A(50);
             }
-            pendingOperation = new ManualResetEvent(false);
-            result = new AuthResult();
+            var opResult = new AuthResult();
+            result = opResult;
 
-            // Invoke opration and wait
-            ManagedSystemController.Instance.StartSessionAsync(login, password, OnUpdateCompete, false);
+            // Invoke opration and wait; the callback updates only this call's event and result
+            ManagedSystemController.Instance.StartSessionAsync(login, password, (success, msg) =>
+            {
+                opResult.Success = success;
+                opResult.Message = msg;
+                try
+                {
+                    pending.Set();
+                }
+                catch { }
+            }, false);
             // If the session is superseded before the first attempt reports, this wait ends only
             // when a later SignalCompletion call sets the event.
-            pendingOperation.WaitOne();
+            pending.WaitOne();
             ReleaseWait();
 
             // Get and complete operation result
-            message = result.Message;
-            return result.Success;
+            message = opResult.Message;
+            return opResult.Success;
         }
 
         /// <summary>Signals a pending wait</summary>
@@ -67,14 +87,6 @@ namespace Abstractions
         /// <summary>True if connected, else false.</summary>
         public bool IsConnected =>
             ManagedSystemController.Instance.IsRegistered;
-
-        /// <summary>Updates the witness.</summary>
-        private void OnUpdateCompete(bool success, string message)
-        {
-            result.Success = success;
-            result.Message = message;
-            pendingOperation.Set();
-        }
 
         /// <summary>Condensed shared sync arguments.</summary>
         private class AuthResult
