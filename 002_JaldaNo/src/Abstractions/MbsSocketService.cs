@@ -36,7 +36,7 @@ namespace Abstractions
         private bool disposed;
         /// <summary>
         /// Keyed by request id; added on the invoke thread and removed from delay continuations
-        /// with no lock around it, so changes to access need that in mind.
+        /// under a lock on itself, so every access must take that lock.
         /// </summary>
         private readonly Dictionary<string, PendingAsyncCall> asyncCommandResults = new Dictionary<string, PendingAsyncCall>();
 
@@ -555,7 +555,7 @@ namespace Abstractions
             };
 
             var command = new PendingAsyncCall();
-            this.asyncCommandResults.Add(asyncCommandResult.RequestId, command);
+            lock (this.asyncCommandResults) { this.asyncCommandResults.Add(asyncCommandResult.RequestId, command); }
 
             // After the request's timeout, or as soon as the task completes and cancels the token,
             // the first reply is sent. It carries the final result if the task is done, otherwise
@@ -570,24 +570,29 @@ namespace Abstractions
                     appInstaller.ProgressChanged = progressState => command.ProgressState = progressState;
                     return await installingTask();
                 })
-                .ContinueWith(installTask => command.Complete(MbsExecuteCommandResult.FromAppInstallerResult(installTask.Result)));
+                .ContinueWith(installTask => command.Complete(installTask.Status == TaskStatus.RanToCompletion
+                    ? MbsExecuteCommandResult.FromAppInstallerResult(installTask.Result)
+                    : MbsExecuteCommandResult.InternalFailure()));
         }
 
         private void GetAsyncResult(JObject jArg, string commandArgs)
         {
             var args = JsonConvert.DeserializeObject<GetAsyncResultParameters>(commandArgs);
             string requestId = args.RequestId;
-            if (string.IsNullOrEmpty(requestId) || !this.asyncCommandResults.TryGetValue(requestId, out PendingAsyncCall command))
+            PendingAsyncCall command = null;
+            if (!string.IsNullOrEmpty(requestId))
+            {
+                lock (this.asyncCommandResults) { this.asyncCommandResults.TryGetValue(requestId, out command); }
+            }
+            if (command == null)
             {
                 this.SendInvokeResult(jArg, MbsExecuteCommandResult.InvalidRequestId());
                 return;
             }
 
-            // This is the same entry as command, looked up a second time.
-            var commandResult = this.asyncCommandResults[requestId];
-            if (commandResult.IsCompleted)
+            if (command.IsCompleted)
             {
-                this.SendInvokeResult(jArg, commandResult.Result);
+                this.SendInvokeResult(jArg, command.Result);
                 return;
             }
 
@@ -625,7 +630,7 @@ namespace Abstractions
             // The entry is removed after the final result goes out, so a later poll with the same
             // id gets "Invalid request ID".
             command.CancellationSource.Dispose();
-            this.asyncCommandResults.Remove(asyncCommandResult.RequestId);
+            lock (this.asyncCommandResults) { this.asyncCommandResults.Remove(asyncCommandResult.RequestId); }
         }
 
         private void EditAccount(JObject jArg, string commandArgs)
