@@ -562,19 +562,37 @@ namespace Connection
                 })
                     .ContinueWith((task) =>
                     {
-                        if (OperatingSystem.IsWindows())
+                        bool ret = false;
+                        try
                         {
-                            // On Windows the launch is always awaited; elsewhere a failed
-                            // registration means the launch never starts.
-                            startTask.Wait();
+                            if (task.IsFaulted)
+                            {
+                                Log.Trace($"{Name}.StartApplication", task.Exception);
+                                CompleteStart(command, false, RaUaErrorCode.InternalError, false);
+                            }
+                            else
+                            {
+                                ret = task.Result;
+                            }
+
+                            if (OperatingSystem.IsWindows())
+                            {
+                                // On Windows the launch is always awaited; elsewhere a failed
+                                // registration means the launch never starts.
+                                startTask.Wait();
+                            }
+                            else if (ret)
+                            {
+                                startTask.Start();
+                                startTask.Wait();
+                            }
                         }
-                        else if (task.Result)
+                        catch (Exception e)
                         {
-                            startTask.Start();
-                            startTask.Wait();
+                            Log.Trace($"{Name}.StartApplication", e);
                         }
 
-                        OnAppStartCompleted(task.Result);
+                        OnAppStartCompleted(ret);
                     });
             }
             catch (Exception e)
