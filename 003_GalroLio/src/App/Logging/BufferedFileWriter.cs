@@ -32,6 +32,8 @@ public abstract class BufferedFileWriter
     public int MaxFileSize;
     /// <summary>List of failed lines, waiting to be written.</summary>
     private List<string> pendingLines = new();
+    /// <summary>Serializes Flush, Close and the timer callback around WriteToFile.</summary>
+    private readonly object writeSync = new();
     /// <summary>
     /// Signature of the callback for write errors.
     /// </summary>
@@ -66,18 +68,18 @@ public abstract class BufferedFileWriter
         timer = new(OnTimer, null, 100, 100);
     }
     /// <summary>Writes the queued lines now and flushes them to disk.</summary>
-    public void Flush() => WriteToFile(true);
+    public void Flush() { lock (writeSync) WriteToFile(true); }
     /// <summary>Stops the timer and writes the queued lines.</summary>
     public void Close()
     {
         // Stops the timer before the final write so the two do not run at the same time.
         try { timer?.Dispose(); } catch { }
         timer = null;
-        WriteToFile(true);
+        lock (writeSync) WriteToFile(true);
     }
     /// <summary>Append line to collection.</summary>
     public void Enqueue(string line) => queue.Enqueue(line);
-    private void OnTimer(object state) => WriteToFile(false);
+    private void OnTimer(object state) { lock (writeSync) WriteToFile(false); }
     private void WriteToFile(bool flush = false)
     {
         // While the directory does not exist, lines stay queued and nothing is written.
