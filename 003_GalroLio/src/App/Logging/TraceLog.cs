@@ -54,6 +54,7 @@ public class TraceLog
     [Conditional("MACDEBUG")]
     public void Trace(string format, params object[] arg)
     {
+        Trace(string.Format(format, arg));
     }
 
     /// <summary>Write information to the log</summary>
@@ -61,21 +62,21 @@ public class TraceLog
     [Conditional("MACDEBUG")]
     public void Trace(string format, object arg0)
     {
-        _ = new object[] { arg0 };
+        Trace(format, new object[] { arg0 });
     }
     /// <summary>Write information to the log</summary>
     [Conditional("DEBUG")]
     [Conditional("MACDEBUG")]
     public void Trace(string format, object arg0, object arg1)
     {
-        _ = new object[] { arg0, arg1 };
+        Trace(format, new object[] { arg0, arg1 });
     }
     /// <summary>Write information to the log</summary>
     [Conditional("DEBUG")]
     [Conditional("MACDEBUG")]
     public void Trace(string format, object arg0, object arg1, object arg2)
     {
-        _ = new object[] { arg0, arg1, arg2 };
+        Trace(format, new object[] { arg0, arg1, arg2 });
     }
     /// <summary>Write information to the log</summary>
     [Conditional("DEBUG")]
