@@ -17,9 +17,9 @@ namespace GalroLio.MacOsApi
             string nf = $"{Tag}.CheckCredentials";
             bool result = false;
 
-            IntPtr ptr1 = IntPtr.Zero;
-            IntPtr ptr2 = IntPtr.Zero;
-            IntPtr ptr3 = IntPtr.Zero;
+            IntPtr recordTypeRef = IntPtr.Zero;
+            IntPtr userNameRef = IntPtr.Zero;
+            IntPtr passwordRef = IntPtr.Zero;
             try
             {
                 IntPtr odSession = AppKit.ObjectiveCRt.objc_getClass("ODSession");
@@ -31,17 +31,17 @@ namespace GalroLio.MacOsApi
                 var node = AppKit.ObjectiveCRt.objc_getClass("ODNode");
                 ObjHelper.CheckReference(node, "ODNode returned zero");
 
-                var nodeWithSession = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr_UInt32_outIntPtr(node, GetSelector("nodeWithSession:type:error:"), defaultSession, 8705u, out nint errorRef);
+                var nodeWithSession = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr_UInt32_outIntPtr(node, GetSelector("nodeWithSession:type:error:"), defaultSession, (uint)OpenDirectory.ODNodeType.Authentication, out nint errorRef);
                 ObjHelper.CheckReference(nodeWithSession, "nodeWithSession returned zero");
 
                 // All three native strings are released in the finally block, including on the
                 // early-failure paths, so each one must start at zero.
-                ptr1 = CFStringHelper.CreateCfStringAscii("dsRecTypeStandard:Users");
-                ptr2 = CFStringHelper.CreateCfStringUnicode(userName); // username
-                ptr3 = CFStringHelper.CreateCfStringUnicode(password); // password
+                recordTypeRef = CFStringHelper.CreateCfStringAscii("dsRecTypeStandard:Users");
+                userNameRef = CFStringHelper.CreateCfStringUnicode(userName);
+                passwordRef = CFStringHelper.CreateCfStringUnicode(password);
 
                 var record = ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr_IntPtr_IntPtr_outIntPtr(nodeWithSession, GetSelector("recordWithRecordType:name:attributes:error:"),
-                    ptr1, ptr2, IntPtr.Zero, out errorRef);
+                    recordTypeRef, userNameRef, IntPtr.Zero, out errorRef);
                 // A missing record is not an error: the method logs it and returns false without
                 // trying the password.
                 if (record == IntPtr.Zero)
@@ -52,7 +52,7 @@ namespace GalroLio.MacOsApi
                 else
                 {
                     // check credentials
-                    result = ObjectiveCRt.objc_msgSend_retBool_IntPtr_outIntPtr(record, GetSelector("verifyPassword:error:"), ptr3, out errorRef);
+                    result = ObjectiveCRt.objc_msgSend_retBool_IntPtr_outIntPtr(record, GetSelector("verifyPassword:error:"), passwordRef, out errorRef);
                     // An error from verifyPassword is only logged. The result still holds whatever
                     // the call returned.
                     if (errorRef != IntPtr.Zero)
@@ -69,7 +69,7 @@ namespace GalroLio.MacOsApi
             }
             finally
             {
-                ObjHelper.Release([ptr1, ptr2, ptr3]);
+                ObjHelper.Release([recordTypeRef, userNameRef, passwordRef]);
             }
 
             return result;
