@@ -24,11 +24,11 @@ public class DrivesInfo : ObjCBase
         var fileManager = CoreFoundation.ObjectiveCRt.objc_msgSend_retIntPtr(fileManagerCls, GetSelector("defaultManager"));
         ObjHelper.CheckReference(fileManager, "defaultManager returned zero");
 
-        // Keys are passed as nil, so no resource values are prefetched. The options value 6 is
-        // passed through unchanged as a bit mask.
+        // Keys are passed as nil, so no resource values are prefetched. The options skip hidden
+        // volumes and ask for file reference URLs.
         var mountedVolumes = CoreFoundation.ObjectiveCRt.objc_msgSend_retIntPtr_IntPtr_UInt64(fileManager,
             GetSelector("mountedVolumeURLsIncludingResourceValuesForKeys:options:"), IntPtr.Zero,
-            6ul);
+            (ulong)(NSVolumeEnumerationOptions.SkipHiddenVolumes | NSVolumeEnumerationOptions.ProduceFileReferenceURLs));
         ObjHelper.CheckReference(mountedVolumes, "mountedVolumeURLs returned zero");
 
         // The returned NSArray is treated as a CFArray through toll-free bridging.
