@@ -17,7 +17,7 @@ public class SleepWakeNotifications
     /// </summary>
     public bool SleepModeEnabled;
 
-    public delegate void OnNotificationDelegate(IO.IOKitCommonMessage p0);
+    public delegate void OnNotificationDelegate(IO.IOKitCommonMessage message);
 
     private const string ClassName = "SleepWakeNotifications";
 
@@ -72,11 +72,11 @@ public class SleepWakeNotifications
                 return;
             }
             subscribed = true;
-            string text = "SleepWakeNotifications.Subscribe";
+            string nf = $"{ClassName}.Subscribe";
             callback = handler;
             powerCallback = OnPowerNotification;
             notifierBuffer = new PinnedPointer(4);
-            nint intPtr = IntPtr.Zero;
+            nint runLoopMode = IntPtr.Zero;
             try
             {
                 rootPort = IO.IORegisterForSystemPower(IntPtr.Zero, out notifyPort, powerCallback, notifierBuffer.Ptr);
@@ -84,21 +84,21 @@ public class SleepWakeNotifications
                 ObjHelper.CheckCondition(rootPort != 0, "IORegisterForSystemPower failed");
                 runLoopSource = IO.IONotificationPortGetRunLoopSource(notifyPort);
                 ObjHelper.CheckReference(runLoopSource, "IONotificationPortGetRunLoopSource failed");
-                intPtr = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
+                runLoopMode = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
                 // Notifications are delivered through the main run loop, so they arrive only while
                 // that loop runs.
-                CFRunLoop.CFRunLoopAddSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, intPtr);
+                CFRunLoop.CFRunLoopAddSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, runLoopMode);
                 sourceAdded = true;
             }
             catch (Exception ex)
             {
-                ExHelper.HandleError(text, ex);
+                ExHelper.HandleError(nf, ex);
             }
             finally
             {
                 // Releases the mode string created above in every case; nothing is released when
                 // creation did not happen.
-                ObjHelper.Release(intPtr);
+                ObjHelper.Release(runLoopMode);
             }
         }
     }
@@ -112,17 +112,17 @@ public class SleepWakeNotifications
     /// <param name="messageArgument">Argument provided by the operating system</param>
     private void OnPowerNotification(nint refCon, uint service, uint messageType, nint messageArgument)
     {
-        IO.IOKitCommonMessage iOKitCommonMessage = IO.ToIOKitCommonMessage(messageType);
+        IO.IOKitCommonMessage message = IO.ToIOKitCommonMessage(messageType);
         // SleepModeEnabled is reset to true before each sleep query so a handler must clear it again
         // each time to block sleep.
-        if (iOKitCommonMessage == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
+        if (message == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
         {
             SleepModeEnabled = true;
         }
         // The handler runs before the answer is sent, which lets it change SleepModeEnabled for this
         // query.
-        callback?.Invoke(iOKitCommonMessage);
-        if (iOKitCommonMessage == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
+        callback?.Invoke(message);
+        if (message == IO.IOKitCommonMessage.kIOMessageCanSystemSleep)
         {
             // Every CanSystemSleep query must be answered with allow or cancel, or the system
             // waits before sleeping.
@@ -132,23 +132,23 @@ public class SleepWakeNotifications
 
     private void OnSleepModeRequest(long notificationId)
     {
-        string text = "SleepWakeNotifications.OnSleepModeRequest";
-        Logger.Info(text + ": " + $"sleep mode enabled={SleepModeEnabled}");
-        IO.IOReturn iOReturn;
-        string text2;
+        string nf = $"{ClassName}.OnSleepModeRequest";
+        Logger.Info(nf + ": " + $"sleep mode enabled={SleepModeEnabled}");
+        IO.IOReturn ioReturn;
+        string answerCall;
         if (SleepModeEnabled)
         {
-            text2 = "IOAllowPowerChange";
-            iOReturn = IO.ToIOReturn(IO.IOAllowPowerChange(rootPort, notificationId));
+            answerCall = "IOAllowPowerChange";
+            ioReturn = IO.ToIOReturn(IO.IOAllowPowerChange(rootPort, notificationId));
         }
         else
         {
-            text2 = "IOCancelPowerChange";
-            iOReturn = IO.ToIOReturn(IO.IOCancelPowerChange(rootPort, notificationId));
+            answerCall = "IOCancelPowerChange";
+            ioReturn = IO.ToIOReturn(IO.IOCancelPowerChange(rootPort, notificationId));
         }
-        if (iOReturn != IO.IOReturn.Success)
+        if (ioReturn != IO.IOReturn.Success)
         {
-            ExHelper.HandleWarning(text, $"{text2} error {iOReturn}");
+            ExHelper.HandleWarning(nf, $"{answerCall} error {ioReturn}");
         }
     }
 
@@ -164,56 +164,56 @@ public class SleepWakeNotifications
                 return;
             }
             subscribed = false;
-            string text = "SleepWakeNotifications.Unsubscribe";
+            string nf = $"{ClassName}.Unsubscribe";
             if (runLoopSource != IntPtr.Zero)
             {
-                nint intPtr = IntPtr.Zero;
+                nint runLoopMode = IntPtr.Zero;
                 // Only a source that was actually added is removed; a failed Subscribe may have a
                 // source that never reached the run loop.
                 if (sourceAdded)
                 {
                     try
                     {
-                        intPtr = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
-                        CFRunLoop.CFRunLoopRemoveSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, intPtr);
+                        runLoopMode = CFStringHelper.CreateCfStringAscii("kCFRunLoopDefaultMode");
+                        CFRunLoop.CFRunLoopRemoveSource(CFRunLoop.CFRunLoopGetMain(), runLoopSource, runLoopMode);
                     }
                     catch (Exception ex)
                     {
-                        ExHelper.HandleWarning(text + ".1", ex);
+                        ExHelper.HandleWarning(nf + ".1", ex);
                     }
                     sourceAdded = false;
                 }
                 // Releases the mode string; a zero handle is skipped.
-                ObjHelper.Release([intPtr]);
+                ObjHelper.Release([runLoopMode]);
                 runLoopSource = IntPtr.Zero;
             }
             // Each teardown step has its own try so one failure does not stop the rest from being
             // released.
             try
             {
-                IO.IOReturn iOReturn = IO.ToIOReturn(IO.IODeregisterForSystemPower(notifierBuffer.Ptr));
-                ObjHelper.CheckCondition(iOReturn == IO.IOReturn.Success, $"IODeregisterForSystemPower error {iOReturn}");
+                IO.IOReturn ioReturn = IO.ToIOReturn(IO.IODeregisterForSystemPower(notifierBuffer.Ptr));
+                ObjHelper.CheckCondition(ioReturn == IO.IOReturn.Success, $"IODeregisterForSystemPower error {ioReturn}");
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                ExHelper.HandleWarning(text + ".2", ex2);
+                ExHelper.HandleWarning(nf + ".2", ex);
             }
             try
             {
-                int num = IO.IOServiceClose(rootPort);
-                ObjHelper.CheckCondition(num == 0, $"IOServiceClose error {num}");
+                int closeResult = IO.IOServiceClose(rootPort);
+                ObjHelper.CheckCondition(closeResult == 0, $"IOServiceClose error {closeResult}");
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                ExHelper.HandleWarning(text + ".3", ex3);
+                ExHelper.HandleWarning(nf + ".3", ex);
             }
             try
             {
                 IO.IONotificationPortDestroy(notifyPort);
             }
-            catch (Exception ex4)
+            catch (Exception ex)
             {
-                ExHelper.HandleWarning(text + ".4", ex4);
+                ExHelper.HandleWarning(nf + ".4", ex);
             }
             // The buffer is disposed last because deregistration above reads the notifier from it.
             if (notifierBuffer != null)
