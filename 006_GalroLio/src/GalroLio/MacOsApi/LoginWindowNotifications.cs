@@ -46,7 +46,7 @@ public class LoginWindowNotifications
         ScreenUnlocked
     }
 
-    public delegate void OnNotificationDelegate(Type p0, Status p1);
+    public delegate void OnNotificationDelegate(Type type, Status status);
 
     private const string ClassName = "LoginWindowNotifications";
 
@@ -91,10 +91,10 @@ public class LoginWindowNotifications
             try
             {
                 items = new List<DarwinNotificationObserver>(EventNames.Count);
-                for (int d = 0; d < EventNames.Count; d++)
+                for (int i = 0; i < EventNames.Count; i++)
                 {
                     items.Add(new DarwinNotificationObserver());
-                    items[d].Register(EventNames[d], itemCallback);
+                    items[i].Register(EventNames[i], itemCallback);
                 }
             }
             catch (Exception ex)
@@ -112,12 +112,12 @@ public class LoginWindowNotifications
         {
             RawLoginEvent eventType = RawLoginEvent.NoEvent;
             // An unregistered name is logged as an error and no handler is called.
-            int num = EventNames.IndexOf(name);
-            if (num < 0)
+            int eventIndex = EventNames.IndexOf(name);
+            if (eventIndex < 0)
             {
                 throw new MacOsApiException("Unknown event: " + name);
             }
-            eventType = (RawLoginEvent)num;
+            eventType = (RawLoginEvent)eventIndex;
             Status status = ToStatus(eventType);
             Type type;
             switch (status)
@@ -153,9 +153,9 @@ public class LoginWindowNotifications
         }
     }
 
-    private Type ToType(RawLoginEvent c)
+    private Type ToType(RawLoginEvent rawEvent)
     {
-        return c switch
+        return rawEvent switch
         {
             RawLoginEvent.ShutdownInitiated => Type.SHUTDOWN_INITIATED, 
             RawLoginEvent.RestartInitiated => Type.RESTART_INITIATED, 
@@ -166,9 +166,9 @@ public class LoginWindowNotifications
         };
     }
 
-    private Status ToStatus(RawLoginEvent c)
+    private Status ToStatus(RawLoginEvent rawEvent)
     {
-        switch (c)
+        switch (rawEvent)
         {
         case RawLoginEvent.ShutdownInitiated:
         case RawLoginEvent.RestartInitiated:
@@ -202,9 +202,9 @@ public class LoginWindowNotifications
             {
                 if (items != null)
                 {
-                    for (int num = 0; num < items.Count; num++)
+                    for (int i = 0; i < items.Count; i++)
                     {
-                        items[num]?.Unregister();
+                        items[i]?.Unregister();
                     }
                     items.Clear();
                 }
