@@ -129,12 +129,12 @@ namespace GalroLio.MacOsApi
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("ReSharper", "UnusedMember.Global")]
-        public bool SolidColorExists(string v)
+        public bool SolidColorExists(string colorName)
         {
-            return !string.IsNullOrEmpty(GetSolidColorPath(v));
+            return !string.IsNullOrEmpty(GetSolidColorPath(colorName));
         }
 
-        private string GetSolidColorPath(string v)
+        private string GetSolidColorPath(string colorName)
         {
             string nf = $"{Tag}.GetSolidColor";
             try
@@ -143,11 +143,11 @@ namespace GalroLio.MacOsApi
                 string solidColorsDir = "/System/Library/Desktop Pictures/Solid Colors";
                 ObjHelper.CheckCondition(Directory.Exists(solidColorsDir), "Solid colors directory not found");
 
-                // The name becomes "<v>.png". Example: "Black" maps to Solid Colors/Black.png.
-                string fn = Path.Combine(solidColorsDir, v + ".png");
+                // The name becomes "<colorName>.png". Example: "Black" maps to Solid Colors/Black.png.
+                string fn = Path.Combine(solidColorsDir, colorName + ".png");
                 if (!File.Exists(fn))
                 {
-                    ExHelper.HandleWarning(nf, $"color file for '{v}' not found");
+                    ExHelper.HandleWarning(nf, $"color file for '{colorName}' not found");
                     fn = null;
                 }
 
@@ -161,12 +161,12 @@ namespace GalroLio.MacOsApi
         }
 
 
-        public bool SetSolidColor(string v)
+        public bool SetSolidColor(string colorName)
         {
             string nf = $"{Tag}.SetSolidColor";
             if (!_initialized) return false;
 
-            var fn = GetSolidColorPath(v);
+            var fn = GetSolidColorPath(colorName);
             if (string.IsNullOrEmpty(fn)) return false;
 
             try
