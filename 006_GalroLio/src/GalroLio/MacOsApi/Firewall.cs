@@ -11,9 +11,9 @@ public class Firewall
     {
         // The app must be added before it is unblocked; both outputs are returned, joined by a
         // newline.
-        var data = _terminalCommand.Run("--add \"" + path + "\"", true, true);
-        var data2 = _terminalCommand.Run("--unblockapp \"" + path + "\"", true, true);
-        return data + "\n" + data2;
+        var addOutput = _terminalCommand.Run("--add \"" + path + "\"", true, true);
+        var unblockOutput = _terminalCommand.Run("--unblockapp \"" + path + "\"", true, true);
+        return addOutput + "\n" + unblockOutput;
     }
 
     public static string RemoveApplication(string path)
