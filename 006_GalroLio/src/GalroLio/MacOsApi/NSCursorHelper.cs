@@ -61,7 +61,7 @@ namespace GalroLio.MacOsApi
         /// <summary>
         /// Passed as the file type to representationUsingType:properties: to request PNG encoding.
         /// </summary>
-        private const uint PngFileType = 4;
+        private const uint PngFileType = (uint)AppKit.NSBitmapImageFileType.PNG;
 
         private static IntPtr _nsCursor = IntPtr.Zero;
         private static IntPtr _nsBitmapImageRep = IntPtr.Zero;
