@@ -8,17 +8,17 @@ namespace SingleInstance;
 
 public class InstanceGuard
 {
-    private static readonly IMutexFactory _inh;
+    private static readonly IMutexFactory _instance;
     
-    public static IMutexFactory Instance => _inh;
+    public static IMutexFactory Instance => _instance;
     
     static InstanceGuard()
     {
         // Chosen once at type initialization.
         if (OperatingSystem.IsWindows())
-            _inh = new WindowsMutexFactory();
+            _instance = new WindowsMutexFactory();
         else
-            _inh = new CrossPlatformMutexFactory();
+            _instance = new CrossPlatformMutexFactory();
     }
     
     public static string CreateGlobalName(string name)
