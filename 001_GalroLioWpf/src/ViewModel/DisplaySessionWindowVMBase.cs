@@ -740,10 +740,10 @@ namespace GalroLio.Wpf.ViewModel
             }
 
             var mousePoint = e.GetPosition(OwnerWindow);
-            Point point2 = toolBar.TranslatePoint(new Point(0, 0), OwnerWindow);
+            Point toolBarOrigin = toolBar.TranslatePoint(new Point(0, 0), OwnerWindow);
 
-            var left = point2.X;
-            var right = point2.Y;
+            var left = toolBarOrigin.X;
+            var top = toolBarOrigin.Y;
             double width;
             double height;
 
@@ -758,7 +758,7 @@ namespace GalroLio.Wpf.ViewModel
                 height = toolbox.ActualHeight;
             }
 
-            var rectangle = new Rect(left, right, width, height);
+            var rectangle = new Rect(left, top, width, height);
             return rectangle.Contains(mousePoint);
         }
 
