@@ -633,7 +633,7 @@ namespace GalroLio.Wpf.ViewModel
 
             try
             {
-                closeCommand = msg == 0x112 && (int)wParam == 0xF060;
+                closeCommand = msg == WinApiCommon.WmSysCommand && (int)wParam == WinApiCommon.ScClose;
 
             }
             catch (Exception e)
