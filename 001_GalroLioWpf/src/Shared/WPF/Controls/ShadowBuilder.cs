@@ -188,13 +188,13 @@ public class ShadowBuilder
 
     private void ShadowLoaded(object sender, EventArgs e)
     {
-        var iWnd = new WindowInteropHelper(sender as Window);
-        // -20 selects the extended window style; 0x80 and 0x2000 are ORed into it before it is
+        var windowHelper = new WindowInteropHelper(sender as Window);
+        // WS_EX_TOOLWINDOW and WS_EX_RTLREADING are ORed into the extended window style before it is
         // written back.
-        var val = (int)Helper.NativeWin.GetWindowLong(iWnd.Handle, -20);
-        val |= 0x80;
-        val |= 0x2000;
-        Helper.NativeWin.SetWindowLong(iWnd.Handle, -20, val);
+        var exStyle = (int)Helper.NativeWin.GetWindowLong(windowHelper.Handle, (int)Helper.NativeWin.GetWindowLongFields.GWL_EXSTYLE);
+        exStyle |= (int)Helper.NativeWin.ExtendedWindowStyles.WS_EX_TOOLWINDOW;
+        exStyle |= (int)Helper.NativeWin.ExtendedWindowStyles.WS_EX_RTLREADING;
+        Helper.NativeWin.SetWindowLong(windowHelper.Handle, (int)Helper.NativeWin.GetWindowLongFields.GWL_EXSTYLE, exStyle);
         // Kept hidden until the owner's next layout pass shows it at the right place.
         _wndShadow.Visibility = Visibility.Collapsed;
         _wndShadow.IsAfterShadowShow = true;
