@@ -54,23 +54,23 @@ namespace TorbeRo.Shared.WPF.Controls
 			// parts.
 			if (timeControl != null)
 			{
-				(timeControl).hour.Visibility = Visibility.Collapsed;
-				(timeControl).min.Visibility = Visibility.Collapsed;
-				(timeControl).sec.Visibility = Visibility.Collapsed;
-				(timeControl).sep1.Visibility = Visibility.Collapsed;
-				(timeControl).sep2.Visibility = Visibility.Collapsed;
+				timeControl.hour.Visibility = Visibility.Collapsed;
+				timeControl.min.Visibility = Visibility.Collapsed;
+				timeControl.sec.Visibility = Visibility.Collapsed;
+				timeControl.sep1.Visibility = Visibility.Collapsed;
+				timeControl.sep2.Visibility = Visibility.Collapsed;
 				switch (typeStyle)
 				{
-					case TypeStyle.All: (timeControl).hour.Visibility = Visibility.Visible; (timeControl).min.Visibility = Visibility.Visible; (timeControl).sec.Visibility = Visibility.Visible; (timeControl).sep1.Visibility = Visibility.Visible; (timeControl).sep2.Visibility = Visibility.Visible; break;
+					case TypeStyle.All: timeControl.hour.Visibility = Visibility.Visible; timeControl.min.Visibility = Visibility.Visible; timeControl.sec.Visibility = Visibility.Visible; timeControl.sep1.Visibility = Visibility.Visible; timeControl.sep2.Visibility = Visibility.Visible; break;
 					// Separator columns have MinWidth 6 in the layout, so MinWidth is zeroed too
 					// or hidden separators would still take space. _lastFocusTime points at the
 					// only visible part so the buttons step it.
-					case TypeStyle.OnlyHours: (timeControl).cold_hour.Width = new(1.0, GridUnitType.Star); (timeControl).cold_min.Width = new(0.0); (timeControl).cold_sep1.Width = new(0.0); (timeControl).cold_sep2.Width = new(0.0); (timeControl).cold_sep1.MinWidth = 0.0; (timeControl).cold_sep2.MinWidth = 0.0; (timeControl).cold_sec.Width = new(0.0); (timeControl).hour.Visibility = Visibility.Visible; (timeControl)._lastFocusTime = TimeTypes.TypeFocus.Hours; break;
-					case TypeStyle.OnlyMinutes: (timeControl).cold_hour.Width = new(0.0); (timeControl).cold_min.Width = new(1.0, GridUnitType.Star); (timeControl).cold_sep1.Width = new(0.0); (timeControl).cold_sep2.Width = new(0.0); (timeControl).cold_sep1.MinWidth = 0.0; (timeControl).cold_sep2.MinWidth = 0.0; (timeControl).cold_sec.Width = new(0.0); (timeControl).min.Visibility = Visibility.Visible; (timeControl)._lastFocusTime = TimeTypes.TypeFocus.Minutes; break;
-					case TypeStyle.OnlySeconds: (timeControl).cold_hour.Width = new(0.0); (timeControl).cold_min.Width = new(0.0); (timeControl).cold_sec.Width = new(1.0, GridUnitType.Star); (timeControl).cold_sep1.Width = new(0.0); (timeControl).cold_sep2.Width = new(0.0); (timeControl).cold_sep1.MinWidth = 0.0; (timeControl).cold_sep2.MinWidth = 0.0; (timeControl).sec.Visibility = Visibility.Visible; (timeControl)._lastFocusTime = TimeTypes.TypeFocus.Second; break;
+					case TypeStyle.OnlyHours: timeControl.cold_hour.Width = new(1.0, GridUnitType.Star); timeControl.cold_min.Width = new(0.0); timeControl.cold_sep1.Width = new(0.0); timeControl.cold_sep2.Width = new(0.0); timeControl.cold_sep1.MinWidth = 0.0; timeControl.cold_sep2.MinWidth = 0.0; timeControl.cold_sec.Width = new(0.0); timeControl.hour.Visibility = Visibility.Visible; timeControl._lastFocusTime = TimeTypes.TypeFocus.Hours; break;
+					case TypeStyle.OnlyMinutes: timeControl.cold_hour.Width = new(0.0); timeControl.cold_min.Width = new(1.0, GridUnitType.Star); timeControl.cold_sep1.Width = new(0.0); timeControl.cold_sep2.Width = new(0.0); timeControl.cold_sep1.MinWidth = 0.0; timeControl.cold_sep2.MinWidth = 0.0; timeControl.cold_sec.Width = new(0.0); timeControl.min.Visibility = Visibility.Visible; timeControl._lastFocusTime = TimeTypes.TypeFocus.Minutes; break;
+					case TypeStyle.OnlySeconds: timeControl.cold_hour.Width = new(0.0); timeControl.cold_min.Width = new(0.0); timeControl.cold_sec.Width = new(1.0, GridUnitType.Star); timeControl.cold_sep1.Width = new(0.0); timeControl.cold_sep2.Width = new(0.0); timeControl.cold_sep1.MinWidth = 0.0; timeControl.cold_sep2.MinWidth = 0.0; timeControl.sec.Visibility = Visibility.Visible; timeControl._lastFocusTime = TimeTypes.TypeFocus.Second; break;
 					// This style keeps the first separator and zeroes only the second separator
 					// and the seconds column.
-					case TypeStyle.HoursAndMinutes: (timeControl).cold_hour.Width = new(1.0, GridUnitType.Star); (timeControl).cold_min.Width = new(1.0, GridUnitType.Star); (timeControl).cold_sep2.Width = new(0.0); (timeControl).cold_sep2.MinWidth = 0.0; (timeControl).cold_sec.Width = new(0.0); (timeControl).hour.Visibility = Visibility.Visible; (timeControl).min.Visibility = Visibility.Visible; (timeControl).sep1.Visibility = Visibility.Visible; (timeControl)._lastFocusTime = TimeTypes.TypeFocus.Hours; break;
+					case TypeStyle.HoursAndMinutes: timeControl.cold_hour.Width = new(1.0, GridUnitType.Star); timeControl.cold_min.Width = new(1.0, GridUnitType.Star); timeControl.cold_sep2.Width = new(0.0); timeControl.cold_sep2.MinWidth = 0.0; timeControl.cold_sec.Width = new(0.0); timeControl.hour.Visibility = Visibility.Visible; timeControl.min.Visibility = Visibility.Visible; timeControl.sep1.Visibility = Visibility.Visible; timeControl._lastFocusTime = TimeTypes.TypeFocus.Hours; break;
 				}
 			}
 		}
@@ -95,12 +95,12 @@ namespace TorbeRo.Shared.WPF.Controls
 		/// Only the time of day is used. Reading gives DateTime.MinValue plus the parts, and
 		/// writing ignores the date.
 		/// </summary>
-		public DateTime ValueDT { get => DateTime.MinValue.Add(new TimeSpan(Hours, Minutes, Seconds)); set { DateTime DT = value; Hours = DT.Hour; Minutes = DT.Minute; Seconds = DT.Second; OnPropertyChanged(nameof(ValueDT)); } }
+		public DateTime ValueDT { get => DateTime.MinValue.Add(new TimeSpan(Hours, Minutes, Seconds)); set { DateTime time = value; Hours = time.Hour; Minutes = time.Minute; Seconds = time.Second; OnPropertyChanged(nameof(ValueDT)); } }
 
 		/// <summary>
 		/// Exceptions from SetValue are written to the console and not rethrown.
 		/// </summary>
-		public TimeSpan Value { get => (TimeSpan)GetValue(ValueProperty); set { try { SetValue(ValueProperty, value); } catch(Exception E) { Console.WriteLine(E); } } }
+		public TimeSpan Value { get => (TimeSpan)GetValue(ValueProperty); set { try { SetValue(ValueProperty, value); } catch(Exception ex) { Console.WriteLine(ex); } } }
 
 		private static void OnValueChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
 		{
@@ -108,22 +108,22 @@ namespace TorbeRo.Shared.WPF.Controls
 			{
 				// Whole days are folded into hours, so 1.02:30:00 gives 26 hours before clamping
 				// to HourMaximum. Negative parts fall to TimeMinimum.
-				int Val = ((TimeSpan)e.NewValue).Days;
-				int num = ((TimeSpan)e.NewValue).Hours + (Val * 24);
-				if (num > timeControl.HourMaximum) num = timeControl.HourMaximum;
-				if (num < timeControl.TimeMinimum) num = timeControl.TimeMinimum;
-				int num2 = ((TimeSpan)e.NewValue).Minutes;
-				if (num2 > timeControl.TimeMaximum) num2 = timeControl.TimeMaximum;
-				if (num2 < timeControl.TimeMinimum) num2 = timeControl.TimeMinimum;
-				int num3 = ((TimeSpan)e.NewValue).Seconds;
-				if (num3 > timeControl.TimeMaximum) num3 = timeControl.TimeMaximum;
-				if (num3 < timeControl.TimeMinimum) num3 = timeControl.TimeMinimum;
+				int days = ((TimeSpan)e.NewValue).Days;
+				int hours = ((TimeSpan)e.NewValue).Hours + (days * 24);
+				if (hours > timeControl.HourMaximum) hours = timeControl.HourMaximum;
+				if (hours < timeControl.TimeMinimum) hours = timeControl.TimeMinimum;
+				int minutes = ((TimeSpan)e.NewValue).Minutes;
+				if (minutes > timeControl.TimeMaximum) minutes = timeControl.TimeMaximum;
+				if (minutes < timeControl.TimeMinimum) minutes = timeControl.TimeMinimum;
+				int seconds = ((TimeSpan)e.NewValue).Seconds;
+				if (seconds > timeControl.TimeMaximum) seconds = timeControl.TimeMaximum;
+				if (seconds < timeControl.TimeMinimum) seconds = timeControl.TimeMinimum;
 				// The flag is static, so every TimeControl shares it. While it is set,
 				// OnTimeChanged does not rebuild Value from the parts being written here.
 				_isUpdatedValue = true;
-				if (timeControl.Hours != num) timeControl.Hours = num;
-				if (timeControl.Minutes != num2) timeControl.Minutes = num2;
-				if (timeControl.Seconds != num3) timeControl.Seconds = num3;
+				if (timeControl.Hours != hours) timeControl.Hours = hours;
+				if (timeControl.Minutes != minutes) timeControl.Minutes = minutes;
+				if (timeControl.Seconds != seconds) timeControl.Seconds = seconds;
 				_isUpdatedValue = false;
 			}
 		}
@@ -151,8 +151,8 @@ namespace TorbeRo.Shared.WPF.Controls
 				// property keeps its old value.
 				if (!ValidateHour(value))
 				{
-					int value2 = (int)GetValue(HoursProperty);
-					SetValue(HoursProperty, value2);
+					int currentValue = (int)GetValue(HoursProperty);
+					SetValue(HoursProperty, currentValue);
 					return;
 				}
 				SetValue(HoursProperty, value);
@@ -166,8 +166,8 @@ namespace TorbeRo.Shared.WPF.Controls
 			{
 				if (!ValidateTime(value))
 				{
-					int value2 = (int)GetValue(MinutesProperty);
-					SetValue(MinutesProperty, value2);
+					int currentValue = (int)GetValue(MinutesProperty);
+					SetValue(MinutesProperty, currentValue);
 					return;
 				}
 				SetValue(MinutesProperty, value);
@@ -181,8 +181,8 @@ namespace TorbeRo.Shared.WPF.Controls
 			{
 				if (!ValidateTime(value))
 				{
-					int value2 = (int)GetValue(SecondsProperty);
-					SetValue(SecondsProperty, value2);
+					int currentValue = (int)GetValue(SecondsProperty);
+					SetValue(SecondsProperty, currentValue);
 					return;
 				}
 				SetValue(SecondsProperty, value);
@@ -208,9 +208,9 @@ namespace TorbeRo.Shared.WPF.Controls
 				// hour is added only while Hours is below 24.
 				if (timeControl != null && timeControl.Minutes >= 60)
 				{
-					int num = timeControl.Minutes / 60;
-					timeControl.Minutes -= num * 60;
-					if (timeControl.Hours < 24) timeControl.Hours += num;
+					int carriedHours = timeControl.Minutes / 60;
+					timeControl.Minutes -= carriedHours * 60;
+					if (timeControl.Hours < 24) timeControl.Hours += carriedHours;
 				}
 			}
 			if (e.Property.Name == "Seconds")
@@ -241,21 +241,21 @@ namespace TorbeRo.Shared.WPF.Controls
 		/// Steps past TimeMinimum or the maximums are rejected by the property setters, so the
 		/// value stops at the ends.
 		/// </summary>
-		private void MoveTime(TimeTypes.TypeFocus NameTime = TimeTypes.TypeFocus.Hours, bool IsDown = false)
+		private void MoveTime(TimeTypes.TypeFocus part = TimeTypes.TypeFocus.Hours, bool isDown = false)
 		{
-			switch (NameTime)
+			switch (part)
 			{
 				case TimeTypes.TypeFocus.Second:
-					if (!IsDown) Seconds++;
-					if (IsDown) Seconds--;
+					if (!isDown) Seconds++;
+					if (isDown) Seconds--;
 					break;
 				case TimeTypes.TypeFocus.Minutes:
-					if (!IsDown) Minutes++;
-					if (IsDown) Minutes--;
+					if (!isDown) Minutes++;
+					if (isDown) Minutes--;
 					break;
 				case TimeTypes.TypeFocus.Hours:
-					if (!IsDown) Hours++;
-					if (IsDown) Hours--;
+					if (!isDown) Hours++;
+					if (isDown) Hours--;
 					break;
 				default: return;
 			}
@@ -263,7 +263,7 @@ namespace TorbeRo.Shared.WPF.Controls
 
 		private void BtnUp_Click(object sender, RoutedEventArgs e) { MoveTime(_lastFocusTime); }
 
-		private void BtnDown_Click(object sender, RoutedEventArgs e) { MoveTime(_lastFocusTime, IsDown: true); }
+		private void BtnDown_Click(object sender, RoutedEventArgs e) { MoveTime(_lastFocusTime, isDown: true); }
 
 		private void Hour_GotFocus(object sender, RoutedEventArgs e)
 		{
@@ -291,11 +291,11 @@ namespace TorbeRo.Shared.WPF.Controls
 
 		private void Tb_PreviewKeyDown(object sender, KeyEventArgs args)
 		{
-			bool IsDown = false;
-			if (args.Key == Key.Down) IsDown = true;
+			bool isDown = false;
+			if (args.Key == Key.Down) isDown = true;
 			if (args.Key is Key.Down or Key.Up)
 			{
-				if (((TextBox)sender).Tag is TimeTypes.TypeFocus t) MoveTime(t, IsDown);
+				if (((TextBox)sender).Tag is TimeTypes.TypeFocus t) MoveTime(t, isDown);
 			}
 		}
 
