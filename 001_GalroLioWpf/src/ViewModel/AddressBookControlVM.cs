@@ -284,11 +284,11 @@ namespace GalroLio.Wpf.ViewModel
             
                 if (!result && withMessage)
                 {
-                    // The non-Pro message also receives the fixed number 25 as a second format
+                    // The non-Pro message also receives the Pro limit as a second format
                     // argument.
                     string message = RaLicense.Instance.IsProMode 
                             ? string.Format(Resources.strMaximumAvailableContacts_Pro, _maxItems) 
-                            : string.Format(Resources.strMaximumAvailableContacts, _maxItems, 25);
+                            : string.Format(Resources.strMaximumAvailableContacts, _maxItems, RaLicensedConfig.ProAddressBookMaxItems);
 
                     ShowMessageBox(new MessageBoxParameters{Caption = Title, 
                                                                   MessageText = message, MessageBoxButton = MessageBoxButton.OK, 
