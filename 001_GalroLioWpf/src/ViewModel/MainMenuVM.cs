@@ -601,8 +601,8 @@ namespace GalroLio.Wpf.ViewModel
 
             // PointToScreen gives device pixels, so dividing by the scale factors converts to the
             // units used for the window rectangle. For example, at a 1.5 scale X=1500 becomes
-            // 1000. The 210×70 size matches iconWidth and iconHeight above.
-            Rectangle desiredLocation = new Rectangle((int)(notifyLocation.X/BaseDialog.ScaleFactorX), (int) (notifyLocation.Y/BaseDialog.ScaleFactorY), 210, 70);
+            // 1000.
+            Rectangle desiredLocation = new Rectangle((int)(notifyLocation.X/BaseDialog.ScaleFactorX), (int) (notifyLocation.Y/BaseDialog.ScaleFactorY), (int)iconWidth, (int)iconHeight);
             WindowPosition.FitRectangle(ref desiredLocation, controlWindow.ResizeMode);
             WindowPosition.Set(controlWindow, desiredLocation);
 
