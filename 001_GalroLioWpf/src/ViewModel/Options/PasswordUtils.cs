@@ -32,15 +32,15 @@ namespace GalroLio.Wpf.ViewModel.Options
                     password = obj == null ? null : obj.ToString();
                 }
 
-                bool flag = false;
+                bool withCheckSet = false;
                 if (withCheck != null)
                 {
-                    // Text that is not "true" or "false" fails to parse and leaves flag false, so
+                    // Text that is not "true" or "false" fails to parse and leaves withCheckSet false, so
                     // the dialog opens.
-                    Boolean.TryParse(withCheck.ToString(), out flag);
+                    Boolean.TryParse(withCheck.ToString(), out withCheckSet);
                 }
 
-                if (flag && !String.IsNullOrEmpty(password))
+                if (withCheckSet && !String.IsNullOrEmpty(password))
                     return;
 
                 var editVm = new CreatePasswordVM(password, passwordMaxLength);
