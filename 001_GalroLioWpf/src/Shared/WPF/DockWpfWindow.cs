@@ -34,10 +34,10 @@ namespace GalroLio.Wpf.Shared.WPF {
         public Rectangle Bounds {
             get {
                 try {
-                    var windowW = FromRelativeToDevice(_wpfWindow.ActualWidth, _wpfWindow.ActualHeight, _wpfWindow);
+                    var windowSize = FromRelativeToDevice(_wpfWindow.ActualWidth, _wpfWindow.ActualHeight, _wpfWindow);
                     Point origin = GetWindowOrigin();
                     Point leftTop = PointToScreen(origin);
-                    Point botRight = PointToScreen(origin + new Size(Convert.ToInt32(windowW.X), Convert.ToInt32(windowW.Y)));
+                    Point botRight = PointToScreen(origin + new Size(Convert.ToInt32(windowSize.X), Convert.ToInt32(windowSize.Y)));
                     botRight.Offset(-leftTop.X, -leftTop.Y);
                     return new Rectangle(leftTop.X, leftTop.Y, botRight.X, botRight.Y);
                 } catch (Exception e) {
@@ -47,7 +47,7 @@ namespace GalroLio.Wpf.Shared.WPF {
             }
             set {
                 try {
-                    var windowW = FromDeviceToRelative(value.Width, value.Height, _wpfWindow);
+                    var windowSize = FromDeviceToRelative(value.Width, value.Height, _wpfWindow);
                     Point origin = GetWindowOrigin();
                     // Moves the window by the difference between the requested screen position and
                     // its current client origin, computed through PointFromScreen, rather than
@@ -57,11 +57,11 @@ namespace GalroLio.Wpf.Shared.WPF {
                     _wpfWindow.Left += pos.X;
                     _wpfWindow.Top += pos.Y;
                     // Negative sizes after conversion are ignored so the current size is kept.
-                    if (windowW.X >= 0) {
-                        _wpfWindow.Width = windowW.X;
+                    if (windowSize.X >= 0) {
+                        _wpfWindow.Width = windowSize.X;
                     }
-                    if (windowW.Y >= 0) {
-                        _wpfWindow.Height = windowW.Y;
+                    if (windowSize.Y >= 0) {
+                        _wpfWindow.Height = windowSize.Y;
                     }
                 } catch (Exception e) {
                     Logger.Error("Erron on DockWpfWindow set Bounds", e);
