@@ -159,14 +159,14 @@ namespace GalroLio.MacOsApi
 
         /// <summary>
         /// Asks for every display mode, including low-resolution duplicates, through the
-        /// kCGDisplayShowDuplicateLowResolutionModes option. Returns zero on failure, and the caller must release the
+        /// kCGDisplayResolution option. Returns zero on failure, and the caller must release the
         /// result.
         /// </summary>
         private static IntPtr GetAllDisplayModes(uint displayId)
         {
             var clsName = $"{ClsName}.GetAllDisplayModes";
 
-            var allDisplayModePropertyKey = CFStringHelper.CreateCfStringAscii( "kCGDisplayShowDuplicateLowResolutionModes" );
+            var allDisplayModePropertyKey = CFStringHelper.CreateCfStringAscii( "kCGDisplayResolution" );
             var allDisplayModePropertyValue = ConnectHelperObjC.GetCFBooleanRef( true );
 
             var cfKeys = new[] { allDisplayModePropertyKey };
