@@ -216,6 +216,9 @@ namespace DataSending
                     {
                         return;
                     }
+                    // Lowered under the lock and before the steps below, so it is lowered even when
+                    // stopping throws, and a start that takes the lock next keeps its own flag.
+                    threadStarted = false;
                     // A file-transfer drop keeps the display state, black screen and input lock in
                     // place so the session can be reopened with them.
                     if (!dropFileTransfer)
@@ -241,9 +244,6 @@ namespace DataSending
             {
                 SessionLog.Error($"{Tag}.StopScreenOperations", StopScreenOperationsException);
             }
-            // Reset outside the lock and after the catch, so the flag is lowered even when
-            // stopping throws.
-            threadStarted = false;
         }
         
         private void StartThreads(bool dropFileTransfer)

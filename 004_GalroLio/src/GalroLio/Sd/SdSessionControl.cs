@@ -225,6 +225,8 @@ public class SdSessionControl : ActiveQueueProcessor<ControllingEvent>, ISdDataP
 				{
 					return;
 				}
+				// Cleared under the lock, so a start that takes the lock next keeps its own flag.
+				_started = false;
 				if (!restartContext)
 				{
 					_systemScreenConfig.Restore(false);
@@ -247,7 +249,6 @@ public class SdSessionControl : ActiveQueueProcessor<ControllingEvent>, ISdDataP
 		{
 			Logger.Error("SdSessionControl.StopScreenOperations", e);
 		}
-		_started = false;
 	}
 
 	/// <summary>
