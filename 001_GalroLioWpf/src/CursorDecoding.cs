@@ -213,7 +213,8 @@ namespace GalroLio.Wpf
             var iconInfo = new WinApiGraphics.IconInfo();
 
 #pragma warning disable CA1416 // This call site is reachable on all platforms. 'Drawing.Bitmap.GetHicon()' is unsupported on: 'maccatalyst', 'macos'
-            WinApiGraphics.GetIconInfo(bitmap.GetHicon(), out iconInfo);
+            IntPtr iconHandle = bitmap.GetHicon();
+            WinApiGraphics.GetIconInfo(iconHandle, out iconInfo);
 #pragma warning restore CA1416 // excluding macos which at this destinaton won't be called
 
             iconInfo.XHotspot = hotSpot.X;
@@ -223,6 +224,10 @@ namespace GalroLio.Wpf
             iconInfo.FIcon = false;
 
             IntPtr ptr = WinApiGraphics.CreateIconIndirect(ref iconInfo);
+            // The cursor holds its own copies, so the icon and the bitmaps GetIconInfo made go now.
+            DestroyIcon(iconHandle);
+            DeleteObject(iconInfo.HbmMask);
+            DeleteObject(iconInfo.HbmColor);
             SafeFileHandle handle = new(ptr, false);
             // The handle is kept for the lifetime of this instance and disposed in Dispose.
             _cursorHandlers.Add(handle);
@@ -274,6 +279,14 @@ namespace GalroLio.Wpf
         [DllImport("user32.dll", SetLastError = true)]
         [return: MarshalAs(UnmanagedType.Bool)]
         private static extern bool DestroyCursor(IntPtr hCursor);
+
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         public void Dispose()
         {

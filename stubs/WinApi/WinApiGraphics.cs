@@ -1,10 +1,10 @@
 // Stand-in for the app's GDI wrappers in GalroLio.WinApi (WinApiGraphics: GetIconInfo and
-// CreateIconIndirect; WinScreenSnapshot, the GDI screen capture of a monitor), which are not in
-// the sources. System.Drawing does the same work: the cursor keeps the icon's own hot spot (a
-// Win32 cursor can't be built here), and the snapshot copies the monitor's rectangle from the
-// screen.
+// CreateIconIndirect, user32's own calls; WinScreenSnapshot, the GDI screen capture of a monitor),
+// which are not in the sources. System.Drawing does the snapshot: it copies the monitor's
+// rectangle from the screen.
 using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using GalroLio.Common;
 using GalroLio.CommonHelpers.SystemInfo;
 
@@ -13,26 +13,25 @@ namespace GalroLio.WinApi
     public static class WinApiGraphics
     {
         /// <summary>
-        /// ICONINFO's fields that the callers set; Handle is the icon it was read from.
+        /// ICONINFO: GetIconInfo makes the mask and colour bitmaps, which the caller deletes.
         /// </summary>
+        [StructLayout(LayoutKind.Sequential)]
         public struct IconInfo
         {
+            [MarshalAs(UnmanagedType.Bool)]
             public bool FIcon;
             public int XHotspot;
             public int YHotspot;
-            public IntPtr Handle;
+            public IntPtr HbmMask;
+            public IntPtr HbmColor;
         }
 
-        public static bool GetIconInfo(IntPtr hIcon, out IconInfo iconInfo)
-        {
-            iconInfo = new IconInfo { FIcon = true, Handle = hIcon };
-            return hIcon != IntPtr.Zero;
-        }
+        [DllImport("user32.dll", SetLastError = true)]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        public static extern bool GetIconInfo(IntPtr hIcon, out IconInfo iconInfo);
 
-        /// <summary>
-        /// The icon the info was read from.
-        /// </summary>
-        public static IntPtr CreateIconIndirect(ref IconInfo iconInfo) => iconInfo.Handle;
+        [DllImport("user32.dll", SetLastError = true)]
+        public static extern IntPtr CreateIconIndirect(ref IconInfo iconInfo);
     }
 
     /// <summary>
