@@ -105,11 +105,18 @@ internal static class Service
 
     public static void Stop(ServiceAppControl service)
     {
+        var settings = typeof(RaConfig).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+        var servicesSettings = settings.GetValue(null);
         service.OnStop();
         Assert.True(WaitUntil(() => !RaServiceClient.ServiceIsRunning() && !File.Exists(Path.Combine(RaFolders.ServicePath(), "srv-m"))), "stopped");
-        // The stop sequence ends by disposing the settings; the next start must not race it.
-        var settings = typeof(RaConfig).GetField("_instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-        Assert.True(WaitUntil(() => settings.GetValue(null) == null), "settings disposed");
+        // The stop sequence ends by disposing the service's settings; the next start must not race it.
+        // A settings change still being handled may read them anew just after.
+        Assert.True(WaitUntil(() => settings.GetValue(null) != servicesSettings), "settings disposed");
+        // As its process would end: the stopped service takes no more settings changes.
+        var changed = (Delegate)typeof(RaConfig).GetField(nameof(RaConfig.Changed), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        foreach (var handler in changed?.GetInvocationList() ?? Array.Empty<Delegate>())
+            if (handler.Target == service)
+                RaConfig.Changed -= (RaConfig.ConfigChangedDelegate)handler;
         if (_savedSettings != null)
             File.WriteAllText(RaConfig.FileFullName(), _savedSettings);
         _savedSettings = null;
